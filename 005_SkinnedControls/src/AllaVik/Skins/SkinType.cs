@@ -1,0 +1,8 @@
+namespace AllaVik.Skins
+{
+	public enum SkinType
+	{
+		None = 0,
+		Quavazo = 1
+	}	
+}
