@@ -531,7 +531,7 @@ public class Launcher
 		
 		// This flag is read by RunMain only after the event is signalled. When it is true, the
 		// program restarts with the "update" argument.
-		m_blnIsUpdateAvailable = m_objLiveUpdate.Finished();
+		m_blnIsUpdateAvailable = m_objLiveUpdate.Finished;
 		
 		// The same AutoResetEvent is set by either thread, and whichever finishes first wakes
 		// RunMain. If the update check finishes first, RunMain then closes the main form through

@@ -21,6 +21,17 @@ namespace AddressBookUi
 		private System.ComponentModel.Container      components = null;
 		private static string appName = "Softphone";
 
+		public SplashForm()
+		{
+			InitializeComponent();
+			// The background (no picture ships with the program: a blank one of the window's size)
+			// gives the window its shape through the magenta key in SplashForm_Load.
+			this.BackgroundImage = new Bitmap(this.ClientSize.Width, this.ClientSize.Height);
+			TranslateControls(this);
+			if (DpiHelper.GetScale() != 0.96f)
+				ScaleFonts(this);
+		}
+
 		private void TranslateControls(Control control)
 		{
 			// Unnamed controls and names starting with "N" keep their designer text. Every other
@@ -38,7 +49,7 @@ namespace AddressBookUi
 			// Only "lbl" and "btn" names are rescaled, so picture boxes keep their size. Size is
 			// divided, not multiplied: 9pt over 1.5 gives 6pt.
 			if (control.Name.StartsWith("lbl") || control.Name.StartsWith("btn"))
-				control.Font = new System.Drawing.Font(control.Font.Name, control.Font.Size / DpiHelper.A(), control.Font.Style);
+				control.Font = new System.Drawing.Font(control.Font.Name, control.Font.Size / DpiHelper.GetScale(), control.Font.Style);
 
 			foreach (Control co in control.Controls)
 				ScaleFonts(co);
@@ -147,7 +158,7 @@ namespace AddressBookUi
 		private void SplashForm_Load(object sender, System.EventArgs e)
 		{
 			// Magenta is passed as the key colour along with the background bitmap.
-			Region = RegionHelper.A((Bitmap)BackgroundImage, Color.Magenta);
+			Region = SkinnedControls.BitmapTools.RegionFromColorKey((Bitmap)BackgroundImage, Color.Magenta);
 		}
 	}
 }

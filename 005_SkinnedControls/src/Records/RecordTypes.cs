@@ -56,8 +56,8 @@ namespace Records
 
 	public class SessionInfo
 	{
-		public Layouts.TimeValue Stamp2;
-		public Layouts.TimeValue Flag4c;
+		public Contracts.TimeStamp Stamp2;
+		public Contracts.TimeStamp Flag4c;
 		public DateTime Created;
 		public Codes.Role RoleValue;
 		public Codes.Variant VariantValue;
@@ -65,7 +65,7 @@ namespace Records
 		public uint Count2;
 		public uint Digest;
 		public uint Count3;
-		public Layouts.TimeValue Expires;
+		public Contracts.TimeStamp Expires;
 	}
 
 	[StructLayout(LayoutKind.Explicit)]

@@ -11,7 +11,7 @@ namespace Rendering
 	/// class per Skin Type is needed.
 	/// </summary>
 	[Author("Sample Author")]
-	public class SkinHost: IDisposable
+	public partial class SkinRenderer: IDisposable
 	{
 		#region Members
 		
@@ -47,7 +47,7 @@ namespace Rendering
 		/// Constructor receives the skin type to be loaded
 		/// </summary>
 		/// <param name="skinType">The Skin Type that the object is gonna handle</param>
-		private SkinHost(AllaVik.Skins.SkinType skinType)
+		private SkinRenderer(AllaVik.Skins.SkinType skinType)
 		{
 			currentSkin = skinType;
 			skinLoaded = false;
@@ -57,7 +57,7 @@ namespace Rendering
 		/// The one and only way of access the SkinFile
 		/// </summary>
 		/// <returns>The instance of the SkinFile</returns>
-		public static SkinHost GetDefault()
+		public static SkinRenderer GetDefault()
 		{
 			return Get(SoftphoneSettings.Skin);
 		}
@@ -68,16 +68,16 @@ namespace Rendering
 		/// </summary>
 		/// <param name="skinType">The file containing the skin form or its resources</param>
 		/// <returns>The instance of the SkinFile</returns>
-		public static SkinHost Get(AllaVik.Skins.SkinType skinType)
+		public static SkinRenderer Get(AllaVik.Skins.SkinType skinType)
 		{
 			// Returns the cached host for this skin type. A key present with a null value is
 			// replaced by a new host.
-			SkinHost instance = null;
+			SkinRenderer instance = null;
 			if (_skins.Contains(skinType))
 				if (_skins[skinType] != null)
-					return (SkinHost)_skins[skinType];
+					return (SkinRenderer)_skins[skinType];
 			
-			instance = new SkinHost(skinType);
+			instance = new SkinRenderer(skinType);
 			if (_skins.Contains(skinType))
 				_skins.Remove(skinType);
 			
@@ -335,7 +335,7 @@ namespace Rendering
 		{
 			// Although this is an instance method, it acts on every cached host of every skin
 			// type. After Clear, Get builds fresh hosts.
-			foreach (SkinHost file in _skins.Values)
+			foreach (SkinRenderer file in _skins.Values)
 			{
 				// Only hosts with a loaded skin are finalized. When IsRegistered is true,
 				// FinalizeSkin returns early and their domains stay loaded.

@@ -69,6 +69,11 @@ namespace SkinnedControls
 			return skinType;
 		}
 
+		SkinType Contracts.ISkinnable.Skin
+		{
+			get { return Skin(); }
+		}
+
 		public void SetSkin(SkinType value)
 		{
 			// SkinType.None clears every picture and the region, so OnPaint falls back to base
@@ -995,6 +1000,11 @@ namespace SkinnedControls
 		public virtual void OnTintChanged(System.EventArgs e)
 		{
 
+		}
+
+		void global::Appearance.IColorToggle.OnColorChanged(System.EventArgs e)
+		{
+			OnTintChanged(e);
 		}
 
 

@@ -89,6 +89,11 @@ namespace SkinnedControls
 			return skinType;
 		}
 
+		SkinType Contracts.ISkinnable.Skin
+		{
+			get { return GetSkin(); }
+		}
+
 		public void SetSkin(SkinType value)
 		{
 			if (value != SkinType.None)
@@ -774,6 +779,11 @@ namespace SkinnedControls
 		/// </summary>
 		public virtual void OnHighlightChanged(EventArgs e)
 		{
+		}
+
+		void global::Appearance.IColorToggle.OnColorChanged(EventArgs e)
+		{
+			OnHighlightChanged(e);
 		}
 
 		private void MouseLeaveFix(object sender, EventArgs e)

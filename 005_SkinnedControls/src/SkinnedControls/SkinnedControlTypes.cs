@@ -55,7 +55,7 @@ namespace SkinnedControls
 		End = 1,
 	}
 
-	public delegate void PropertyChangedHandler(LineControl lineControl, SliderPart property);
+	public delegate void PropertyChangedHandler(SliderControl lineControl, SliderPart property);
 
 	public struct PropertyEntry
 	{

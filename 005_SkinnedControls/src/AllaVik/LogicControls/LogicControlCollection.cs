@@ -14,7 +14,7 @@ namespace AllaVik.LogicControls
 	///<seealso cref="AllaVik.LogicControls.LogicCheckBox"/>
 	///<seealso cref="AllaVik.LogicControls.LogicLabel"/>
 	[AuthorAttribute("Jordan Sample")]
-	public class LogicControlCollection : LogicBaseCollection
+	public class LogicControlCollection : System.Collections.CollectionBase
 	{
 		/// <summary>
 		/// This is the host passed to every hosted control. With the parameterless constructor it
