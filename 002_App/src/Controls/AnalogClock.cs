@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Imaging;
+using NativeDrawParams = I.NativeDrawParams;
 
 namespace App.Controls
 {

@@ -85,17 +85,77 @@ namespace App.Controls
 		/// </summary>
 		public virtual AppearanceSettings BorderStyle
 		{
-			get { return borderStyle; }
-			set
+			get { return GetBorderStyle(); }
+			set { SetBorderStyle(value); }
+		}
+
+		/// <summary>
+		/// Gets the border style (the accessor subclasses override; BorderStyle calls it).
+		/// </summary>
+		public virtual AppearanceSettings GetBorderStyle()
+		{
+			return borderStyle;
+		}
+
+		/// <summary>
+		/// Sets the border style (the accessor subclasses override; BorderStyle calls it).
+		/// </summary>
+		public virtual void SetBorderStyle(AppearanceSettings value)
+		{
+			if(borderStyle != value)
 			{
-				if(borderStyle != value)
+				borderStyle = value;
+				// The border is applied before the event is raised, so handlers see the new
+				// frame.
+				ApplyBorderStyle(value);
+				RaisePropertyChanged(ControlProperty.BorderStyle);
+			}
+		}
+
+		/// <summary>Width in pixels of the border (BorderWidth).</summary>
+		public virtual int GetBorderWidth()
+		{
+			return BorderWidth;
+		}
+
+		/// <summary>Inset in pixels of the client area from the border (BorderInset).</summary>
+		public virtual int GetBorderInset()
+		{
+			return BorderInset;
+		}
+
+		/// <summary>
+		/// Window styles for the border: WS_BORDER for the single styles, WS_EX_CLIENTEDGE for the
+		/// sunken ones, WS_EX_DLGMODALFRAME for Raised. GdiNative.SetNCBorderStyle makes WinForms
+		/// read them again when the style changes.
+		/// </summary>
+		protected override CreateParams CreateParams
+		{
+			get
+			{
+				const int WS_BORDER = 0x00800000;
+				const int WS_EX_CLIENTEDGE = 0x00000200;
+				const int WS_EX_STATICEDGE = 0x00020000;
+				const int WS_EX_DLGMODALFRAME = 0x00000001;
+				CreateParams cp = base.CreateParams;
+				switch(borderStyle)
 				{
-					borderStyle = value;
-					// The border is applied before the event is raised, so handlers see the new
-					// frame.
-					ApplyBorderStyle(value);
-					RaisePropertyChanged(ControlProperty.BorderStyle);
+					case AppearanceSettings.Fixed:
+					case AppearanceSettings.FixedSingle:
+						cp.Style |= WS_BORDER;
+						break;
+					case AppearanceSettings.Fixed3D:
+						cp.ExStyle |= WS_EX_CLIENTEDGE;
+						break;
+					case AppearanceSettings.FixedDouble:
+					case AppearanceSettings.Sunken:
+						cp.ExStyle |= WS_EX_CLIENTEDGE | WS_EX_STATICEDGE;
+						break;
+					case AppearanceSettings.Raised:
+						cp.ExStyle |= WS_EX_DLGMODALFRAME;
+						break;
 				}
+				return cp;
 			}
 		}
 

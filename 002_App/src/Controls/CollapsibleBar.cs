@@ -105,13 +105,13 @@ namespace App.Controls
             classicUpArrows = null;
             classicDownArrows = null;
             // These arrow strips are loaded once and shared by every bar. Every frame is 19x19.
-            Bitmap image = ResourceLoader.LoadBitmap(Type.GetType("SharpLibrary.WinControls.CollapsibleBar"), "SharpLibrary.Resources.CollapsibleBar", "UpArrowImageList");
+            Bitmap image = ResourceLoader.LoadBitmap(typeof(CollapsibleBar), "SharpLibrary.Resources.CollapsibleBar", "UpArrowImageList");
             defaultUpArrows = new ImageStrip(image, new Size(19, 19));
-            image = ResourceLoader.LoadBitmap(Type.GetType("SharpLibrary.WinControls.CollapsibleBar"), "SharpLibrary.Resources.CollapsibleBar", "DownArrowImageList");
+            image = ResourceLoader.LoadBitmap(typeof(CollapsibleBar), "SharpLibrary.Resources.CollapsibleBar", "DownArrowImageList");
             defaultDownArrows = new ImageStrip(image, new Size(19, 19));
-            image = ResourceLoader.LoadBitmap(Type.GetType("SharpLibrary.WinControls.CollapsibleBar"), "SharpLibrary.Resources.Controls", "ClassicUpArrows");
+            image = ResourceLoader.LoadBitmap(typeof(CollapsibleBar), "SharpLibrary.Resources.Controls", "ClassicUpArrows");
             classicUpArrows = new ImageStrip(image, new Size(19, 19));
-            image = ResourceLoader.LoadBitmap(Type.GetType("SharpLibrary.WinControls.CollapsibleBar"), "SharpLibrary.Resources.Controls", "ClassicDownArrows");
+            image = ResourceLoader.LoadBitmap(typeof(CollapsibleBar), "SharpLibrary.Resources.Controls", "ClassicDownArrows");
             classicDownArrows = new ImageStrip(image, new Size(19, 19));
         }
 

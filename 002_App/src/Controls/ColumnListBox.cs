@@ -79,7 +79,7 @@ namespace App.Controls {
 		static ColumnListBox() {
 			// This runs once per process. It loads the default check box strip that all instances
 			// share through defaultCheckImages.
-			Assembly assembly			= Assembly.GetAssembly( Type.GetType( "SelreMex.WinControls.MultilineListBox" ) );
+			Assembly assembly			= Assembly.GetAssembly( typeof(ColumnListBox) );
 			ResourceManager resources	= new ResourceManager( "SelreMex.Resources.SortedListView", assembly );
 			Bitmap bitmap				= (Bitmap)resources.GetObject( "CheckBox" );
 			// Pixels of this colour in the resource bitmap are made transparent before the bitmap

@@ -57,17 +57,17 @@ namespace App.Controls
 		private Bitmap mrBackgroundBitmap = null;
 		private static Bitmap mrDefaultHorzBackBitmap = 
 			ResourceLoader.LoadBitmapFromResource(
-			Type.GetType("SharpLibrary.WinControls.ProgressBarEx"),
+			typeof(GradientProgressBar),
 			"SharpLibrary.Resources.ProgressBarEx",
 			"DefaultHorizontalBackground");
 		private static Bitmap mrDefaultVertBackBitmap = 
 			ResourceLoader.LoadBitmapFromResource(
-			Type.GetType("SharpLibrary.WinControls.ProgressBarEx"),
+			typeof(GradientProgressBar),
 			"SharpLibrary.Resources.ProgressBarEx",
 			"DefaultVerticalBackground");
 		private static Bitmap mrDefaultForeBitmap = 
 			ResourceLoader.LoadBitmapFromResource(
-			Type.GetType("SharpLibrary.WinControls.ProgressBarEx"),
+			typeof(GradientProgressBar),
 			"SharpLibrary.Resources.ProgressBarEx",
 			"DefaultForeground");
 		private Color mcGradientStartColor = Color.Green;

@@ -61,7 +61,7 @@ namespace App.Controls
             stockImageList_ = null;
 
             // Load Image 
-            Bitmap img = ResourceLoader.LoadBitmap(Type.GetType("SelreMex.WinControls.ButtonEx"), "SelreMex.Resources.Controls", "StockImages");
+            Bitmap img = ResourceLoader.LoadBitmap(typeof(ImageButton), "SelreMex.Resources.Controls", "StockImages");
 
             stockImageList_ = new ImageStrip();
             stockImageList_.Image = img;

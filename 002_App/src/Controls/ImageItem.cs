@@ -249,6 +249,14 @@ namespace App.Controls
         }
 
         /// <summary>
+        /// Sets the band that holds the item (BandCollection.Add calls this).
+        /// </summary>
+        internal void SetHost(ParentBand band)
+        {
+            this.Host = band;
+        }
+
+        /// <summary>
         /// Caches the size of the current text.
         /// </summary>
         internal System.Drawing.Size Size

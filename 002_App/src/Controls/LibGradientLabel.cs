@@ -169,7 +169,7 @@ namespace App.Controls
     private TitleAlign titleAlign = TitleAlign.Left;
     private Color borderColor = Color.Empty;
     private Size titleSize = System.Drawing.Size.Empty;
-    private CharAbc titleCharAbc;
+    private global::e.CharAbc titleCharAbc;
 
     private const int titleIndent = 9;
     private const int textPadding = 2;

@@ -25,7 +25,7 @@ namespace App.Controls
 			defaultCheckImage = null;
 			// A failed resource load still leaves defaultCheckImage set; its FrameCount check in
 			// painting then decides if circles appear.
-			Bitmap defaultImage = ResourceLoader.LoadBitmap(Type.GetType("SharpLibrary.WinControls.RadioListBox"), "SharpLibrary.Resources.Controls", "RadioImages");
+			Bitmap defaultImage = ResourceLoader.LoadBitmap(typeof(RadioListBox), "SharpLibrary.Resources.Controls", "RadioImages");
 			defaultCheckImage = new ImageStrip();
 			defaultCheckImage.Image = defaultImage;
 			// Each frame of the strip is 14 by 14; frame 0 is unchecked, frame 1 checked.

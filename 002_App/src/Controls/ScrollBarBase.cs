@@ -1436,7 +1436,7 @@ namespace App.Controls
         /// loaded before ColorChange first uses it.
         /// </summary>
         private static Bitmap _scrollbarPattern = ResourceLoader.dgs(
-        Type.GetType("SharpLibrary.WinControls.ScrollBarEx"), "SharpLibrary.Resources.Controls", "Pattern");
+        typeof(ScrollBarBase), "SharpLibrary.Resources.Controls", "Pattern");
 
         private static Bitmap _scrollbarDither;
 

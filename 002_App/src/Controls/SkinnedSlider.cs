@@ -31,7 +31,7 @@ namespace App.Controls
 			{
 				// With no images given, the built-in horizontal skin is loaded; the tracker strip
 				// is cut into 13 by 15 pixel frames.
-				Bitmap backImg = ResourceLoader.ReadBitmap(Type.GetType("SharpLibrary.WinControls.SkinnedSlider"), "SharpLibrary.Resources.SkinnedSlider", "HorizontalBackground");
+				Bitmap backImg = ResourceLoader.ReadBitmap(typeof(SkinnedSlider), "SharpLibrary.Resources.SkinnedSlider", "HorizontalBackground");
 				BackgroundBitmap = backImg;
 				BackgroundImage = backImg;
 			}
@@ -39,7 +39,7 @@ namespace App.Controls
 			TrackerImageList = trackerImageList;
 			if(trackerImageList == null)
 			{
-				Bitmap trackerImg = ResourceLoader.ReadBitmap(Type.GetType("SharpLibrary.WinControls.SkinnedSlider"), "SharpLibrary.Resources.SkinnedSlider", "HorizontalTracker");
+				Bitmap trackerImg = ResourceLoader.ReadBitmap(typeof(SkinnedSlider), "SharpLibrary.Resources.SkinnedSlider", "HorizontalTracker");
 				ImageStrip il = new ImageStrip(trackerImg, new Size(13, 15));
 				TrackerImageList = il;
 				DefaultImage = il;

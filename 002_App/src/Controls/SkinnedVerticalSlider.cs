@@ -44,7 +44,7 @@ namespace App.Controls
       if (backgroundImage == null)
       {
         // Load background image
-        Bitmap defaultBackgroundImage = ResourceLoader.LoadBitmap(Type.GetType("SharpLibrary.WinControls.SkinnedSlider"), "SharpLibrary.Resources.SkinnedSlider", "VerticalBackground");
+        Bitmap defaultBackgroundImage = ResourceLoader.LoadBitmap(typeof(SkinnedVerticalSlider), "SharpLibrary.Resources.SkinnedSlider", "VerticalBackground");
         // Assign background image
         this.SetBackgroundImage(defaultBackgroundImage);
 
@@ -59,7 +59,7 @@ namespace App.Controls
       if (trackerImageList == null)
       {
         // Load thumb
-        Bitmap defaultThumbImage = ResourceLoader.LoadBitmap(Type.GetType("SharpLibrary.WinControls.SkinnedSlider"), "SharpLibrary.Resources.SkinnedSlider", "VerticalTracker");
+        Bitmap defaultThumbImage = ResourceLoader.LoadBitmap(typeof(SkinnedVerticalSlider), "SharpLibrary.Resources.SkinnedSlider", "VerticalTracker");
 
         // Split into frames of 15x13
         ImageStrip imageListThumb = new ImageStrip(defaultThumbImage, new Size(15, 13));

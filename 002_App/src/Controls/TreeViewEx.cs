@@ -92,7 +92,7 @@ namespace App.Controls
 		static TreeViewEx()
 		{
 			// load our embedded resources
-			Assembly assemb = Assembly.GetAssembly(Type.GetType("SharpLibrary.WinControls.TreeViewEx"));
+			Assembly assemb = Assembly.GetAssembly(typeof(TreeViewEx));
 			System.Resources.ResourceManager rm = new System.Resources.ResourceManager("SharpLibrary.Resources.TreeView", assemb);
 
 			// load up the image strip that will become our imagelist

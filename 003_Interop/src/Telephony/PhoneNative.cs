@@ -10,8 +10,9 @@ namespace Telephony
     /// ProxyHandle carries, 4 bytes in, a 32-bit slot holding a GCHandle to that event source.
     /// AllocateHandle, SetTarget, GetTarget and FreeHandle manage that slot.
     /// </summary>
-    internal class PhoneNative
+    internal partial class PhoneNative
     {
+#if NATIVE_ENGINE // the mixed-mode engine's own entry points; otherwise stubs/engine/PhoneNative.Engine.cs
         /// <summary>
         /// These entry points are bound to native functions in the same mixed-mode image rather
         /// than resolved through DllImport. SuppressUnmanagedCodeSecurity skips the per-call
@@ -92,6 +93,7 @@ namespace Telephony
         [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
         [SuppressUnmanagedCodeSecurity]
         public static unsafe extern global::NativeTypes.BufferHandle* CreateBuffer();
+#endif
 
         /// <summary>
         /// The callbacks from here through GetProxyCount only return 0 and do not reach the event

@@ -44,9 +44,9 @@ namespace AddressBookUi
 
 		private void CallHistoryFactory_Shown(object sender, EventArgs e)
 		{
-			// The splash stays up until the main window shows.
+			// The splash stays up until the main window shows; its own thread closes it.
 			if (Launcher.Splash != null)
-				Launcher.Splash.Hide();
+				Launcher.Splash.BeginInvoke(new MethodInvoker(Launcher.Splash.Close));
 		}
 	}
 }

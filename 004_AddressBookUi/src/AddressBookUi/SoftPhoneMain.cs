@@ -400,8 +400,10 @@ public class Launcher
 		m_threadLiveUpdate.Start();
 						
 		
-		//for keeping this thread alive until exit application is called
-		m_EventMainThreadCompleted.WaitOne();
+		//for keeping this thread alive until exit application is called; it keeps handling the
+		//splash screen's messages while it waits
+		while (!m_EventMainThreadCompleted.WaitOne(50, false))
+			Application.DoEvents();
 		
 		//thread thing
 		if (null!=m_ThreadFormMain && null!=m_FormMain)

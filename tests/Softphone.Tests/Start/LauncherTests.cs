@@ -29,6 +29,8 @@ namespace Softphone.Tests.Start
 			Assert.NotNull(form);
 			Assert.True(form.Visible);
 			Assert.Equal("frmSoftphone", form.Name);
+			for (int i = 0; i < 50 && Launcher.Splash.Visible; i++)
+				Thread.Sleep(100);
 			Assert.False(Launcher.Splash.Visible);
 
 			form.L();

@@ -1,0 +1,13 @@
+using System.Runtime.InteropServices;
+
+namespace NativeTypes
+{
+    /// <summary>
+    /// An opaque native buffer returned by PhoneNative.CreateBuffer. It is only ever handled by
+    /// pointer.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Size = 4)]
+    internal struct BufferHandle
+    {
+    }
+}
