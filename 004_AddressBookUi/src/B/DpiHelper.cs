@@ -10,7 +10,7 @@ namespace B
 	/// The program's options, read and written through SoftphoneSettings (registry) where it
 	/// holds the value, and the switches of the command line.
 	/// </summary>
-	public class DpiHelper
+	public partial class DpiHelper
 	{
 		private static bool showOnVon;
 		private static bool showBuild;

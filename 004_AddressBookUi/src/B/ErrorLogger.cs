@@ -9,7 +9,7 @@ namespace B
 	/// <summary>
 	/// The program's log, Softphone.log beside the executable.
 	/// </summary>
-	public class ErrorLogger
+	public partial class ErrorLogger
 	{
 		private static object sync = new object();
 
