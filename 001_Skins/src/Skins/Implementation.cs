@@ -8,6 +8,7 @@ using App;
 using B;
 using b;
 using c;
+using SkinnedForm = SkinnedControls.SkinnedForm;
 
 
 namespace Skins
@@ -61,10 +62,10 @@ namespace Skins
 		
 				// Combines a colour image with a separate alpha mask image into one bitmap that
 				// has per-pixel transparency.
-				bitmap = BitmapComposer.CreateBitmapFromAlpha(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".LeftPanelBackground.bmp"), this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".LeftPanelBackgroundAlpha.bmp"));
+				bitmap = SkinnedControls.BitmapTools.LoadMaskedBitmap(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".LeftPanelBackground.bmp"), this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".LeftPanelBackgroundAlpha.bmp"));
 				bitmaps.Add("LeftPanelBackground", bitmap);
 		
-				bitmap = BitmapComposer.CreateBitmapFromAlpha(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".DetailsBackground.bmp"), this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".DetailsBackgroundAlpha.bmp"));
+				bitmap = SkinnedControls.BitmapTools.LoadMaskedBitmap(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".DetailsBackground.bmp"), this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".DetailsBackgroundAlpha.bmp"));
 				bitmaps.Add("DetailsBackground", bitmap);
 
 				// Sprite sheet for every SkinnedButton. GetImage cuts the state images out of it
@@ -138,7 +139,7 @@ namespace Skins
 					case "frmCallsInOut":
 						// Built on each call rather than cached, so every application allocates a
 						// fresh bitmap.
-						form.BackgroundImage = BitmapComposer.CreateBitmapFromAlpha(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".CallsInOutBackground.bmp"), this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".CallsInOutBackgroundAlpha.bmp"));
+						form.BackgroundImage = SkinnedControls.BitmapTools.LoadMaskedBitmap(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".CallsInOutBackground.bmp"), this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".CallsInOutBackgroundAlpha.bmp"));
 						break;
 					#endregion frmCallsInOut
 					#region frmDetails
@@ -148,7 +149,7 @@ namespace Skins
 					#endregion frmDetails
 					#region frmAddresses
 					case "frmAddresses":
-						form.BackgroundImage = BitmapComposer.CreateBitmapFromAlpha(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".AddressesBackground.bmp"), this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".AddressesBackgroundAlpha.bmp"));
+						form.BackgroundImage = SkinnedControls.BitmapTools.LoadMaskedBitmap(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".AddressesBackground.bmp"), this.GetType().Assembly.GetManifestResourceStream(this.GetType().Namespace + ".AddressesBackgroundAlpha.bmp"));
 						break;
 					#endregion frmAddresses
 				}

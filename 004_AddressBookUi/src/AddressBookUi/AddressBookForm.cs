@@ -107,7 +107,7 @@ namespace AddressBookUi
 		/// This holds the CSV header table built by CSVHeader and is kept for the life of the form.
 		/// </summary>
 		private System.Data.DataSet ds = new DataSet();
-		DownloadingForm.ContactManager _AddressBook = null;
+		ContactManager _AddressBook = null;
 		#endregion
       
 		#region "New constructor"
@@ -119,7 +119,7 @@ namespace AddressBookUi
 			AddressBookFile bookFile = new AddressBookFile("AddressBook.xml");
 
 			// Instantiate the AddressBook object.
-			_AddressBook = new DownloadingForm.ContactManager(bookFile);
+			_AddressBook = new ContactManager(bookFile);
 
 			// Add our event handlers.
 			_AddressBook.ContactAdded += new EventHandler(_AddressBook_ContactAdded);
@@ -1518,7 +1518,7 @@ namespace AddressBookUi
 			txtPgrNumber.Text						= contact.Personal.Pager.E164;
 
 			// Pager Service
-			cboPagerService.SelectedValue			= contact.Personal.PagerService;
+			cboPagerService.SelectedValue			= contact.Personal.PagerService.ToString();
 			#endregion
 
 			#region Business blocks...
@@ -1689,7 +1689,7 @@ namespace AddressBookUi
 		{
 			try
 			{
-				CallsInOutForm.CsvReader csv = new CallsInOutForm.CsvReader();
+				CsvReader csv = new CsvReader();
 				// The return value of Read decides which panel is shown. When it is false, the
 				// mapping panel is built. Otherwise the contact panel stays in view.
 				bool b = csv.Read("C:\\CSV\\Outlook2000x.csv");
@@ -1703,7 +1703,7 @@ namespace AddressBookUi
 					// Labels and combo boxes both start at Y = 30 and step 22 pixels, so row n of
 					// each lines up. For example, row 3 sits at 30 + 3 × 22 = 96.
 					int Y = 30;
-                    new ConfirmPasswordForm.CsvImportSettings();
+                    new CsvImportSettings();
                     csv.BuildMap();
 
 					// Show our Header

@@ -447,7 +447,7 @@ namespace AddressBookUi
             this.alphaPicture.Visible = false;
             this.alphaPicture.DoubleClick += new EventHandler(this.AlphaPicture_DoubleClick);
             this.colorsPicture.BorderStyle = BorderStyle.FixedSingle;
-            this.colorsPicture.Cursor = Cursors.Hand;
+            this.colorsPicture.Cursor = System.Windows.Forms.Cursors.Hand;
             this.colorsPicture.Image = (Image)resources.GetObject("pBoxColors.Image");
             this.colorsPicture.Location = new Point(56, 304);
             this.colorsPicture.Name = "pBoxColors";

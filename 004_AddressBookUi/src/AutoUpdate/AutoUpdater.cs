@@ -548,14 +548,14 @@ namespace AutoUpdate
 				
                   // --- Show the package that is being downloaded
 
-                  string patchZipFile = Path.GetDirectoryName(Application.ExecutablePath) + @"\updates\"
+                  string patchZipFile = Path.GetDirectoryName(Application.ExecutablePath) + Path.DirectorySeparatorChar + "updates" + Path.DirectorySeparatorChar
                      + DpiHelper.GetAlnemexUpdateDirectory() + versionToDownload + ".zip";
 
 
-                  string patchFile = Path.GetDirectoryName(Application.ExecutablePath) + @"\updates\"
+                  string patchFile = Path.GetDirectoryName(Application.ExecutablePath) + Path.DirectorySeparatorChar + "updates" + Path.DirectorySeparatorChar
                      + DpiHelper.GetAlnemexUpdateDirectory() +  versionToDownload + ".dll";
 
-                  string alnemexRollBackPath = Path.GetDirectoryName(Application.ExecutablePath) + @"\updates";
+                  string alnemexRollBackPath = Path.GetDirectoryName(Application.ExecutablePath) + Path.DirectorySeparatorChar + "updates";
 					
                   ErrorLogger.NewLog(classType + ":ApplyUpdate","Creating Rollback Folder " + alnemexRollBackPath,false);
                   Directory.CreateDirectory(alnemexRollBackPath);

@@ -54,7 +54,7 @@ namespace Bindings
 		public uint Value;
 	}
 
-	public struct HandleInfo
+	public partial struct HandleInfo
 	{
 		public IntPtr Handle;
 		public uint Size;

@@ -87,6 +87,7 @@ namespace Interop
 		Option1024 = 1024u,
 		Option2048 = 2048u,
 		All = 2035711u,
+		AllAccess = All,
 	}
 
 	[Flags]

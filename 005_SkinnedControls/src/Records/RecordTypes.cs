@@ -54,7 +54,7 @@ namespace Records
 		public IntPtr Handle3;
 	}
 
-	public class SessionInfo
+	public partial class SessionInfo
 	{
 		public Contracts.TimeStamp Stamp2;
 		public Contracts.TimeStamp Flag4c;

@@ -352,6 +352,9 @@ namespace SkinnedControls {
 					if (frameDelayItem != null)
 					{
 						byte[] values = frameDelayItem.Value;
+						// libgdiplus (Mono) holds only the active frame's delay: read each frame's own.
+						if (values.Length < this.FrameCount * 4)
+							values = ReadFrameDelays(propid);
 						frameDelay = new int[this.FrameCount];
 
 						for (int i = 0; i < this.FrameCount; i++) 
@@ -372,6 +375,21 @@ namespace SkinnedControls {
 					// Images that are not animated get one frame with a delay of zero.
 					frameDelay = new int[FrameCount];
 				}
+			}
+
+			/// <summary>
+			/// The delay property of every frame in turn, 4 bytes each; frame 0 is left active.
+			/// </summary>
+			private byte[] ReadFrameDelays(int propid)
+			{
+				byte[] values = new byte[this.FrameCount * 4];
+				for (int i = 0; i < this.FrameCount; i++)
+				{
+					this.TargetImage.SelectActiveFrame(FrameDimension.Time, i);
+					Array.Copy(this.TargetImage.GetPropertyItem(propid).Value, 0, values, i * 4, 4);
+				}
+				this.TargetImage.SelectActiveFrame(FrameDimension.Time, 0);
+				return values;
 			}
 
 			public int GetFrameDelay(int frame) 

@@ -238,6 +238,17 @@ namespace AllaVik.LogicControls
 				this.NotifyInvalidate(base.ClientRectangle);
 		}
 
+		/// <summary>
+		/// A control placed straight in a window's Controls is an ordinary child window: only
+		/// SetParent makes it a logic control that its host draws.
+		/// </summary>
+		override protected void OnParentChanged(EventArgs e)
+		{
+			if(base.Parent != null)
+				m_bRenderAsLogic = false;
+			base.OnParentChanged (e);
+		}
+
 		override protected void OnVisibleChanged(EventArgs e)
 		{
 			base.OnVisibleChanged (e);

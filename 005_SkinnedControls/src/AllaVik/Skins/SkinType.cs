@@ -3,6 +3,8 @@ namespace AllaVik.Skins
 	public enum SkinType
 	{
 		None = 0,
-		Quavazo = 1
+		Quavazo = 1,
+		SingleColor = 2,
+		Sky = 3
 	}	
 }

@@ -1,0 +1,10 @@
+namespace B
+{
+	/// <summary>
+	/// A text label of the main window (number, status, call time, caller id): 005's
+	/// SkinnedLabel.
+	/// </summary>
+	public class InfoLabel : SkinnedControls.SkinnedLabel
+	{
+	}
+}

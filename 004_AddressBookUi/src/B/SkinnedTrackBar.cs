@@ -1,0 +1,31 @@
+using System.Drawing;
+
+namespace B
+{
+	/// <summary>
+	/// A skinned slider of the main window (speaker, microphone, silence level): 005's
+	/// SliderControl with its pictures set by the skin.
+	/// </summary>
+	public class SkinnedTrackBar : SkinnedControls.SliderControl
+	{
+		private Bitmap selectedTrack;
+
+		public Bitmap PictureTrack
+		{
+			get { return BaseBitmap; }
+			set { BaseBitmap = value; Invalidate(); }
+		}
+
+		public Bitmap PictureTick
+		{
+			get { return ThumbBitmap; }
+			set { ThumbBitmap = value; Invalidate(); }
+		}
+
+		public Bitmap PictureSelectedTrack
+		{
+			get { return selectedTrack; }
+			set { selectedTrack = value; }
+		}
+	}
+}

@@ -1,0 +1,71 @@
+using System.Drawing;
+using System.Windows.Forms;
+using AddressBookUi;
+using Appearance;
+using Bindings;
+using Rendering;
+using SkinnedControls;
+using Xunit;
+
+namespace Softphone.Tests.Skins
+{
+	public class SkinTests
+	{
+		/// <summary>
+		/// The skin host loads the skin from the folder of the running executable, which for the
+		/// tests is the test host's.
+		/// </summary>
+		private static void StoreAccount()
+		{
+			string skin = typeof(global::Skins.Implementation).Assembly.Location;
+			string besideHost = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), "Quavazo.dll");
+			if (!System.IO.File.Exists(besideHost) || System.IO.File.GetLastWriteTime(besideHost) < System.IO.File.GetLastWriteTime(skin))
+				System.IO.File.Copy(skin, besideHost, true);
+			SoftphoneSettings.AuthorizationUsername = "alice";
+			SoftphoneSettings.Password = "secret";
+			SoftphoneSettings.Domain = "127.0.0.1";
+		}
+
+		[Fact]
+		public void MainWindowTakesTheSkinByName()
+		{
+			StoreAccount();
+			using (CallHistoryFactory form = new CallHistoryFactory())
+			{
+				form.Show();
+				Application.DoEvents();
+				Assert.True(SoftphoneSettings.IsRegistered);
+				Assert.NotNull(form.BackgroundImage);
+				Assert.Equal(form.BackgroundImage.Size, form.ClientSize);
+
+				B.SkinnedButton btn1 = (B.SkinnedButton)form.Controls["btn1"];
+				Assert.Equal(new Point(33, 258), btn1.Location);
+				Assert.NotNull(btn1.PictureNormal);
+				Assert.Equal(btn1.PictureNormal.Size, btn1.Size);
+				Assert.NotNull(btn1.PicturePressed);
+
+				B.SkinnedCheckBox chkLine1 = (B.SkinnedCheckBox)form.Controls["chkLine1"];
+				Assert.Equal(new Point(32, 426), chkLine1.Location);
+				Assert.NotNull(chkLine1.PictureNormalChecked);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void SkinHandsOutItsStringsAndPictures()
+		{
+			StoreAccount();
+			using (CallHistoryFactory form = new CallHistoryFactory())
+			{
+				form.Show();
+				Application.DoEvents();
+				form.Close();
+			}
+			SkinRenderer skin = SkinRenderer.GetDefault();
+			Assert.Equal("www.provider.example/softphone/sendMessage.jsp", skin.GetString(Rank.Rank4));
+			Assert.IsType<Bitmap>(skin.GetImage(Sequence.Step9b));
+			Assert.IsType<byte[]>(skin.GetImage(Sequence.Step0));
+			Assert.Null(skin.GetResourceBytes("NoSuch.wav"));
+		}
+	}
+}
