@@ -9,7 +9,7 @@ namespace AddressBookUi
 	/// <summary>
 	/// The main window (frmSoftphone), and the keeper of the call history.
 	/// </summary>
-	public class CallHistoryFactory : BasePanelForm
+	public partial class CallHistoryFactory : BasePanelForm
 	{
 		private static global::e.CallHistoryManager callHistory = new global::e.CallHistoryManager();
 
@@ -26,7 +26,17 @@ namespace AddressBookUi
 		{
 			InitializeComponent();
 			this.Shown += new EventHandler(this.CallHistoryFactory_Shown);
+			InitializePhone();
+			InitializePreferences();
+			InitializeAccount();
+			InitializeCallHistory();
 		}
+
+		// The jobs of the main window, each in its own file (CallHistoryFactory.<job>.cs).
+		partial void InitializePhone();
+		partial void InitializePreferences();
+		partial void InitializeAccount();
+		partial void InitializeCallHistory();
 
 		/// <summary>
 		/// The controls the skin lays out and paints for frmSoftphone, by their Names.

@@ -12,7 +12,7 @@ namespace B
 	/// the program's skin when it loads: its background, the region that background's magenta
 	/// leaves, and its skinned controls' pictures and places, by Name.
 	/// </summary>
-	public class BasePanelForm : SkinnedForm
+	public partial class BasePanelForm : SkinnedForm
 	{
 		protected override void OnLoad(EventArgs e)
 		{
