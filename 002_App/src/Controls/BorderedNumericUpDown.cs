@@ -5,8 +5,6 @@ using System.Windows.Forms;
 
 using Imaging;
 using App.Bands;
-using RectangleConverter = Imaging.RectangleConverter;
-using DeviceContextFlags = i.b;
 
 namespace App.Controls
 {
@@ -30,10 +28,6 @@ namespace App.Controls
         /// sender.
         /// </summary>
         internal new event EventHandler TextChanged;
-
-        /// <summary>TextChanged in the Add/Remove form TabStrip subscribes with.</summary>
-        internal void AddTextChanged(EventHandler value) { TextChanged += value; }
-        internal void RemoveTextChanged(EventHandler value) { TextChanged -= value; }
 
         public BorderedNumericUpDown()
         {

@@ -217,7 +217,7 @@ namespace App.Controls
             {
                 ImageButton button = this.mem_RightButtons[i];
                 if(button.Layout == ButtonAlignment.Left)
-                    buttonCollection.Add((SizeGrip)button);
+                    buttonCollection.Add(button);
             }
             return buttonCollection;
         }
@@ -229,7 +229,7 @@ namespace App.Controls
             {
                 ImageButton button = this.mem_RightButtons[i];
                 if(button.Layout == ButtonAlignment.Right)
-                    buttonCollection.Add((SizeGrip)button);
+                    buttonCollection.Add(button);
             }
             return buttonCollection;
         }

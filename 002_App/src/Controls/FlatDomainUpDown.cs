@@ -7,8 +7,6 @@ using App.Bands;
 using j;
 using I;
 using i;
-using RectangleConverter = Imaging.RectangleConverter;
-using DeviceContextFlags = i.b;
 
 namespace App.Controls {
   // 域名向上向下列表框
@@ -507,11 +505,6 @@ namespace App.Controls {
       GdiNative.EnumChildWindows(Handle, enumCallback, IntPtr.Zero);
       GdiNative.GdiFlush();
       focusSelect = true;
-    }
-
-    /// <summary>The hooked edit window (TimePicker asks for it by this name).</summary>
-    internal PopupVisibilityWindow GetEditWindow() {
-      return editBox;
     }
 
     private int EnumChildProc(IntPtr hWnd, IntPtr lParam) {

@@ -4,8 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using App.Bands;
 using Imaging;
-using RectangleConverter = Imaging.RectangleConverter;
-using WindowLongIndex = i.b;
 
 namespace App.Controls
 {

@@ -1239,7 +1239,7 @@ namespace App.Controls
 			for( int i = 0; i < pendingStates.Count; i++ )
 			{
 				TreeNodeState state = (TreeNodeState)pendingStates[i];
-				SetNodeState( state.GetTreeNode(), state.GetNodeState() );
+				SetNodeState( state.TreeNode(), state.TreeCheckState() );
 			}
 			isApplyingStates = false;
 		}

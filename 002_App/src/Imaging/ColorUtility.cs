@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace Imaging
 {
-	public partial class ColorUtility
+	public class ColorUtility
 	{
 		protected ColorUtility() { }
 

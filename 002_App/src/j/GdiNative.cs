@@ -33,14 +33,12 @@ namespace j
         public static int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam)
         {
             if (hWnd == IntPtr.Zero) return 0;
-            int managed; if (!IsWindows && ManagedListMessage(hWnd, msg, wParam, lParam, out managed)) return managed;
-            if (!IsWindows && ManagedEditMessage(hWnd, msg, wParam, lParam, out managed)) return managed;
             return (int)SendMessageNative(hWnd, msg, (IntPtr)wParam, (IntPtr)lParam);
         }
         public static int SendMessage(IntPtr hWnd, uint msg, int wParam, int lParam) { return SendMessage(hWnd, (int)msg, wParam, lParam); }
         public static int SendMessage(IntPtr hWnd, WindowMessages msg, int wParam, int lParam) { return SendMessage(hWnd, (int)msg, wParam, lParam); }
         public static int SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam) { return hWnd == IntPtr.Zero ? 0 : (int)SendMessageNative(hWnd, msg, wParam, lParam); }
-        public static int SendMessage(IntPtr hWnd, int msg, ref int wParam, ref int lParam) { int managed; if (!IsWindows && ManagedEditMessage(hWnd, msg, ref wParam, ref lParam, out managed)) return managed; return hWnd == IntPtr.Zero ? 0 : (int)SendMessageRef(hWnd, msg, ref wParam, ref lParam); }
+        public static int SendMessage(IntPtr hWnd, int msg, ref int wParam, ref int lParam) { return hWnd == IntPtr.Zero ? 0 : (int)SendMessageRef(hWnd, msg, ref wParam, ref lParam); }
         public static int Send(IntPtr hWnd, int msg, int wParam, int lParam) { return SendMessage(hWnd, msg, wParam, lParam); }
         public static int a(IntPtr hWnd, int msg, int wParam, int lParam) { return SendMessage(hWnd, msg, wParam, lParam); }
         public static bool PostMessage(IntPtr hWnd, int msg, int wParam, int lParam) { return hWnd != IntPtr.Zero && PostMessageNative(hWnd, msg, (IntPtr)wParam, (IntPtr)lParam) != 0; }
