@@ -262,8 +262,8 @@ namespace AddressBookUi
 					// sign-up; otherwise this dialog stays open.
 					if ( registrationForm.IsRegistered() )
 					{
-						this.AccountName = registrationForm.GetAccountName();
-						this.AccountSecret = registrationForm.IsVoipToPhone();
+						this.AccountName = registrationForm.GetUserName();
+						this.AccountSecret = registrationForm.GetPassword();
 
 						this.DialogResult = DialogResult.OK;
 						this.Close();

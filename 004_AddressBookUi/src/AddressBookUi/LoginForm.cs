@@ -25,8 +25,8 @@ namespace AddressBookUi
 			//
 			InitializeComponent();
 
-      // Font sizes are rescaled only when DpiHelper.A() is not exactly 0.96F.
-      if(DpiHelper.A() != 0.96F)//Small Font
+      // Font sizes are rescaled only when DpiHelper.GetScale() is not exactly 0.96F.
+      if(DpiHelper.GetScale() != 0.96F)//Small Font
 			    ResizeAllControls(this);
 			
 			SetControlLabel(this);
@@ -36,7 +36,7 @@ namespace AddressBookUi
 
 		/// <summary>
 		/// Only controls named with the prefixes lbl, btn or tb get a new font, divided by
-		/// DpiHelper.A(). The walk recurses into all children.
+		/// DpiHelper.GetScale(). The walk recurses into all children.
 		/// </summary>
 		private void ResizeAllControls(Control control)
 		{
@@ -44,7 +44,7 @@ namespace AddressBookUi
 				control.Name.StartsWith("btn") ||
 				control.Name.StartsWith("tb"))
 			{
-				control.Font = new Font(control.Font.Name,control.Font.Size/DpiHelper.A());
+				control.Font = new Font(control.Font.Name,control.Font.Size/DpiHelper.GetScale());
 			}
 			
 			foreach(Control control1 in control.Controls)

@@ -1,0 +1,10 @@
+namespace B
+{
+	/// <summary>
+	/// A panel with its text in the middle (the sign-up form's "Loading..." notice): 005's
+	/// CenteredTextPanel.
+	/// </summary>
+	public class InfoPanel : SkinnedControls.CenteredTextPanel
+	{
+	}
+}
