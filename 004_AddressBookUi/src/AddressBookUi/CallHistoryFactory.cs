@@ -27,6 +27,7 @@ namespace AddressBookUi
 			InitializeComponent();
 			this.Shown += new EventHandler(this.CallHistoryFactory_Shown);
 			InitializePhone();
+			InitializeAudio();
 			InitializePreferences();
 			InitializeAccount();
 			InitializeCallHistory();

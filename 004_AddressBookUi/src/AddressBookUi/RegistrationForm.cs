@@ -76,7 +76,8 @@ public class RegistrationForm : Form
         SuspendLayout();
         webBrowser.Enabled = false;
         webBrowser.Location = new Point(-2, -2);
-        webBrowser.OcxState = (AxHost.State)resourceManager.GetObject("mWebBrowser.OcxState");
+        // RegistrationForm.resources did not ship: the control starts without a saved state (mWebBrowser.OcxState)
+        webBrowser.OcxState = null;
         webBrowser.Size = new Size(681, 550);
         webBrowser.TabIndex = 1;
         webBrowser.HandleDestroyed += OnBrowserHandleDestroyed;
@@ -99,7 +100,7 @@ public class RegistrationForm : Form
         Controls.Add(webBrowser);
         Font = new Font("Microsoft Sans Serif", 8.26f);
         FormBorderStyle = FormBorderStyle.FixedSingle;
-        Icon = (Icon)resourceManager.GetObject("$this.Icon");
+        Icon = null; // $this.Icon did not ship either: the default window icon
         MaximizeBox = false;
         MinimizeBox = false;
         Name = "frmRegistration";

@@ -10,10 +10,18 @@ namespace B
 	{
 		private Bitmap selectedTrack;
 
+		/// <summary>
+		/// The track picture, stretched over the slider as its backdrop.
+		/// </summary>
 		public Bitmap PictureTrack
 		{
 			get { return BaseBitmap; }
-			set { BaseBitmap = value; Invalidate(); }
+			set
+			{
+				BaseBitmap = value;
+				BackdropBitmap = new Bitmap(value, this.Size);
+				Invalidate();
+			}
 		}
 
 		public Bitmap PictureTick

@@ -391,6 +391,14 @@ namespace SkinnedControls
 
 		public void RefreshSkin()
 		{
+			// The thumb travels over the control less its own size.
+			if (ThumbBitmap!=null)
+			{
+				if (this.Orientation==Orientation.Vertical)
+					backgroundBitmapVisualReference = new Rectangle(0,0,this.Width,this.Height-ThumbBitmap.Height);
+				else
+					backgroundBitmapVisualReference = new Rectangle(0,0,this.Width-ThumbBitmap.Width,this.Height);
+			}
 			this.Invalidate();
 		}
 		
