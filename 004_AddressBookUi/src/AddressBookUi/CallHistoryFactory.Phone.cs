@@ -31,7 +31,7 @@ namespace AddressBookUi
 			PhoneEngine.Current.SynchronizingObject = this;
 			PhoneEngine.Current.Attach(phone);
 			PhoneEngine.Current.CallEnded += new EventHandler<PhoneCallEventArgs>(this.engine_CallEnded);
-			this.FormClosed += new FormClosedEventHandler(this.phone_FormClosed);
+			this.Disposed += new EventHandler(this.phone_Disposed);
 
 			callTimer = new Timer();
 			callTimer.Interval = 1000;
@@ -69,9 +69,9 @@ namespace AddressBookUi
 		}
 
 		/// <summary>
-		/// The phone logs out and stops reporting to this window when it closes.
+		/// The phone logs out and stops reporting to this window when the window goes.
 		/// </summary>
-		private void phone_FormClosed(object sender, FormClosedEventArgs e)
+		private void phone_Disposed(object sender, EventArgs e)
 		{
 			PhoneEngine.Current.CallEnded -= new EventHandler<PhoneCallEventArgs>(this.engine_CallEnded);
 			PhoneEngine.Current.Logout();
