@@ -144,10 +144,11 @@ static class MakeResources
         Write("SharpLibrary.Resources.ProgressBarEx", new Dictionary<string, object> {
             { "DefaultHorizontalBackground", gradient(16, 16, false) }, { "DefaultVerticalBackground", gradient(16, 16, true) }, { "DefaultForeground", fore } });
 
-        Func<bool, Bitmap> page = first => Strip(9, 9, 1, magenta, (g, r, i) =>
+        // 16x17 pager arrows (PagerControl cuts its icons at that size): |< and <, black on magenta.
+        Func<bool, Bitmap> page = first => Strip(16, 17, 1, magenta, (g, r, i) =>
         {
-            if (first) g.FillRectangle(Brushes.Black, 1, 1, 2, 7);
-            g.FillPolygon(Brushes.Black, new Point[] { new Point(8, 1), new Point(8, 8), new Point(first ? 3 : 2, 4) });
+            if (first) g.FillRectangle(Brushes.Black, 4, 4, 2, 9);
+            g.FillPolygon(Brushes.Black, new Point[] { new Point(11, 4), new Point(11, 13), new Point(first ? 6 : 6, 8) });
         });
         Write("SharpLibrary.Resources.Pager", new Dictionary<string, object> { { "FirstPage", page(true) }, { "PreviousPage", page(false) } });
 
@@ -163,7 +164,7 @@ static class MakeResources
             }
             return b;
         };
-        Func<int, int, Bitmap> thumbs = (w, h) => Strip(w, h, 4, Color.Magenta, (g, r, i) =>
+        Func<int, int, Bitmap> thumbs = (w, h) => Strip(w, h, 4, Color.Transparent, (g, r, i) =>
         {
             Rectangle t = new Rectangle(r.X + 1, r.Y + 1, r.Width - 3, r.Height - 3);
             using (Brush b = new SolidBrush(i == 1 ? Color.FromArgb(120, 170, 230) : i == 2 ? Color.FromArgb(60, 110, 190) : i == 3 ? Color.Silver : Color.FromArgb(90, 140, 210))) g.FillRectangle(b, t);

@@ -12,7 +12,7 @@ namespace App {
 		/// </summary>
 		[ToolboxItem(false)]
 		[DesignTimeVisible(false)]
-		public class ListItem : Component, IComparable {
+		public partial class ListItem : Component, IComparable {
 
 			#region Delegates
 

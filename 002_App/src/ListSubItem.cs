@@ -12,7 +12,7 @@ namespace App {
 		/// </summary>
 		[ToolboxItem(false)]
 		[DesignTimeVisible(false)]
-		public class ListSubItem : Component {
+		public partial class ListSubItem : Component {
 
 			public ListSubItem() {
 			}

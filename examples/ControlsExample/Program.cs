@@ -32,6 +32,7 @@ static class Program
             stage.Controls.Add(control);
         };
         form.Controls.AddRange(new Control[] { stage, list, status });
+        Demos.StageMenu(stage, status);
         int start = args.Length > 0 ? types.FindIndex(t => t.Name == args[0]) : 0;
         if (types.Count > 0) form.Load += (s, e) => list.SelectedIndex = Math.Max(0, start);
         Application.Run(form);
@@ -54,11 +55,14 @@ static class Program
             bands.Size = new Size(260, 220);
             bands.ItemClicked += (s, item) => status.Text = "ItemClicked: " + item.Text;
         }
-        else if (type.GetProperty("Items")?.GetValue(c) is IList list)
-            foreach (var i in items) list.Add(i);
+        else if (type.GetProperties().FirstOrDefault(p => p.Name == "Items" && p.GetIndexParameters().Length == 0)?.GetValue(c) is IList list)
+            foreach (var i in items) try { list.Add(i); } catch (ArgumentException) { }  // lists of their own item type
         if (c is ImageButton button) button.StockImage = GripCursor.Resize;
         c.Click += (s, e) => status.Text = type.Name + ": Click";
         c.MouseDown += (s, e) => status.Text = type.Name + ": MouseDown " + e.Location;
+        Demos.Wire(c, status);
+        InputDemos.Wire(c, status);
+        ListDemos.Wire(c, status);
         return c;
     }
 

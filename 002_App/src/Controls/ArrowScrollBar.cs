@@ -6,6 +6,8 @@ namespace App.Controls
     using System.Drawing;
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
+    using x5 = ScrollBarDisplay;
+    using w5 = RenderStyle;
 
     [ToolboxItem(true)]
     public class ArrowScrollBar : ScrollBarBase

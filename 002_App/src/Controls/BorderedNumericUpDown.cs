@@ -5,6 +5,8 @@ using System.Windows.Forms;
 
 using Imaging;
 using App.Bands;
+using RectangleConverter = Imaging.RectangleConverter;
+using DeviceContextFlags = i.b;
 
 namespace App.Controls
 {
@@ -28,6 +30,10 @@ namespace App.Controls
         /// sender.
         /// </summary>
         internal new event EventHandler TextChanged;
+
+        /// <summary>TextChanged in the Add/Remove form TabStrip subscribes with.</summary>
+        internal void AddTextChanged(EventHandler value) { TextChanged += value; }
+        internal void RemoveTextChanged(EventHandler value) { TextChanged -= value; }
 
         public BorderedNumericUpDown()
         {
@@ -131,6 +137,23 @@ namespace App.Controls
         {
             base.CreateHandle();
             childrenHooked_ = false;
+        }
+
+        /// <summary>
+        /// The edit child ends where the spin buttons start, as the native up-down lays them out
+        /// side by side; buttons a subclass puts at the edit's right edge then stay in view.
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            base.OnLayout(e);
+            Control edit = null, spin = null;
+            foreach (Control child in Controls)
+            {
+                if (child is TextBoxBase) edit = child;
+                else spin = child;
+            }
+            if (edit != null && spin != null && spin.Left > edit.Left && edit.Right > spin.Left)
+                edit.Width = spin.Left - edit.Left;
         }
 
         protected override void OnEnabledChanged(EventArgs e)

@@ -405,7 +405,7 @@ namespace App.Controls
 		/// Only an alignment change moves buttons between sides, so only that change triggers a new
 		/// layout.
 		/// </summary>
-		private void OnButtonChangedHandler( SizeGrip buttonEx, ButtonExProperty property )
+		private void OnButtonChangedHandler( ImageButton buttonEx, ButtonExProperty property )
 		{
 			// if button's align property changed, replace button.
 			if( property == ButtonExProperty.Align )

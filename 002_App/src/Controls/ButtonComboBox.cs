@@ -317,7 +317,7 @@ namespace App.Controls {
         /// <summary>
         /// Only the property case g changes the layout, so all other properties are ignored here.
         /// </summary>
-        private void OnButtonPropertyChange(SizeGrip buttonEx, ButtonExProperty property) {
+        private void OnButtonPropertyChange(ImageButton buttonEx, ButtonExProperty property) {
             switch(property) {
                 case ButtonExProperty.g:
                     this.InternalResetBarLayout();

@@ -217,7 +217,7 @@ namespace App.Controls
             {
                 ImageButton button = this.mem_RightButtons[i];
                 if(button.Layout == ButtonAlignment.Left)
-                    buttonCollection.Add(button);
+                    buttonCollection.Add((SizeGrip)button);
             }
             return buttonCollection;
         }
@@ -229,7 +229,7 @@ namespace App.Controls
             {
                 ImageButton button = this.mem_RightButtons[i];
                 if(button.Layout == ButtonAlignment.Right)
-                    buttonCollection.Add(button);
+                    buttonCollection.Add((SizeGrip)button);
             }
             return buttonCollection;
         }

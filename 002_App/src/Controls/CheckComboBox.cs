@@ -11,7 +11,7 @@ namespace App.Controls
 	using Imaging;
 
 	[ToolboxItem( true )]
-	public class CheckComboBox : FlatComboBox
+	public partial class CheckComboBox : FlatComboBox
 	{
 		internal const int DefaultCheckMode = 2;
 		private const int BI_W_H = 13;
@@ -326,12 +326,15 @@ namespace App.Controls
 
 		/// <summary>
 		/// The getter always joins the checked item texts and never returns the selected item text.
-		/// Text has no override setter.
+		/// Text has no override setter. Before the window exists (while it is being created, when
+		/// it is asked for its caption) the base text is returned.
 		/// </summary>
 		public override string Text
 		{
 			get
 			{
+				if( !IsHandleCreated )
+					return base.Text;
 				return GetSelectedItemsText();
 			}
 		}

@@ -115,8 +115,8 @@ namespace App.Controls
     /// Get the image strip used to draw the items.
     /// </summary>
     /// <returns>The image strip.</returns>
-    public override ImageStrip ItemRenderer()
-    {
+    public override ImageStrip ItemRenderer
+    { get {
       ImageStrip toolkit = null;
 
       // Prefer the tree view's own image strip
@@ -138,7 +138,7 @@ namespace App.Controls
 
       // Return image strip
       return toolkit;
-    }
+    } }
 
     /// <summary>
     /// Return tree view.

@@ -276,7 +276,7 @@ namespace App.Controls
             // titles. The IndexOf check skips panels that have already been removed.
             if (this.hotTrackingPanel != null && this.hotTrackingPanel != panel && this.panels.IndexOf(hotTrackingPanel) != -1)
             {
-                hotTrackingPanel.LayoutMode(ArrowState.Normal);
+                hotTrackingPanel.LayoutMode = ArrowState.Normal;
                 if (hotTrackingPanelIndex != -1)
                 {
                     InvalidatePanel(panels.GetByIndex(hotTrackingPanelIndex));
@@ -294,10 +294,10 @@ namespace App.Controls
                 {
                     if (this.hotTrackingPanelIndex != -1)
                     {
-                        panel.LayoutMode(ArrowState.Normal);
+                        panel.LayoutMode = ArrowState.Normal;
                         InvalidatePanel(panel);
                     }
-                    panel.LayoutMode(ArrowState.Hot);
+                    panel.LayoutMode = ArrowState.Hot;
                     InvalidatePanel(panel);
                     this.hotTrackingPanelIndex = indexOfPanel;
                     this.hotTrackingPanel = panel;
@@ -322,7 +322,7 @@ namespace App.Controls
                         // then only cleared.
                         if (this.hotTrackingPanelIndex < this.panels.Count)
                         {
-                            this.panels.GetByIndex(this.hotTrackingPanelIndex).LayoutMode(ArrowState.Normal);
+                            this.panels.GetByIndex(this.hotTrackingPanelIndex).LayoutMode = ArrowState.Normal;
                             InvalidatePanel(this.panels.GetByIndex(this.hotTrackingPanelIndex));
                         }
                         this.hotTrackingPanelIndex = -1;
@@ -372,7 +372,7 @@ namespace App.Controls
 
             if (hitTest == HitArea3.Title)
             {
-                RaisePanelMouseUp(panel, e);
+                RaisePanelMouseDown(panel, e);
             }
 
             // Clicking empty space moves focus to the bar, so the mouse wheel reaches it.
@@ -406,21 +406,21 @@ namespace App.Controls
             if (e.Button == MouseButtons.Left && hitTest == HitArea3.Title && !this.designTime)
             {
                 // AutoHide panels ignore title clicks for expand and collapse.
-                if (panel.AutoHide())
+                if (panel.AutoHide)
                 {
                     return;
                 }
 
-                if (panel.DockState() == DockState.Collapsed)
+                if (panel.DockState == DockState.Collapsed)
                 {
                     // applyingTheme is true only for the duration of the expand call.
                     applyingTheme = true;
-                    panel.DockState(DockState.Expanded);
+                    panel.DockState = DockState.Expanded;
                     applyingTheme = false;
                 }
                 else
                 {
-                    panel.DockState(DockState.Collapsed);
+                    panel.DockState = DockState.Collapsed;
                 }
                 // The new dock state is set first, then applied.
                 panel.ApplyDockState();
@@ -429,7 +429,7 @@ namespace App.Controls
             //raise the event and let user handle is manually
             if (hitTest == HitArea3.Title)
             {
-                RaisePanelMouseDown(panel, e);
+                RaisePanelMouseUp(panel, e);
             }
         }
 
@@ -457,10 +457,10 @@ namespace App.Controls
                 {
                     if (this.hotTrackingPanelIndex != -1)
                     {
-                        panel.LayoutMode(ArrowState.Normal);
+                        panel.LayoutMode = ArrowState.Normal;
                         InvalidatePanel(panel);
                     }
-                    panel.LayoutMode(ArrowState.Hot);
+                    panel.LayoutMode = ArrowState.Hot;
                     InvalidatePanel(panel);
                     this.hotTrackingPanelIndex = indexOfPanel;
                     this.hotTrackingPanel = panel;
@@ -474,7 +474,7 @@ namespace App.Controls
                 {
                     if (this.hotTrackingPanelIndex < this.panels.Count)
                     {
-                        this.panels.GetByIndex(this.hotTrackingPanelIndex).LayoutMode(ArrowState.Normal);
+                        this.panels.GetByIndex(this.hotTrackingPanelIndex).LayoutMode = ArrowState.Normal;
                         InvalidatePanel(this.panels.GetByIndex(this.hotTrackingPanelIndex));
                     }
                     this.hotTrackingPanelIndex = -1;
@@ -500,7 +500,7 @@ namespace App.Controls
                 {
                     if (this.hotTrackingPanelIndex < this.panels.Count)
                     {
-                        this.panels.GetByIndex(this.hotTrackingPanelIndex).LayoutMode(ArrowState.Normal); 
+                        this.panels.GetByIndex(this.hotTrackingPanelIndex).LayoutMode = ArrowState.Normal; 
                         InvalidatePanel(this.panels.GetByIndex(this.hotTrackingPanelIndex));
                     }
                     this.hotTrackingPanelIndex = -1;
@@ -709,7 +709,7 @@ namespace App.Controls
                 if (displayMode == ArrowStyle.Themed && !renderStyleSaved)
                 {
                     savedRenderStyle = scrollBar.GetRenderMode();
-                    scrollBar.SetRenderMode(RenderStyle.Themed);
+                    scrollBar.SetRenderMode(RenderStyle.System);
                     renderStyleSaved = true;
                 }
                 else if (displayMode == ArrowStyle.Standard && renderStyleSaved)
@@ -971,6 +971,14 @@ namespace App.Controls
                 allowDrag = value;
                 RaisePropertyChanged(BarEvent.AllowDrag);
             }
+        }
+
+        /// <summary>
+        /// Whether panels animate when they expand and collapse: an AnimationSpeed of 0 turns it off.
+        /// </summary>
+        public bool AnimateValue()
+        {
+            return animationSpeed > 0;
         }
 
         public int AnimationSpeedValue()
@@ -1405,7 +1413,7 @@ namespace App.Controls
 
         private bool IsStatusBarPanel(CollapsiblePanel panel)
         {
-            if ((titleIconList != null) && (panel.OffsetX() < TitleIconListValue().GetFrameCount()))
+            if ((titleIconList != null) && (panel.OffsetX < TitleIconListValue().GetFrameCount()))
                 return true;
 
             return false;
@@ -1452,7 +1460,7 @@ namespace App.Controls
             GraphicsPath maskPath = new GraphicsPath();
             // Animated panels get rounded top corners with a radius of 7 (arcs of diameter 14) and
             // a square bottom.
-            if (panel.AnimationEnabled())
+            if (panel.AnimationEnabled)
             {
                 maskPath.AddLine(rctRect.Left + 7, rctRect.Top, rctRect.Right - 14, rctRect.Top);
                 maskPath.AddArc(rctRect.Right - 14, rctRect.Top, 14, 14, 270, 90);
@@ -1473,7 +1481,7 @@ namespace App.Controls
             // ignores the panel's own colours.
             if (displayMode == ArrowStyle.Classic)
             {
-                if (panel.LayoutMode() == ArrowState.Hot)
+                if (panel.LayoutMode == ArrowState.Hot)
                     state = ButtonState.Flat;
 
                 if (state == ButtonState.Flat && !SettingsHelper.IsOriginalPlatform())
@@ -1483,13 +1491,13 @@ namespace App.Controls
                 else
                     brush = BitmapUtility.CreateFlatBrush(rc, state, LinearGradientMode.Vertical, true);
             }
-            else if (panel.Side() == BackgroundStyle.Gradient)
+            else if (panel.Side == BackgroundStyle.Gradient)
             {
-                Color topLeftColor = panel.TitleBackColor();
+                Color topLeftColor = panel.TitleBackColor;
                 if (topLeftColor == Color.Empty)
                     topLeftColor = this.titleTextColor;
 
-                Color bottomRightColor = panel.TitleForeColor();
+                Color bottomRightColor = panel.TitleForeColor;
                 if (bottomRightColor == Color.Empty)
                     bottomRightColor = this.titleGradientColor;
 
@@ -1498,7 +1506,7 @@ namespace App.Controls
             }
             else
             {
-                Color titleColor = panel.ButtonForeColor();
+                Color titleColor = panel.ButtonForeColor;
                 if (titleColor == Color.Empty)
                     titleColor = this.selectedColor;
                 brush = new SolidBrush(titleColor);
@@ -1510,7 +1518,7 @@ namespace App.Controls
             // theme has one.
             if (renderSkin && skin)
             {
-                if (panel.Expanded() && nskin.PressedTitleImage != null)
+                if (panel.Expanded && nskin.PressedTitleImage != null)
                 {
                     BitmapUtility.DrawImageGrid(g, nskin.PressedTitleImage, rc, 12, 12);
                 }
@@ -1523,19 +1531,19 @@ namespace App.Controls
             {
                 g.FillRectangle(SystemBrushes.Control, rc);
             }
-            else if (panel.Side() == BackgroundStyle.Image && panel.BackgroundImage() != null)
+            else if (panel.Side == BackgroundStyle.Image && panel.BackgroundImage != null)
             {
-                BitmapUtility.DrawImageGrid(g, panel.BackgroundImage(), rc, 
-                    panel.BodyPadding(), panel.BorderWidth());
+                BitmapUtility.DrawImageGrid(g, panel.BackgroundImage, rc, 
+                    panel.BodyPadding, panel.BorderWidth);
             }
-            else if (panel.Side() == BackgroundStyle.Image && backImage != null)
+            else if (panel.Side == BackgroundStyle.Image && backImage != null)
             {
                 BitmapUtility.DrawImageGrid(g, backImage, rc, 
                     imageOffsetX, imageOffsetY);
             }
             else
             {
-                if (panel.AnimationEnabled())
+                if (panel.AnimationEnabled)
                     g.SmoothingMode = SmoothingMode.HighQuality;
 
                 //draw background
@@ -1549,16 +1557,16 @@ namespace App.Controls
             int index = -1;
             // A hot panel with an OffsetY uses the alternate icon strip. Otherwise OffsetX picks
             // from the normal strip.
-            if (panel.LayoutMode() == ArrowState.Hot && panel.OffsetY() != -1)
+            if (panel.LayoutMode == ArrowState.Hot && panel.OffsetY != -1)
             {
                 iconImageList = titleIconListAlt;
-                index = panel.OffsetY();
+                index = panel.OffsetY;
             }
 
             if (iconImageList == null)
             {
                 iconImageList = TitleIconListValue();
-                index = panel.OffsetX();
+                index = panel.OffsetX;
             }
 
             // Out-of-range icon indices are skipped silently.
@@ -1588,7 +1596,7 @@ namespace App.Controls
 
             // Paint the title text
 
-            Color titleForeColor = panel.ButtonBackColor();
+            Color titleForeColor = panel.ButtonBackColor;
             if (titleForeColor == Color.Empty)
                 titleForeColor = this.textColor;
 
@@ -1596,20 +1604,20 @@ namespace App.Controls
             {
                 if (skin)
                 {
-                    if (panel.Expanded())
+                    if (panel.Expanded)
                         titleForeColor = nskin.PressedTextColor;
                     else
                         titleForeColor = nskin.TextColor;
                 }
             }
 
-            Color hoverForeColor = panel.BorderColor();
+            Color hoverForeColor = panel.BorderColor;
             if (hoverForeColor == Color.Empty)
                 hoverForeColor = this.titleFallbackColor;
             if (hoverForeColor == Color.Empty)
                 hoverForeColor = ControlPaint.Light(titleForeColor);
 
-            if (panel.LayoutMode() == ArrowState.Hot)
+            if (panel.LayoutMode == ArrowState.Hot)
             {
                 // Hover colour fallback order: the panel's own colour, then the bar's
                 // titleFallbackColor, then a lightened text colour. A theme's hot colours override
@@ -1619,7 +1627,7 @@ namespace App.Controls
                 {
                     if (skin)
                     {
-                        if (panel.Expanded())
+                        if (panel.Expanded)
                             titleForeColor = nskin.PressedHotTextColor;
                         else
                             titleForeColor = nskin.HotTextColor;
@@ -1636,12 +1644,12 @@ namespace App.Controls
 
             // Arrow fallback order: the panel's strip, then the bar's, then theme or classic
             // arrows, then the built-in 19x19 default.
-            ImageStrip expandIcon = panel.CollapsedStyle();
+            ImageStrip expandIcon = panel.CollapsedStyle;
             if (expandIcon == null)
                 expandIcon = this.iconListSmall;
             if (renderSkin && (nskin != null) && (nskin.NormalIcons != null) && (nskin.PressedIcons != null))
             {
-                if (panel.Expanded())
+                if (panel.Expanded)
                 {
                     expandIcon = nskin.PressedIcons;
                 }
@@ -1658,13 +1666,13 @@ namespace App.Controls
             if (expandIcon == null)
                 expandIcon = defaultUpArrows;
 
-            ImageStrip collapseIcon = panel.ExpandedStyle();
+            ImageStrip collapseIcon = panel.ExpandedStyle;
             if (collapseIcon == null)
                 collapseIcon = this.iconListAlt;
 
             if (renderSkin && nskin != null && nskin.NormalCollapseIcons != null && nskin.PressedCollapseIcons != null)
             {
-                if (panel.Expanded())
+                if (panel.Expanded)
                 {
                     collapseIcon = nskin.PressedCollapseIcons;
                 }
@@ -1685,7 +1693,7 @@ namespace App.Controls
 
             // An expanded panel shows the "expand" strip and a collapsed one the "collapse" strip.
             // Its width is reserved on the right of the text.
-            if (panel.DockState() == DockState.Expanded)
+            if (panel.DockState == DockState.Expanded)
             {
                 if (expandIcon != null)
                 {
@@ -1710,7 +1718,7 @@ namespace App.Controls
             format.Trimming = StringTrimming.EllipsisWord;
             format.LineAlignment = StringAlignment.Center;
 
-            Font captionfont = panel.CaptionFont();
+            Font captionfont = panel.CaptionFont;
             if (captionfont == null)
                 captionfont = titleFont;
 
@@ -1730,15 +1738,15 @@ namespace App.Controls
             }
 
             // The shadow is the same caption drawn one pixel right and down, before the real text.
-            if (panel.HoverEffect())
+            if (panel.HoverEffect)
             {
-                Color shadowColor = panel.HighlightColor();
+                Color shadowColor = panel.HighlightColor;
                 if (shadowColor == Color.Empty)
                     shadowColor = this.systemDarkColor;
                 Brush tBrush = new SolidBrush(shadowColor);
                 try
                 {
-                    g.DrawString(panel.Caption(), captionfont, tBrush,
+                    g.DrawString(panel.Caption, captionfont, tBrush,
                         new Rectangle((int)(titleLayoutRect.Left + 1), (int)(titleLayoutRect.Top + 1),
                             (int)titleLayoutRect.Width, (int)titleLayoutRect.Height), format);
                 }
@@ -1757,7 +1765,7 @@ namespace App.Controls
             SolidBrush tBrush1 = new SolidBrush(titleForeColor);
             try
             {
-                g.DrawString(panel.Caption(), captionfont, tBrush1, titleLayoutRect, format);
+                g.DrawString(panel.Caption, captionfont, tBrush1, titleLayoutRect, format);
             }
             finally
             {
@@ -1765,7 +1773,7 @@ namespace App.Controls
                     ((IDisposable)tBrush1).Dispose();
             }
 
-            if (panel.Collapsible() && this.displayMode == ArrowStyle.Standard)
+            if (panel.Collapsible && this.displayMode == ArrowStyle.Standard)
             {
                 maskPath.Reset();
                 maskPath.AddLine(rc.Left, rc.Bottom - 1, rc.Right - 1,
@@ -1786,7 +1794,7 @@ namespace App.Controls
             }
 
             //draw the button
-            if (iconList != null && !panel.AutoHide())
+            if (iconList != null && !panel.AutoHide)
             {
                 int buttonX, buttonY;
                 buttonX = rc.Right - iconList.GetImage().Width - 2;
@@ -1805,9 +1813,9 @@ namespace App.Controls
 
                 // The frame index is the numeric ArrowState, so the strip's frames must follow
                 // that enum's order.
-                iconList.DrawFrameAt(g, buttonX, buttonY, (int)panel.LayoutMode());
+                iconList.DrawFrameAt(g, buttonX, buttonY, (int)panel.LayoutMode);
 
-                if (panel.LayoutMode() == ArrowState.Hot)
+                if (panel.LayoutMode == ArrowState.Hot)
                 {
                     if (isOffice2003)
                     {
@@ -1835,7 +1843,7 @@ namespace App.Controls
                 {
                     if (skin)
                     {
-                        if (panel.Expanded())
+                        if (panel.Expanded)
                             splineColor = nskin.PressedBorderColor;
                         else
                             splineColor = nskin.BorderColor;
@@ -1947,22 +1955,22 @@ namespace App.Controls
             Rectangle barRect = CalculateTitleRect(panel);
 
             ButtonState state = ButtonState.Normal;
-            if (panel.LayoutMode() == ArrowState.Hot)
+            if (panel.LayoutMode == ArrowState.Hot)
                 state = ButtonState.Flat;
             DrawPanel(g, panel, barRect, state);
 
             ImageStrip iconImageList = null;
             int index = -1;
-            if (panel.LayoutMode() == ArrowState.Hot && panel.OffsetY() != -1)
+            if (panel.LayoutMode == ArrowState.Hot && panel.OffsetY != -1)
             {
                 iconImageList = titleIconListAlt;
-                index = panel.OffsetY();
+                index = panel.OffsetY;
             }
 
             if (iconImageList == null)
             {
                 iconImageList = TitleIconListValue();
-                index = panel.OffsetX();
+                index = panel.OffsetX;
             }
             // If the title icon sticks out above the header, the copied area is extended up to the
             // icon's top, so that part is refreshed too.
@@ -2071,7 +2079,7 @@ namespace App.Controls
                     // RestoreHeight is applied only while the list is unscrolled (listTop 0), so
                     // it is passed an unshifted Top.
                     if (listTop == 0)
-                        panels.GetByIndex(i).RestoreHeight((panels.GetByIndex(i)).Top);
+                        panels.GetByIndex(i).RestoreHeight = (panels.GetByIndex(i)).Top;
 
                     int borderLeft = 0;
                     if (UseThemeScrollHost())
@@ -2258,7 +2266,7 @@ namespace App.Controls
             RefreshLayout();
             CollapsiblePanel panel = (CollapsiblePanel)value;
             // The panel is detached from the bar before it leaves Controls.
-            panel.Bar(null);
+            panel.Bar = null;
 
             this.ControlsValue().Remove(panel);
 
@@ -2272,7 +2280,7 @@ namespace App.Controls
             if (this.ControlsValue().IndexOf(panel) == -1)
                 this.ControlsValue().Add(panel);
 
-            panel.Bar(this);
+            panel.Bar = this;
             this.Invalidate();
         }
 
@@ -2293,7 +2301,7 @@ namespace App.Controls
 
                     // The splitter is the two pixel rows just below an expanded panel, matching
                     // separatorHeight (2). It is only active when the border is shown.
-                    if (showBorder && i > 0 && panels.GetByIndex(i - 1).DockState() == DockState.Expanded)
+                    if (showBorder && i > 0 && panels.GetByIndex(i - 1).DockState == DockState.Expanded)
                     {
                         if (yPos == panels.GetByIndex(i - 1).Bottom || yPos == panels.GetByIndex(i - 1).Bottom + 1)
                         {
@@ -2305,7 +2313,7 @@ namespace App.Controls
 
                     // The last panel also gets a splitter below it, and splitPanelIndex then
                     // equals panels.Count.
-                    if (showBorder && i == panels.Count - 1 && panels.GetByIndex(i).DockState() == DockState.Expanded)
+                    if (showBorder && i == panels.Count - 1 && panels.GetByIndex(i).DockState == DockState.Expanded)
                     {
                         if (yPos == panels.GetByIndex(i).Bottom || yPos == panels.GetByIndex(i).Bottom + 1)
                         {
@@ -2429,7 +2437,7 @@ namespace App.Controls
 
             // Stores the dragged height so the panel keeps this size when it is collapsed and
             // expanded again.
-            panel2Resize.ExpandedHeight(panel2Resize.Height);
+            panel2Resize.ExpandedHeight = panel2Resize.Height;
 
             // In ResizeSelf mode only the upper panel changes, and the panels below move instead
             // of shrinking.
@@ -2447,7 +2455,7 @@ namespace App.Controls
                     CollapsiblePanel nextPanel = this.panels.GetByIndex(splitPanelIndex);
                     // A collapsed neighbour keeps its height. Only an expanded one takes the
                     // opposite change.
-                    if (nextPanel.DockState() == DockState.Expanded)
+                    if (nextPanel.DockState == DockState.Expanded)
                     {
                         nextPanel.Height = nextPanel.Height - (offset * barHeight);
                         if (nextPanel.Height <= 10)
@@ -2455,7 +2463,7 @@ namespace App.Controls
                             nextPanel.Height = 10;
                         }
 
-                        nextPanel.ExpandedHeight(nextPanel.Height);
+                        nextPanel.ExpandedHeight = nextPanel.Height;
                     }
                 }
             }

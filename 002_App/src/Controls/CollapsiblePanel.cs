@@ -666,13 +666,13 @@ namespace App.Controls
                 // an existing one leaves the first subscription in place.
                 if (value == null && this.bar != null)
                 {
-                    this.bar.PropertyChanged -= new BarHandler(this.OnBarPropertyChanged);
+                    this.bar.CollapsibleBarPropertyChange -= new BarHandler(this.OnBarPropertyChanged);
                     this.bar.ContentsChanged -= new EventHandler(this.OnBarContentsChanged);
                 }
                 this.bar = value;
                 if (this.bar != null)
                 {
-                    this.bar.PropertyChanged += new BarHandler(this.OnBarPropertyChanged);
+                    this.bar.CollapsibleBarPropertyChange += new BarHandler(this.OnBarPropertyChanged);
                     this.bar.ContentsChanged += new EventHandler(this.OnBarContentsChanged);
                 }
             }

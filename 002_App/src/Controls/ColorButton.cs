@@ -45,7 +45,7 @@ namespace App.Controls
 				// Pressing shows the pressed state first, then arm is set when the picker's check
 				// holds, then the picker's handler runs with this button as sender.
 				this.colorPicker.a(ArrowState.B);
-				if (this.colorPicker.a())
+				if (this.colorPicker.IsDroppedDown())
 				{
 					this.colorPicker.arm = true;
 				}
@@ -110,7 +110,7 @@ namespace App.Controls
 				if (this.colorPicker != null)
 				{
 					BitmapUtility.A(m.HWnd);
-					if (this.colorPicker.a().Visible)
+					if (this.colorPicker.arl.Visible)
 					{
 						this.colorPicker.a(ArrowState.B);
 					}
@@ -256,7 +256,7 @@ namespace App.Controls
 				}
 				else
 				{
-					Color color = this.colorPicker.a();
+					Color color = this.colorPicker.GetButtonColor();
 					// Later checks override earlier ones: the disabled color always wins over the
 					// focus colors.
 					if (this.colorPicker.J() && this.colorPicker.j())
@@ -349,7 +349,7 @@ namespace App.Controls
 					}
 					if (this.colorPicker.J() && state == ArrowState.a && !this.colorPicker.j())
 					{
-						color3 = this.colorPicker.a();
+						color3 = this.colorPicker.GetButtonColor();
 					}
 					if (this.colorPicker.J() && this.colorPicker.a() == ArrowStyle.A && state != ArrowState.B)
 					{

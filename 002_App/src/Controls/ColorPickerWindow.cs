@@ -68,11 +68,11 @@ namespace App.Controls
 				using (Brush brush2 = new SolidBrush(this.colorPicker.F()))
 				{
 					string s = stringBuilder.ToString();
-					Size size = GdiTextHelper.MeasureText(graphics, s, this.colorPicker.a().Font);
+					Size size = GdiTextHelper.MeasureText(graphics, s, this.colorPicker.Font);
 					// Text starts 2 pixels left of the client rect and is centered using rc.b as
 					// the height, which assumes the client top is 0.
 					Point location = new Point(rc.A - 2, rc.a + (rc.b - size.Height) / 2);
-					graphics.DrawString(s, this.colorPicker.a().Font, brush2, location);
+					graphics.DrawString(s, this.colorPicker.Font, brush2, location);
 				}
 			}
 		}

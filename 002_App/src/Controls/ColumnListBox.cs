@@ -12,6 +12,7 @@ namespace App.Controls {
 	using Imaging;
 	using j;
 	using J;
+	using RectangleConverter = Imaging.RectangleConverter;
 
 	/// <remarks>
 	/// 	A list box whose items span several lines.

@@ -6,7 +6,7 @@ namespace App.Controls
     /// Wraps one shell item as an identifier list plus the folder that holds it; most members
     /// forward to those two and need both set first (see IsReady).
     /// </summary>
-    public class DeviceSession
+    public partial class DeviceSession
     {
         public FileDisplayOptions DisplayOptions
         {
@@ -113,19 +113,19 @@ namespace App.Controls
         /// The folder names the item by the list's handle, so the result depends on both the folder
         /// and the list being set.
         /// </summary>
-        public string FormatDescription(TypeAheadComboBox.FormatFlags flags)
+        public string FormatDescription(FormatFlags flags)
         {
-            return this.Folder.GetDisplayName(((HistoryComboBox.IHandleSource)this.IdList).GetHandle(), flags);
+            return this.Folder.GetDisplayName(((IHandleSource)this.IdList).GetHandle(), flags);
         }
 
-        public int ResolveOptions(BorderedLabel.LookupOptions flags)
+        public int ResolveOptions(LookupOptions flags)
         {
             return this.IdList.GetIconIndex(flags);
         }
 
         public nint GetHandle()
         {
-            return ((HistoryComboBox.IHandleSource)this.IdList).GetHandle();
+            return ((IHandleSource)this.IdList).GetHandle();
         }
 
         /// <summary>
@@ -139,14 +139,14 @@ namespace App.Controls
 
         public nint GetBackingHandle()
         {
-            return ((HistoryComboBox.IHandleSource)this.IdList).GetHandle();
+            return ((IHandleSource)this.IdList).GetHandle();
         }
 
         /// <summary>
         /// Forwards straight to the folder; idList is passed by reference, so the folder call may
         /// change the caller's value.
         /// </summary>
-        public void QueryAttributes(int count, ref nint idList, out PropertyChangeHandler2.ShellAttributes attributes)
+        public void QueryAttributes(int count, ref nint idList, out ShellAttributes attributes)
         {
             this.Folder.GetAttributesOf(count, ref idList, out attributes);
         }

@@ -113,7 +113,7 @@ namespace App.Controls
                 g.ReleaseHdc(hdc);
             }
 
-            string text = drive.FileSystemType;
+            string text = drive.VolumeLabel;
             Size textSize = GdiTextHelper.MeasureText(g, text, this.Font);
             int textTop = bounds.Top + (bounds.Height - textSize.Height) / 2;
             using (Brush textBrush = new SolidBrush(this.ForeColor))
@@ -143,7 +143,7 @@ namespace App.Controls
                 g.ReleaseHdc(hdc);
             }
 
-            string text = drive.FileSystemType;
+            string text = drive.VolumeLabel;
             Size textSize = GdiTextHelper.MeasureText(g, text, this.Font);
             int textTop = bounds.Top + (bounds.Height - textSize.Height) / 2;
             Rectangle textBounds = new Rectangle(bounds.Left + offset, textTop, bounds.Width - ButtonWidth, textTop + textSize.Height);
@@ -179,7 +179,7 @@ namespace App.Controls
                     g.ReleaseHdc(hdc);
                 }
 
-                string text = drive.FileSystemType;
+                string text = drive.VolumeLabel;
                 Size textSize = GdiTextHelper.MeasureText(g, text, this.Font);
                 int textTop = bounds.Top + (bounds.Height - textSize.Height) / 2;
                 Rectangle textBounds = new Rectangle(bounds.Left + offset, textTop, bounds.Width - ButtonWidth, textTop + textSize.Height);
@@ -224,7 +224,7 @@ namespace App.Controls
             for (int i = 0; i < count; i++)
             {
                 DriveVolumeInfo drive = (DriveVolumeInfo)driveList[i];
-                GetItems().Add(drive.FileSystemType);
+                GetItems().Add(drive.VolumeLabel);
             }
         }
 

@@ -19,7 +19,7 @@ namespace App.Controls {
 	  ToolboxItem(false),
 	  DefaultEvent("ShowDropDown")
 	]
-	public class DropDownBox : Control {
+	public partial class DropDownBox : Control {
 		const int ButtonsLeftOffset = 5;
 		const int FlatInset = 3;
 		internal const int ArrowWidth = 13;
@@ -122,11 +122,11 @@ namespace App.Controls {
 
 		protected virtual void DrawItem(Graphics g, Rectangle bounds, ref int xPos) {
 			if (ItemRenderer != null && selectedIndex != -1 && selectedIndex < ItemRenderer.a()) {
-				int yPos = bounds.Top + (bounds.Height - ItemRenderer.a().Height) / 2;
+				int yPos = bounds.Top + (bounds.Height - ItemRenderer.ImageSize.Height) / 2;
 				if (Enabled) ItemRenderer.DrawFrameAt(g, xPos, yPos, selectedIndex);
 				else ItemRenderer.DrawFrameAtXY(g, xPos, yPos, selectedIndex);
 
-				xPos = xPos + (ItemRenderer.a().Width + itemSpacingValue);
+				xPos = xPos + (ItemRenderer.ImageSize.Width + itemSpacingValue);
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace App.Controls {
 			// becomes 13 + 8 = 21 px tall; a taller selected frame raises it.
 			dropDownHeightCurrent = Font.Height + borderPadding * 2;
 			if (itemRenderer != null && selectedIndex != -1) {
-				dropDownHeightCurrent = Math.Max(dropDownHeightCurrent, itemRenderer.a().Height + borderPadding * 2);
+				dropDownHeightCurrent = Math.Max(dropDownHeightCurrent, itemRenderer.ImageSize.Height + borderPadding * 2);
 			}
 
 			// Only resizes when the height differs; setting Bounds raises OnSizeChanged, which
@@ -646,11 +646,11 @@ namespace App.Controls {
 
 		public Image Image {
 			get {
-				return dropDownHost.A();
+				return dropDownHost.ButtonImage;
 			}
 			set {
-				if (dropDownHost.A() != value) {
-					dropDownHost.A(value);
+				if (dropDownHost.ButtonImage != value) {
+					dropDownHost.ButtonImage = value;
 					OnPropertyChanged(PropertyChangedArgs.k);
 				}
 			}
@@ -1200,7 +1200,7 @@ namespace App.Controls {
 		/// <summary>
 		/// Only one kind of button change affects layout; all others are ignored here.
 		/// </summary>
-		void OnButtonPropertyChanged(SizeGrip buttonEx, ButtonExProperty property) {
+		void OnButtonPropertyChanged(ImageButton buttonEx, ButtonExProperty property) {
 			switch (property) {
 				case ButtonExProperty.g: LayoutButtons();
 					break;

@@ -143,7 +143,7 @@ namespace App.Controls
                 
                 // In the designer the size is also written as properties, so the chosen size is
                 // kept in the form's settings.
-                if (this.parent.IsDesignMode())
+                if (this.parent.IsDesignMode)
                 {
                     this.parent.SetPropertyValue("DropDownWidth", base.Width);
                     this.parent.SetPropertyValue("DropDownHeight", base.Height);
@@ -270,13 +270,13 @@ namespace App.Controls
             bool clientRect = false;
             // In the designer, a deactivation caused by a click over the owner's button leaves the
             // popup open. Every other deactivation closes it with no click point.
-            if (this.parent != null && this.parent.IsDesignMode())
+            if (this.parent != null && this.parent.IsDesignMode)
             {
                 clientRect = this.parent.IsOverButton(this.parent.PointToClient(position));
             }
             if (this.parent != null)
             {
-                if (!this.parent.IsDesignMode() || !clientRect)
+                if (!this.parent.IsDesignMode || !clientRect)
                 {
                     this.parent.CloseDropDown(Point.Empty);
                 }
@@ -285,15 +285,15 @@ namespace App.Controls
 
         private void DrawResizeButton(Graphics g, ArrowState drawState)
         {
-            Color fillColor = this.parent.BorderColor();
-            Color borderColor = this.parent.BorderColor();
+            Color fillColor = this.parent.BorderColor;
+            Color borderColor = this.parent.BorderColor;
 
             // Only the Enabled state uses the highlight colours. Every other state draws with the
             // border colour for both fill and edge.
             if (this.drawState == ArrowState.Enabled)
             {
-                fillColor = this.parent.ButtonFillColor();
-                borderColor = this.parent.HighlightFillColor();
+                fillColor = this.parent.ButtonFillColor;
+                borderColor = this.parent.HighlightFillColor;
             }
             using (SolidBrush brush = new SolidBrush(fillColor))
             {
@@ -349,7 +349,7 @@ namespace App.Controls
         {
             // Each close handler acts only for the configured close gesture. The click point is
             // passed in client coordinates of this form.
-            if (this.parent.ButtonStyle() == BorderKind.Simple)
+            if (this.parent.ButtonStyle == BorderKind.Simple)
             {
                 Point position = Control.MousePosition;
                 position = base.PointToClient(position);
@@ -359,7 +359,7 @@ namespace App.Controls
 
         private void OnContentDoubleClick(object sender, EventArgs e)
         {
-            if (this.parent.ButtonStyle() == BorderKind.DoubleClick)
+            if (this.parent.ButtonStyle == BorderKind.DoubleClick)
             {
                 Point position = Control.MousePosition;
                 position = base.PointToClient(position);
@@ -381,11 +381,11 @@ namespace App.Controls
             // MouseUp coordinates are already relative to the content control, unlike the click
             // handlers, which convert the screen position to this form.
             Point point = new Point(e.X, e.Y);
-            if (this.parent.ButtonStyle() == BorderKind.LeftClick && e.Button == MouseButtons.Left)
+            if (this.parent.ButtonStyle == BorderKind.LeftClick && e.Button == MouseButtons.Left)
             {
                 this.parent.CloseDropDown(point);
             }
-            else if (this.parent.ButtonStyle() == BorderKind.RightClick && e.Button == MouseButtons.Right)
+            else if (this.parent.ButtonStyle == BorderKind.RightClick && e.Button == MouseButtons.Right)
             {
                 this.parent.CloseDropDown(point);
             }

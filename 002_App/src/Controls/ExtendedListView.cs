@@ -1099,7 +1099,7 @@ namespace App.Controls
 		/// </summary>
 		public override Font Font
 		{
-			get { return itemFont; }
+			get { return itemFont ?? base.Font; }
 			set
 			{
 				if (itemFont != value)

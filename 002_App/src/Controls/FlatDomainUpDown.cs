@@ -7,6 +7,8 @@ using App.Bands;
 using j;
 using I;
 using i;
+using RectangleConverter = Imaging.RectangleConverter;
+using DeviceContextFlags = i.b;
 
 namespace App.Controls {
   // 域名向上向下列表框
@@ -87,6 +89,27 @@ namespace App.Controls {
       // so this is the only value the base control ever holds.
       SetStyle(ControlStyles.SupportsTransparentBackColor, true);
       FrameStyle = BorderStyle.Fixed3D;
+      KeepHandledKeysFromTypeAhead();
+    }
+
+    /// <summary>
+    /// Mono's DomainUpDown reacts to every character typed into its edit box (its type-ahead
+    /// handler, TextBoxKeyDown) even when OnKeyPress has handled it, so a key this box refuses
+    /// would still change the text. There the handler runs only for keys left unhandled; where
+    /// DomainUpDown has no such handler nothing changes.
+    /// </summary>
+    private void KeepHandledKeysFromTypeAhead() {
+      System.Reflection.MethodInfo typeAhead = typeof(DomainUpDown).GetMethod("TextBoxKeyDown",
+        System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null,
+        new Type[] { typeof(object), typeof(KeyPressEventArgs) }, null);
+      if(typeAhead == null) return;
+      KeyPressEventHandler original = (KeyPressEventHandler)Delegate.CreateDelegate(typeof(KeyPressEventHandler), this, typeAhead);
+      foreach(Control child in Controls) {
+        if(child is TextBoxBase) {
+          child.KeyPress -= original;
+          child.KeyPress += delegate(object sender, KeyPressEventArgs e) { if(!e.Handled) original(sender, e); };
+        }
+      }
     }
 
     /// <summary>  销毁组件  </summary>
@@ -505,6 +528,11 @@ namespace App.Controls {
       GdiNative.EnumChildWindows(Handle, enumCallback, IntPtr.Zero);
       GdiNative.GdiFlush();
       focusSelect = true;
+    }
+
+    /// <summary>The hooked edit window (TimePicker asks for it by this name).</summary>
+    internal PopupVisibilityWindow GetEditWindow() {
+      return editBox;
     }
 
     private int EnumChildProc(IntPtr hWnd, IntPtr lParam) {

@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Imaging;
+using e;
+using I;
 
 namespace App.Controls
 {
@@ -131,6 +133,33 @@ namespace App.Controls
 		/// <summary>
 		/// Releases the font field from the finalizer; it runs on the finalizer thread.
 		/// </summary>
+		#region Constructor
+
+		/// <summary>
+		/// An empty address: four blank fields in Courier New (the only font the box takes, so the
+		/// fields line up under the mask), each field ranging over 0-255; the box is sized to the
+		/// widest address. The text is written again when the box is first shown.
+		/// </summary>
+		public IpAddressBox()
+		{
+			this.defaultFont = new System.Drawing.Font("Courier New", 8.25f);
+			base.Font = this.defaultFont;
+			this.firstRange = new System.Drawing.Size(IpAddressBox.MinFieldValue, IpAddressBox.MaxFieldValue);
+			this.secondRange = this.firstRange;
+			this.thirdRange = this.firstRange;
+			this.fourthRange = this.firstRange;
+			this.firstBlank = true;
+			this.secondBlank = true;
+			this.thirdBlank = true;
+			this.fourthBlank = true;
+			this.dragField = AddressField.None;
+			this.textUpdatePending = true;
+			base.Text = this.FormatAddress(this.address);
+			this.ResizeToFit();
+		}
+
+		#endregion Constructor
+
 		~IpAddressBox()
 		{
 			if (this.defaultFont != null)

@@ -2731,6 +2731,8 @@ namespace App.Controls
         {
             get
             {
+                // Control's constructor asks before this constructor has set the fields.
+                if (this.months == null) return base.DefaultSize;
                 Rectangle rectangle = this.GetMonthBounds();
                 bool wasInitializing = this.initializing;
                 this.initializing = false;
@@ -5355,7 +5357,7 @@ namespace App.Controls
             {
                 buttonWidth = 0x10;
             }
-            this.yearEditor.SetBorderStyle(BorderStyle.None);
+            this.yearEditor.SetBorderStyle(System.Windows.Forms.BorderStyle.None);
             int editorTop = month.GetBounds().Top + ((titleHeight - this.yearEditor.Bounds.Height) / 2);
             if (this.titleAlignment == TitleAlignment.Top)
             {

@@ -18,6 +18,8 @@ namespace App.Controls {
         public bool HasPosition() {
             return hasPosition;
         }
+        /// <summary>HasPosition.</summary>
+        public bool A() { return HasPosition(); }
         public void SetHasPosition(bool value) {
             hasPosition = value;
         }

@@ -117,8 +117,39 @@ namespace App.Controls
             }
         }
 
+        /// <summary>
+        /// Draws the thumb: the frame of the tracker strip for the hot state (normal, hot, pressed,
+        /// disabled), centred on thumbPosition along the track (x for the horizontal SkinnedSlider,
+        /// y otherwise) and across it. Its bounds are the hotRegion the mouse handlers test.
+        /// </summary>
         protected virtual void PaintOverlay(Graphics g)
         {
+            if (this.backgroundImage == null || this.backgroundImage.Count == 0)
+            {
+                this.hotRegion = Rectangle.Empty;
+                return;
+            }
+            // Away from a drag the thumb follows the value (and a new size).
+            if (!base.Capture)
+            {
+                this.thumbPosition = this.GetThumbOffset(this.currentValue);
+            }
+            Size size = this.backgroundImage.ImageSize;
+            Rectangle rc = base.ClientRectangle;
+            if ((this as SkinnedSlider) != null)
+            {
+                this.hotRegion = new Rectangle(this.thumbPosition - size.Width / 2, rc.Top + (rc.Height - size.Height) / 2, size.Width, size.Height);
+            }
+            else
+            {
+                this.hotRegion = new Rectangle(rc.Left + (rc.Width - size.Width) / 2, this.thumbPosition - size.Height / 2, size.Width, size.Height);
+            }
+            int frame = base.Enabled ? (int)this.hotState : (int)ArrowState.Disabled;
+            if (frame >= this.backgroundImage.Count)
+            {
+                frame = 0;
+            }
+            this.backgroundImage.DrawFrameInRect(g, this.hotRegion, frame);
         }
 
         protected virtual int GetThumbPosition(int position)
@@ -247,7 +278,7 @@ namespace App.Controls
             }
         }
 
-        public new ImageStrip BackgroundImage
+        public ImageStrip TrackerImageList
         {
             get
             {
@@ -263,14 +294,14 @@ namespace App.Controls
             }
         }
 
-        private bool ShouldSerializeBackgroundImage()
+        private bool ShouldSerializeTrackerImageList()
         {
             return (this.backgroundImage != this.defaultImage);
         }
 
-        private void ResetBackgroundImage()
+        private void ResetTrackerImageList()
         {
-            this.BackgroundImage = this.defaultImage;
+            this.TrackerImageList = this.defaultImage;
         }
 
         public Bitmap Picture
@@ -339,13 +370,32 @@ namespace App.Controls
             }
         }
 
-        internal bool IsHorizontalThemed
+        internal bool IsHorizontalThemed()
         {
-            get
-            {
-                return ((this.Orientation == ControlOrientation.Horizontal) && global::j.GdiNative.c());
-            }
+            return ((this.Orientation == ControlOrientation.Horizontal) && global::j.GdiNative.c());
         }
+
+        // The same settings in the forms the sliders use: SkinnedSlider as properties, the
+        // vertical slider as Set methods.
+        /// <summary>The track picture (Picture).</summary>
+        public Bitmap BackgroundBitmap
+        {
+            get { return this.Picture; }
+            set { this.Picture = value; }
+        }
+
+        /// <summary>The built-in track picture of the default skin (DefaultBitmap).</summary>
+        public new Image BackgroundImage
+        {
+            get { return this.defaultBitmap; }
+            set { this.defaultBitmap = value; }
+        }
+
+        public void SetBackgroundImage(Bitmap value) { this.Picture = value; }
+        public void SetImage(Image value) { this.BackgroundImage = value; }
+        public void SetTrackerImageList(ImageStrip value) { this.TrackerImageList = value; }
+        internal void SetUseStandardThumb(ImageStrip value) { this.DefaultImage = value; }
+        public void SetValue(int value) { this.Value = value; }
 
         internal int GetThumbWidth()
         {

@@ -13,6 +13,7 @@ using I;
 using i;
 using j;
 using k;
+using RectangleConverter = Imaging.RectangleConverter;
 
 namespace App.Controls
 {
@@ -1090,6 +1091,50 @@ namespace App.Controls
                 Dirty = value;
                 this.RaisePropertyChanged(ChangeKind.Dirty);
             }
+        }
+        #endregion
+
+        #region Sizes
+        /// <summary>Size of an arrow button (and the bar's thickness): the system scroll bar's.</summary>
+        public int GetButtonSize()
+        {
+            return SystemInformation.VerticalScrollBarWidth;
+        }
+
+        /// <summary>Room left for the other bar in the corner where two bars meet.</summary>
+        public int GetToggleDividerSize()
+        {
+            return SystemInformation.HorizontalScrollBarHeight;
+        }
+
+        /// <summary>Inset of a bar from its parent's client edge.</summary>
+        public int GetBorderOffset()
+        {
+            return 0;
+        }
+
+        /// <summary>How far one wheel notch moves the value: the small change.</summary>
+        public int GetWheelStep()
+        {
+            return SmallChange;
+        }
+
+        public int e() { return GetButtonSize(); }
+        public int E() { return GetToggleDividerSize(); }
+        public int F() { return GetBorderOffset(); }
+        public int f() { return GetWheelStep(); }
+        public int d() { return GetValue(); }
+        public int h() { return GetPreviousValue(); }
+
+        /// <summary>The same glyphs under the names SkinnedScrollBar and ArrowScrollBar use.</summary>
+        protected void PaintArrowGlyph(Graphics g, Rectangle rc, GlyphHelper arrowGlyph, ArrowState drawState)
+        {
+            PaintArrowGlyph(g, rc, (ArrowGlyph)arrowGlyph, drawState);
+        }
+
+        protected void PaintArrowGlyph(Graphics g, Rectangle rc, global::Imaging.E arrowGlyph, ArrowState drawState)
+        {
+            PaintArrowGlyph(g, rc, (ArrowGlyph)arrowGlyph, drawState);
         }
         #endregion
 

@@ -23,6 +23,24 @@ namespace App.Controls{
 		}
 		private ScrollEventHandler scrolled;
 
+		public ScrollingImageBox(){
+			this.tileSize = new Size(8, 8);
+			this.verticalScrollBar = new SkinnedScrollBar(this);
+			this.horizontalScrollBar = new ArrowScrollBar(this);
+			this.verticalScrollBar.UpButtonClicked += new EventHandler(this.ScrollUp);
+			this.verticalScrollBar.DownButtonClicked += new EventHandler(this.ScrollDown);
+			this.verticalScrollBar.DragStarted += new EventHandler(this.ScrollUp);
+			this.verticalScrollBar.DragEnded += new EventHandler(this.ScrollDown);
+			this.verticalScrollBar.Scrolled += new MouseWheelHandler(this.ScrollUp);
+			this.verticalScrollBar.ThumbDragged += new MouseWheelHandler(this.ScrollDown);
+			this.horizontalScrollBar.DecrementClicked += new EventHandler(this.OnLeftButtonClicked);
+			this.horizontalScrollBar.IncrementClicked += new EventHandler(this.OnRightButtonClicked);
+			this.horizontalScrollBar.DragStarted += new EventHandler(this.ScrollLeft);
+			this.horizontalScrollBar.DragEnded += new EventHandler(this.ScrollRight);
+			this.horizontalScrollBar.ThumbMoved += new MouseWheelHandler(this.ScrollLeft);
+			this.horizontalScrollBar.TrackMoved += new MouseWheelHandler(this.ScrollRight);
+		}
+
 		// Fields:
 		private Bitmap image;
 		private System.IntPtr imageHandle;
@@ -90,7 +108,7 @@ namespace App.Controls{
 		}
 		protected virtual void OnImageLayoutChanged(V5 property){
 			if (this.scrolled != null){
-				scrolled(this, property);
+				scrolled(this, new ScrollEventArgs(ScrollEventType.First, 0));
 			}
 			this.Invalidate();
 		}

@@ -10,6 +10,7 @@ namespace App.Controls
 
    // System.Windows.Forms.
    using System.Windows.Forms;
+   using I;
 
    /// <summary>
    /// Represents the editing part of the <see cref="DatePicker"/> control.

@@ -127,7 +127,7 @@ namespace App.Controls
             // name.
             if (strBuf.uType == StringReturnType.Offset)
             {
-                string s = Marshal.PtrToStringAuto(new IntPtr((int)idList + strBuf.padding[0]));
+                string s = Marshal.PtrToStringAuto(new IntPtr((long)idList + strBuf.padding[0]));
                 return s;
             }
 

@@ -56,7 +56,7 @@ namespace App.Controls
             int advance = 0;
             int byteCount = 0;
             // Addresses are handled as 32-bit ints, so this arithmetic assumes a 32-bit process.
-            int idPtr = (int)GetHandle();
+            long idPtr = (long)GetHandle();
 
             do
             {
@@ -126,7 +126,7 @@ namespace App.Controls
         /// <returns></returns>
         public int GetFirstItemLength()
         {
-            int mkidntPtr = (int)GetHandle();
+            long mkidntPtr = (long)GetHandle();
             if (IsValidPointer((IntPtr)mkidntPtr) == false)
             {
                 return 0;
@@ -156,7 +156,7 @@ namespace App.Controls
                 return IntPtr.Zero;
             }
             IntPtr pBase = parent;
-            IntPtr nextItem = (IntPtr)((int)pBase + itemSize);
+            IntPtr nextItem = (IntPtr)((long)pBase + itemSize);
             if (IsValidPointer(nextItem) == true)
             {
                 itemIdData = (ItemIdHeader)Marshal.PtrToStructure(nextItem, typeof(ItemIdHeader));
@@ -234,7 +234,7 @@ namespace App.Controls
                     {
                         byte b = Marshal.ReadByte(idListPtr1, i);
                         Marshal.WriteByte(idPtr, b);
-                        idPtr = (IntPtr)((int)idPtr + 1);
+                        idPtr = (IntPtr)((long)idPtr + 1);
                     }
                 }
 
@@ -245,7 +245,7 @@ namespace App.Controls
                     {
                         byte b = Marshal.ReadByte(idListPtr2, i);
                         Marshal.WriteByte(idPtr, b);
-                        idPtr = (IntPtr)((int)idPtr + 1);
+                        idPtr = (IntPtr)((long)idPtr + 1);
                     }
                 }
 

@@ -15,7 +15,7 @@ namespace App.Controls
 	/// </summary>
 	[DefaultEvent("SelectedExplorerNodeChange")]
 	[ToolboxItem(true)]
-    public class ShellTreeView : TreeViewEx
+    public partial class ShellTreeView : TreeViewEx
 	{
 		#region Events
 
@@ -359,7 +359,7 @@ namespace App.Controls
         /// <summary>
         /// Gets the image strip of the control.
         /// </summary>
-        public override ImageStrip ImageList {
+        public new ImageList ImageList {
             get { return base.ImageList; }
         }
 
@@ -1173,7 +1173,7 @@ namespace App.Controls
         /// Sets the attributes of a node.
         /// </summary>
         private void SetItem( ref NativeTreeItem item) {
-            if (OsCapabilities.IsUnicode) {
+            if (OsCapabilities.IsUnicode()) {
                 GdiNative.SendMessage(Handle,
                                       TreeViewMessage.SetItemW, 0, ref item);
                 return;
@@ -1341,7 +1341,7 @@ namespace App.Controls
                 string drive = pathBuilder.ToString();
                 // The first two characters of the path are taken as the drive, for example "E:"
                 // from "E:\Photos". GetDriveType is then asked for that drive.
-                drive = drive.Substring(0, 2);
+                drive = drive.Substring(0, Math.Min(2, drive.Length));
                 DriveType driveType = (DriveType) GdiNative.GetDriveType(drive);
                 if (driveType == DriveType.Removable || driveType == DriveType.CDRom) {
                     return true;

@@ -6,6 +6,9 @@ namespace App.Controls
   using System.Windows.Forms;
   using App.Bands;
   using Imaging;
+  using ScrollBarDisplayMode = ScrollBarDisplay;
+  using ScrollBarRenderMode = RenderStyle;
+  using RectangleConverter = Imaging.RectangleConverter;
 
   /// <summary>
   /// Skinnable vertical scroll bar.
@@ -473,7 +476,7 @@ namespace App.Controls
       {
         // Draws the visual-style thumb grip only when themes are active. Returns in System mode
         // either way, so no grip lines are drawn.
-        if (this.IsNativeRendering() && global::I.SettingsHelper.IsThemeActive() != 0)
+        if (this.IsNativeRendering() && global::I.SettingsHelper.IsThemeActive())
         {
           hdc = g.GetHdc();
           nativeRect = RectangleConverter.ToEdgeRectangle(thumbRect);
@@ -725,6 +728,7 @@ namespace App.Controls
           case 0x203:
             this.ClickPending = true;
             global::j.GdiNative.TranslateMessage(ref message);
+            global::j.GdiNative.DispatchMessage(ref message);
             break;
           case 0x100:
             // 27 is the Escape key code; pressing it ends the repeat just as a button release
@@ -736,6 +740,7 @@ namespace App.Controls
             break;
           default:
             global::j.GdiNative.TranslateMessage(ref message);
+            global::j.GdiNative.DispatchMessage(ref message);
             break;
         }
       }
@@ -1014,6 +1019,20 @@ namespace App.Controls
       return totalLogicalRange * (value - this.GetButtonSize()) / totalRange;
     }
 
+    /// <summary>The events in the Add/Remove form CollapsibleBar and ColumnListBox subscribe with.</summary>
+    public void AddUpButtonClicked(EventHandler value) { this.UpButtonClicked += value; }
+    public void RemoveUpButtonClicked(EventHandler value) { this.UpButtonClicked -= value; }
+    public void AddDownButtonClicked(EventHandler value) { this.DownButtonClicked += value; }
+    public void RemoveDownButtonClicked(EventHandler value) { this.DownButtonClicked -= value; }
+    public void AddScrolled(MouseWheelHandler value) { this.Scrolled += value; }
+    public void RemoveScrolled(MouseWheelHandler value) { this.Scrolled -= value; }
+    public void AddThumbDragged(MouseWheelHandler value) { this.ThumbDragged += value; }
+    public void RemoveThumbDragged(MouseWheelHandler value) { this.ThumbDragged -= value; }
+
+    /// <summary>Width of the bar (its button size) that a parent leaves free for it.</summary>
+    public int GetBarWidth() { return this.GetButtonSize(); }
+    public int GetScrollBarWidth() { return this.GetButtonSize(); }
+
     /// <summary>
     /// Pass a message to the window procedure.
     /// </summary>
@@ -1029,9 +1048,9 @@ namespace App.Controls
     /// <param name="m">Message holding mouse wheel up or down events.</param>
     private void OnWM_MOUSEWHEEL(ref Message m)
     {
-      // The wheel delta is read from the low word of WParam. A negative delta scrolls down and
+      // The wheel delta is the signed high word of WParam. A negative delta scrolls down and
       // positive up, each by GetWheelStep.
-      int wheelDirection = global::j.GdiNative.LoWord(m.WParam.ToInt32());
+      int wheelDirection = global::j.GdiNative.c(m.WParam.ToInt32());
 
       // Compute up or down
       if (wheelDirection < 0)

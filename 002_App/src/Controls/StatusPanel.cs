@@ -33,6 +33,8 @@ namespace App.Controls
     private Color highlightColor = Color.Empty;
     private Control hostControl = null;
     private StatusBarEx statusBar;
+    private int imageIndex = -1;
+    private string toolTipText = string.Empty;
     private int panelIndex = -1;
     private Rectangle displayBounds = Rectangle.Empty;
     [MethodImpl(MethodImplOptions.Synchronized)]
@@ -477,6 +479,57 @@ namespace App.Controls
     {
       panelIndex = value;
       return ;
+    }
+
+    /// <summary>
+    /// Width LayoutPanels gave the panel (kept through SetPanelIndex).
+    /// </summary>
+    internal int GetActualWidth()
+    {
+      return panelIndex;
+    }
+
+    /// <summary>
+    /// The gradient of the panel's background runs from the accent to the highlight color.
+    /// </summary>
+    public Color GetGradientStartColor()
+    {
+      return accentColor;
+    }
+
+    public Color GetGradientEndColor()
+    {
+      return highlightColor;
+    }
+
+    public int GetImageIndex()
+    {
+      return imageIndex;
+    }
+
+    public void SetImageIndex
+    (
+      int value
+    )
+    {
+      if(imageIndex != value)
+      {
+        imageIndex = value;
+        this.OnStatusPanelPropertyChanged(StatusPanelProperty.Image);
+      }
+    }
+
+    public string GetToolTipText()
+    {
+      return toolTipText;
+    }
+
+    public void SetToolTipText
+    (
+      string value
+    )
+    {
+      toolTipText = value;
     }
 
     internal Rectangle GetDisplayBounds()

@@ -4,6 +4,8 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using App.Bands;
 using Imaging;
+using RectangleConverter = Imaging.RectangleConverter;
+using WindowLongIndex = i.b;
 
 namespace App.Controls
 {
@@ -137,7 +139,9 @@ namespace App.Controls
                 PaintBorder();
                 flag = false;
             }
-            else if(m.Msg == 133 && base.ScrollBars == ScrollBars.None && !this.Multiline)
+            // WM_NCPAINT is kept from a single-line native edit, whose own edge the frame replaces;
+            // a managed edit (Mono) paints its text through it, so there it goes on.
+            else if(m.Msg == 133 && global::j.GdiNative.IsWindows && base.ScrollBars == ScrollBars.None && !this.Multiline)
             {
                 flag = false;
             }

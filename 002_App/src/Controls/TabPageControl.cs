@@ -303,8 +303,8 @@ namespace App.Controls
 					{
 						// && binds tighter than ||, so a Bottom-aligned strip refits on every
 						// title change, whatever RaggedRight is.
-						if(_tabControl.RaggedRight && _tabControl.Alignment == TabAppearance.Top
-							|| _tabControl.Alignment == TabAppearance.Bottom)
+						if(_tabControl.RaggedRight && _tabControl.Alignment == TabAlignment.Top
+							|| _tabControl.Alignment == TabAlignment.Bottom)
 							_tabControl.AutoFitToTitle();
 					}
 					OnPropertyChanged(PropertyKind2.Title);

@@ -215,7 +215,7 @@ namespace App.Controls
             {
                 ImageButton button = this.buttons[i];
                 if(button.Layout == ButtonAlignment.Left)
-                    buttonCollection.Add(button);
+                    buttonCollection.Add((SizeGrip)button);
             }
             return buttonCollection;
         }
@@ -227,7 +227,7 @@ namespace App.Controls
             {
                 ImageButton button = this.buttons[i];
                 if(button.Layout == ButtonAlignment.Right)
-                    buttonCollection.Add(button);
+                    buttonCollection.Add((SizeGrip)button);
             }
             return buttonCollection;
         }

@@ -11,7 +11,7 @@ using Imaging;
 
 namespace App.Controls
 {
-	public class TreeViewEx : TreeView
+	public partial class TreeViewEx : TreeView
 	{
 		private const int TreeItemHeight = 16;
 
@@ -1239,7 +1239,7 @@ namespace App.Controls
 			for( int i = 0; i < pendingStates.Count; i++ )
 			{
 				TreeNodeState state = (TreeNodeState)pendingStates[i];
-				SetNodeState( state.TreeNode(), state.TreeCheckState() );
+				SetNodeState( state.GetTreeNode(), state.GetNodeState() );
 			}
 			isApplyingStates = false;
 		}

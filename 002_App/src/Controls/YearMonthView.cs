@@ -44,6 +44,16 @@ namespace App.Controls
 		{
 			get { return this.point; }
 		}
+
+		public HitArea2 GetArea()
+		{
+			return this.hitArea;
+		}
+
+		public DateTime GetDate()
+		{
+			return this.date;
+		}
 	}
 
 	internal class DayCell
@@ -100,6 +110,20 @@ namespace App.Controls
 			get { return this.index; }
 			set { this.index = value; }
 		}
+
+		private int weekNumber = -1;
+
+		public DateTime GetDate() { return this.date; }
+		public DateKind GetKind() { return this.dateKind; }
+		public Rectangle GetBounds() { return this.bounds; }
+		public void SetBounds(Rectangle value) { this.bounds = value; }
+		public int GetRow() { return this.row; }
+		public void SetRow(int value) { this.row = value; }
+		public int GetColumn() { return this.column; }
+		public void SetColumn(int value) { this.column = value; }
+		/// <summary>The week of the year a week-number cell shows.</summary>
+		public int GetWeekNumber() { return this.weekNumber; }
+		public void SetWeekNumber(int value) { this.weekNumber = value; }
 	}
 
 	internal class WeekRow
@@ -218,5 +242,38 @@ namespace App.Controls
 			get { return this.weekNumber; }
 			set { this.weekNumber = value; }
 		}
+
+		// MonthCalendarView lays out one month per WeekRow: the month shown, where its title,
+		// month name and year are, the 42 day cells, the day-name and week-number cells.
+		private int month;
+		private int year;
+		private Rectangle monthNameBounds = Rectangle.Empty;
+		private Rectangle yearBounds = Rectangle.Empty;
+		private int daysTop;
+		private DayCell[] dayNames = new DayCell[7];
+		private DayCell[] weekNumbers = null;
+
+		public int GetRow() { return this.row; }
+		public int GetColumn() { return this.column; }
+		public Rectangle GetBounds() { return this.bounds; }
+		public void SetBounds(Rectangle value) { this.bounds = value; }
+		public Rectangle GetTitleBounds() { return this.titleBounds; }
+		public void SetTitleBounds(Rectangle value) { this.titleBounds = value; }
+		public Rectangle GetFooterBounds() { return this.footerBounds; }
+		public int GetMonth() { return this.month; }
+		public void SetMonth(int value) { this.month = value; }
+		public int GetYear() { return this.year; }
+		public void SetYear(int value) { this.year = value; }
+		public Rectangle GetMonthNameBounds() { return this.monthNameBounds; }
+		public void SetMonthNameBounds(Rectangle value) { this.monthNameBounds = value; }
+		public Rectangle GetYearBounds() { return this.yearBounds; }
+		public void SetYearBounds(Rectangle value) { this.yearBounds = value; }
+		public int GetDaysTop() { return this.daysTop; }
+		public void SetDaysTop(int value) { this.daysTop = value; }
+		public DayCell[] GetDays() { return this.days; }
+		public void SetDays(DayCell[] value) { this.days = value; }
+		public DayCell[] GetDayNames() { return this.dayNames; }
+		public DayCell[] GetWeekNumbers() { return this.weekNumbers; }
+		public void SetWeekNumbers(DayCell[] value) { this.weekNumbers = value; }
 	}
 }

@@ -429,7 +429,7 @@ namespace App.Controls
 
 					if(!ThreeDCheckBoxes)
 					{
-						if(showFocusRect && GdiNative.ThemesEnabled)
+						if(showFocusRect && GdiNative.ThemesEnabled())
 						{
 							DrawCheckBoxUsingThemes(g, bounds, checkIndex, checkTop);
 						}

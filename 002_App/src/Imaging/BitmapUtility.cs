@@ -30,7 +30,7 @@ namespace Imaging
 		public static bool IsComponentCreated(Control c) { return IsHandleValid(c); }
 		public static bool IsControlAlive(Control c) { return IsHandleValid(c); }
 		public static bool IsReady(Control c) { return IsHandleValid(c); }
-		public static bool CanPaint(Control c) { return IsHandleValid(c) && c.Visible; }
+		public static bool CanPaint(Control c) { return IsHandleValid(c); }
 		public static bool A(Control c) { return IsRunTime(c); }
 
 		// ---- alignment ------------------------------------------------------------------------

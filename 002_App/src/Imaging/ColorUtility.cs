@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace Imaging
 {
-	public class ColorUtility
+	public partial class ColorUtility
 	{
 		protected ColorUtility() { }
 

@@ -506,6 +506,13 @@ namespace App.Theming {
       }
 
       /// <summary>
+      /// Adds a Click handler.
+      /// </summary>
+      public void AddClick(EventHandler value) {
+         Click += value;
+      }
+
+      /// <summary>
       /// Takes the enabled state from the menu without raising PropertyChanged and repaints the
       /// whole window with its background erased.
       /// </summary>

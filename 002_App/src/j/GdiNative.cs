@@ -33,12 +33,14 @@ namespace j
         public static int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam)
         {
             if (hWnd == IntPtr.Zero) return 0;
+            int managed; if (!IsWindows && ManagedListMessage(hWnd, msg, wParam, lParam, out managed)) return managed;
+            if (!IsWindows && ManagedEditMessage(hWnd, msg, wParam, lParam, out managed)) return managed;
             return (int)SendMessageNative(hWnd, msg, (IntPtr)wParam, (IntPtr)lParam);
         }
         public static int SendMessage(IntPtr hWnd, uint msg, int wParam, int lParam) { return SendMessage(hWnd, (int)msg, wParam, lParam); }
         public static int SendMessage(IntPtr hWnd, WindowMessages msg, int wParam, int lParam) { return SendMessage(hWnd, (int)msg, wParam, lParam); }
         public static int SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam) { return hWnd == IntPtr.Zero ? 0 : (int)SendMessageNative(hWnd, msg, wParam, lParam); }
-        public static int SendMessage(IntPtr hWnd, int msg, ref int wParam, ref int lParam) { return hWnd == IntPtr.Zero ? 0 : (int)SendMessageRef(hWnd, msg, ref wParam, ref lParam); }
+        public static int SendMessage(IntPtr hWnd, int msg, ref int wParam, ref int lParam) { int managed; if (!IsWindows && ManagedEditMessage(hWnd, msg, ref wParam, ref lParam, out managed)) return managed; return hWnd == IntPtr.Zero ? 0 : (int)SendMessageRef(hWnd, msg, ref wParam, ref lParam); }
         public static int Send(IntPtr hWnd, int msg, int wParam, int lParam) { return SendMessage(hWnd, msg, wParam, lParam); }
         public static int a(IntPtr hWnd, int msg, int wParam, int lParam) { return SendMessage(hWnd, msg, wParam, lParam); }
         public static bool PostMessage(IntPtr hWnd, int msg, int wParam, int lParam) { return hWnd != IntPtr.Zero && PostMessageNative(hWnd, msg, (IntPtr)wParam, (IntPtr)lParam) != 0; }
@@ -76,7 +78,7 @@ namespace j
 
         public static bool GetClientRect(IntPtr hWnd, ref NativeRect rect)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = ControlOf(hWnd);
             if (c != null) { rect = NativeRect.FromRectangle(c.ClientRectangle); return true; }
             return hWnd != IntPtr.Zero && GetClientRectNative(hWnd, ref rect) != 0;
         }
@@ -85,7 +87,7 @@ namespace j
         public static Rectangle GetClientBounds(IntPtr hWnd) { return GetClientRectangle(hWnd); }
         public static bool GetWindowRect(IntPtr hWnd, ref NativeRect rect)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = ControlOf(hWnd);
             if (c != null)
             {
                 Rectangle b = c.Parent != null ? c.Parent.RectangleToScreen(c.Bounds) : c.Bounds;
@@ -105,7 +107,7 @@ namespace j
 
         public static bool RedrawWindow(IntPtr hWnd, ref NativeRect rect, IntPtr hrgn, WindowPosFlags flags)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = ControlOf(hWnd);
             if (c != null)
             {
                 c.Invalidate(rect.ToRectangle(), (flags & WindowPosFlags.AllChildren) != 0);
@@ -120,7 +122,7 @@ namespace j
         /// WS_BORDER / WS_EX_CLIENTEDGE).</summary>
         public static void SetNCBorderStyle(IntPtr hWnd, AppearanceSettings style)
         {
-            Control c = Control.FromHandle(hWnd);
+            Control c = ControlOf(hWnd);
             if (c == null) return;
             var m = typeof(Control).GetMethod("UpdateStyles", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             if (m != null) m.Invoke(c, null);

@@ -8,7 +8,7 @@ namespace AddressBookUi
 	using B;
 
 	[AuthorAttribute("Sam Carter")]
-	public class CallsInOutForm : BasePanelForm
+	public partial class CallsInOutForm : BasePanelForm
 	{
 		private SkinnedCheckBox chkDetails;
 		private System.Windows.Forms.RadioButton rbtnReceivedCalls;

@@ -22,7 +22,7 @@ namespace AddressBookUi
 			addressesForm = null;
 			formOffset = System.Drawing.Point.Empty;
 			this.InitializeComponent();
-			base.D(DpiHelper.A());
+			base.D(DpiHelper.GetScale());
 			TranslateLabels();
 		}
 

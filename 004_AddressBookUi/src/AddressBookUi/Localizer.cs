@@ -552,7 +552,7 @@ namespace AddressBookUi
 			
 				table.Add("outcall",231);
 			
-				table.Add("uknowncall",232);
+				table.Add("unknowncall",232);
 				//autoupdate
 
 				table.Add("lupdate",233);

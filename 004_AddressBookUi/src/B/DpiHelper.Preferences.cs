@@ -280,8 +280,13 @@ namespace B
 		#region SIP capture
 
 		/// <summary>
-		/// The SIP capture is the engine's trace (the flag -debugsip sets at start).
+		/// The SIP capture is the engine's trace (the switch -debugsip turns it on at start).
 		/// </summary>
+		public static bool SipCapture()
+		{
+			return SoftphoneSettings.IsTraceEnabled;
+		}
+
 		public static void SetSipCapture(bool value)
 		{
 			SoftphoneSettings.IsTraceEnabled = value;

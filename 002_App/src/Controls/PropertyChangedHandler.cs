@@ -1,0 +1,8 @@
+// PropertyChangedHandler: raised by MonthCalendarView with a CalendarProperty and by ScrollBarBase
+// with a ChangeKind (gaps/002_App-group-B.md §2b), so the property is passed as an Enum.
+using System;
+
+namespace App.Controls
+{
+    public delegate void PropertyChangedHandler(object sender, Enum property);
+}

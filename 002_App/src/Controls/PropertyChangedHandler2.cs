@@ -1,0 +1,8 @@
+// PropertyChangedHandler2: raised by PagerControl (PagerProperty) and TreeViewEx (TreeViewProperty)
+// (gaps/002_App-group-C.md §2b), so the property is passed as an Enum.
+using System;
+
+namespace App.Controls
+{
+    public delegate void PropertyChangedHandler2(object sender, Enum property);
+}

@@ -1,0 +1,94 @@
+// Extra wiring of the example for the calendar, the themed context menu and (as they come) the
+// panels, tabs and toolbars: their events go to the status line.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using App.Controls;
+using App.Theming;
+
+static class Demos
+{
+    /// <summary>Shows text once the mouse handlers of the example have run (they report Click and MouseDown).</summary>
+    static void Say(Label status, string text)
+    {
+        status.BeginInvoke((Action)(() => status.Text = text));
+    }
+
+    /// <summary>Reports the events of the control just created.</summary>
+    public static void Wire(Control c, Label status)
+    {
+        if (c is MonthCalendarView calendar)
+            calendar.AddDateChanged((s, e) => Say(status, "DateChanged: " + e.Start.ToShortDateString() + " - " + e.End.ToShortDateString()));
+        if (c is CollapsibleBar sections)
+        {
+            sections.Size = new Size(240, 330);
+            foreach (var name in new[] { "File and Folder Tasks", "Other Places", "Details" })
+            {
+                var panel = new CollapsiblePanel { Caption = name, Height = 80 };
+                var list = new Label { Text = "  " + name + ": first\n  " + name + ": second", Dock = DockStyle.Fill, BackColor = Color.Transparent };
+                panel.Controls.Add(list);
+                sections.PanelsValue().Add(panel);
+            }
+            sections.CollapsibleBarPropertyChange += (s, e) => status.Text = "CollapsibleBar: " + e;
+            foreach (CollapsiblePanel p in sections.PanelsValue())
+                p.PropertyChange += (s, e) => status.Text = "CollapsiblePanel \"" + ((CollapsiblePanel)s).Caption + "\": " + e + " -> " + ((CollapsiblePanel)s).DockState;
+        }
+        if (c is TabStripControl tabs)
+        {
+            tabs.Size = new Size(420, 260);
+            foreach (var name in new[] { "General", "Accounts", "Audio devices", "Network", "Advanced settings", "About" })
+            {
+                var page = new TabPageControl(name);
+                page.Controls.Add(new Label { Text = "This is the \"" + name + "\" page.", AutoSize = true, Location = new Point(12, 12) });
+                tabs.TabPages.Add(page);
+            }
+            tabs.SelectedIndexChanged += (s, e) => Say(status, "TabStripControl: selected \"" + tabs.SelectedTab?.Title + "\"");
+            tabs.TabClosing += (s, page, options) =>
+            {
+                options.CloseTab = page.Title != "General";
+                Say(status, "TabStripControl: " + (options.CloseTab ? "closed \"" : "kept \"") + page.Title + "\"");
+            };
+        }
+        if (c is StatusBarEx bar)
+        {
+            var icon = new Bitmap(16, 16);
+            using (var g = Graphics.FromImage(icon)) { g.Clear(Color.Transparent); g.FillEllipse(Brushes.ForestGreen, 2, 2, 12, 12); }
+            var ready = new StatusPanel();
+            ready.SetText("Ready");
+            ready.SetAutoSizeMode(StatusBarPanelAutoSize.Spring);
+            var online = new StatusPanel();
+            online.SetImage(icon);
+            online.SetWidth(24);
+            var line = new StatusPanel();
+            line.SetText("Line 1, Col 1");
+            line.SetAutoSizeMode(StatusBarPanelAutoSize.Contents);
+            line.SetBorderStyle(PanelBorderStyle.Raised);
+            bar.Panels.Add(ready);
+            bar.Panels.Add(online);
+            bar.Panels.Add(line);
+            bar.MouseClick += (s, e) =>
+            {
+                foreach (StatusPanel p in bar.Panels)
+                    if (p.GetBounds().Contains(e.Location)) status.Text = "StatusBarEx: panel \"" + p.GetText() + "\" clicked";
+            };
+        }
+    }
+
+    /// <summary>A themed context menu on the stage: right click opens it, the chosen item shows in the status line.</summary>
+    public static void StageMenu(Control stage, Label status)
+    {
+        var menu = new ThemedContextMenu();
+        EventHandler chosen = (s, e) => status.Text = "Menu: " + ((OwnerDrawMenuItem)s).Text;
+        menu.Items.Add(new OwnerDrawMenuItem("Open", -1, Shortcut.CtrlO, chosen));
+        menu.Items.Add(new OwnerDrawMenuItem("Save", -1, Shortcut.CtrlS, chosen));
+        menu.Items.Add(new OwnerDrawMenuItem("-"));
+        var more = new OwnerDrawMenuItem("More");
+        more.MenuItems.Add(new OwnerDrawMenuItem("First", -1, Shortcut.None, chosen));
+        more.MenuItems.Add(new OwnerDrawMenuItem("Second", -1, Shortcut.None, chosen));
+        menu.Items.Add(more);
+        var check = new OwnerDrawMenuItem("Checked item", -1, Shortcut.None, chosen) { Checked = true };
+        menu.Items.Add(check);
+        menu.Items.Add(new OwnerDrawMenuItem("Disabled", -1, Shortcut.None, chosen) { Enabled = false });
+        stage.MouseUp += (s, e) => { if (e.Button == MouseButtons.Right) menu.Show(stage, e.Location); };
+    }
+}

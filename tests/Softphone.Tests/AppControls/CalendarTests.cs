@@ -1,0 +1,148 @@
+// Issue 17: the month calendar (MonthCalendarView): months shown and moved by the arrows and the
+// year editor, a day and a range picked with the mouse and the keyboard, today marked.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using App.Controls;
+using Xunit;
+
+namespace AppControls.Tests
+{
+    public class CalendarTests
+    {
+        class Calendar : MonthCalendarView
+        {
+            public void Down(Point p, Keys modifiers = Keys.None)
+            {
+                if (modifiers != Keys.None) OnKeyDown(new KeyEventArgs(modifiers));
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+                if (modifiers != Keys.None) OnKeyUp(new KeyEventArgs(modifiers));
+            }
+            public void DragTo(Point from, Point to)
+            {
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
+                OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
+                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
+            }
+        }
+
+        static Calendar Shown(Form form)
+        {
+            var c = new Calendar();
+            form.Controls.Add(c);
+            form.Show();
+            using (var b = new Bitmap(c.Width, c.Height)) c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+            return c;
+        }
+
+        static Point CellOf(Calendar c, DateTime date)
+        {
+            for (int y = 0; y < c.Height; y += 2)
+                for (int x = 0; x < c.Width; x += 2)
+                {
+                    CalendarHit hit = c.HitTest(x, y);
+                    if (hit.HitArea == HitArea2.Date && hit.Date == date) return new Point(x + 3, y + 3);
+                }
+            throw new Exception("no cell for " + date);
+        }
+
+        [Fact]
+        public void ArrowsMoveTheMonths()
+        {
+            using (var form = new Form())
+            {
+                var c = Shown(form);
+                DateTime start = c.GetSelectionStart();
+                Point next = Point.Empty, prev = Point.Empty;
+                for (int y = 0; y < 40; y++)
+                    for (int x = 0; x < c.Width; x++)
+                    {
+                        var area = c.HitTest(x, y).HitArea;
+                        if (area == HitArea2.NextArrow) next = new Point(x, y);
+                        if (area == HitArea2.PrevArrow && prev.IsEmpty) prev = new Point(x, y);
+                    }
+                Assert.False(next.IsEmpty);
+                c.Down(next);
+                Assert.Equal(start.AddMonths(1).Month, c.GetSelectionStart().Month);
+                c.Down(prev);
+                c.Down(prev);
+                Assert.Equal(start.AddMonths(-1).Month, c.GetSelectionStart().Month);
+            }
+        }
+    
+        static Point Find(Calendar c, HitArea2 area)
+        {
+            for (int y = 0; y < c.Height; y++)
+                for (int x = 0; x < c.Width; x++)
+                    if (c.HitTest(x, y).HitArea == area) return new Point(x + 1, y + 1);
+            throw new Exception("no " + area);
+        }
+
+        [Fact]
+        public void ClickPicksADayAndDragPicksARange()
+        {
+            using (var form = new Form())
+            {
+                var c = Shown(form);
+                DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+                SelectionRange selected = null;
+                c.AddDateChanged((s, e) => selected = new SelectionRange(e.Start, e.End));
+                c.Down(CellOf(c, first.AddDays(9)));
+                Assert.Equal(first.AddDays(9), selected.Start);
+                Assert.Equal(first.AddDays(9), c.GetSelectionEnd());
+                Point from = CellOf(c, first.AddDays(1)), to = CellOf(c, first.AddDays(4));
+                c.DragTo(from, to);
+                Assert.Equal(first.AddDays(1), c.GetSelectionStart());
+                Assert.Equal(first.AddDays(4), c.GetSelectionEnd());
+                Assert.Equal(first.AddDays(4), selected.End);
+            }
+        }
+
+        [Fact]
+        public void TodayIsMarkedAndItsLinkComesBack()
+        {
+            using (var form = new Form())
+            {
+                var c = Shown(form);
+                Point today = CellOf(c, DateTime.Today);
+                using (var b = new Bitmap(c.Width, c.Height))
+                {
+                    c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+                    bool red = false;
+                    for (int x = today.X - 14; x < today.X + 30 && !red; x++)
+                        for (int y = today.Y - 10; y < today.Y + 20 && !red; y++)
+                        {
+                            Color p = b.GetPixel(Math.Max(0, x), Math.Max(0, y));
+                            red = p.R > 180 && p.G < 120 && p.B < 120;
+                        }
+                    Assert.True(red, "today's ring");
+                }
+                Point next = Find(c, HitArea2.NextArrow);
+                c.Down(next);
+                c.Down(next);
+                using (var b = new Bitmap(c.Width, c.Height)) c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+                c.Down(Find(c, HitArea2.TodayLink));
+                Assert.Equal(DateTime.Today, c.GetSelectionStart());
+            }
+        }
+
+        [Fact]
+        public void YearEditorAndMonthMenuMoveTheView()
+        {
+            using (var form = new Form())
+            {
+                var c = Shown(form);
+                int year = c.GetSelectionStart().Year;
+                c.GetYearEditor().Value = year + 2;
+                Assert.Equal(year + 2, c.GetSelectionStart().Year);
+                using (var b = new Bitmap(c.Width, c.Height)) c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) => { timer.Stop(); c.GetMonthMenu().GetItems().GetItem(2).PerformClick(); c.GetMonthMenu().CloseMenu(); };
+                timer.Start();
+                c.Down(Find(c, HitArea2.TitleMonth));
+                Assert.Equal(3, c.GetSelectionStart().Month);
+            }
+        }
+    }
+}

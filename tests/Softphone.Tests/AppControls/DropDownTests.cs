@@ -1,0 +1,116 @@
+// Issue 15: the combo boxes and drop-downs pick and report as their code says (under Mono the item
+// data, font list, drives and popups are served as design.md says).
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using App.Controls;
+using Xunit;
+
+namespace AppControls.Tests
+{
+    public class DropDownTests
+    {
+        class ClickList : ListBox { public void Release(MouseEventArgs e) { OnMouseUp(e); } }
+
+        static Form Host(Control c)
+        {
+            var f = new Form { ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Location = new Point(40, 40) };
+            f.Controls.Add(c);
+            f.Show();
+            Application.DoEvents();
+            return f;
+        }
+
+        [Fact]
+        public void ColorComboBoxListsNamedColorsAndPicksOne()
+        {
+            var combo = new ColorComboBox();
+            using (Host(combo))
+            {
+                Assert.Contains("Red", combo.Items.Cast<object>().Select(o => o.ToString()));
+                Assert.DoesNotContain("Control", combo.Items.Cast<object>().Select(o => o.ToString()));
+                string picked = null;
+                combo.SelectedIndexChanged += (s, e) => picked = combo.Text;
+                combo.SelectedIndex = combo.Items.IndexOf("Red");
+                Assert.Equal("Red", picked);
+            }
+        }
+
+        [Fact]
+        public void FontComboBoxListsInstalledFamiliesSorted()
+        {
+            var combo = new FontComboBox();
+            using (Host(combo))
+            {
+                var names = combo.Items.Cast<FontEntry>().Select(e => e.ToString()).ToList();
+                Assert.NotEmpty(names);
+                Assert.Equal(names.OrderBy(n => n, StringComparer.CurrentCulture).ToList(), names);
+                Assert.All(combo.Items.Cast<FontEntry>(), e => Assert.Equal(FontKind.TrueType, e.FontType));
+            }
+        }
+
+        [Fact]
+        public void CheckComboBoxKeepsCheckedItemsAndJoinsTheirText()
+        {
+            var combo = new CheckComboBox();
+            combo.Items.AddRange(new object[] { "One", "Two", "Three" });
+            using (Host(combo))
+            {
+                var changed = new System.Collections.Generic.List<int>();
+                combo.CheckedIndexChanged += (s, i) => changed.Add(i);
+                Assert.True(combo.SetItemChecked(0, true));
+                Assert.True(combo.SetItemChecked(2, true));
+                Assert.False(combo.SetItemChecked(3, true));
+                Assert.True(combo.IsItemChecked(2));
+                Assert.False(combo.IsItemChecked(1));
+                Assert.Equal("One, Three", combo.Text);
+                combo.SetItemChecked(0, false);
+                Assert.Equal("Three", combo.Text);
+                Assert.Equal(new[] { 0, 2, 0 }, changed);
+                Assert.Single(combo.CheckedIndices);
+            }
+        }
+
+        [Fact]
+        public void DriveComboBoxListsTheComputerAndDrivesAndReportsTheChosenOne()
+        {
+            var combo = new DriveComboBox();
+            using (Host(combo))
+            {
+                Assert.Equal(Environment.GetLogicalDrives().Length + 1, combo.Items.Count);
+                DriveVolumeInfo chosen = null;
+                combo.AddDriveSelected((s, d) => chosen = d);
+                combo.SelectedIndex = 1;
+                Assert.NotNull(chosen);
+                Assert.Equal(Environment.GetLogicalDrives()[0], chosen.DrivePath);
+                Assert.False(string.IsNullOrEmpty(combo.Items[1].ToString()));
+            }
+        }
+
+        [Fact]
+        public void DropDownHostShowsItsContentUnderTheOwnerAndClosesWhenAnItemIsChosen()
+        {
+            var owner = new Button { Size = new Size(80, 20) };
+            using (Host(owner))
+            using (var host = new DropDownHost(owner))
+            {
+                var list = new ClickList { Size = new Size(120, 90) };
+                list.Items.AddRange(new object[] { "a", "b" });
+                host.SetContent(list);
+                PopupPosition chosen = null;
+                host.AddItemChosen(p => chosen = p);
+                Assert.True(host.TryShowPopup(new Point(0, owner.Height)));
+                Application.DoEvents();
+                Form popup = list.FindForm();
+                Assert.True(popup.Visible);
+                Assert.Equal(new Size(122, 90 + 21 + 2), popup.Size);
+                Assert.Equal(owner.PointToScreen(new Point(0, owner.Height)), popup.Location);
+                host.SetBorder(BorderKind.LeftClick);
+                list.Release(new MouseEventArgs(MouseButtons.Left, 1, 5, 6, 0));
+                Assert.Equal(new Point(5, 6), chosen.GetPosition());
+                Assert.False(popup.Visible);
+            }
+        }
+    }
+}
