@@ -49,6 +49,46 @@ static class Demos
                 Say(status, "TabStripControl: " + (options.CloseTab ? "closed \"" : "kept \"") + page.Title + "\"");
             };
         }
+        if (c is NavigationHost nav)
+        {
+            nav.Size = new Size(220, 330);
+            foreach (var name in new[] { "Mail", "Calendar", "Contacts", "Tasks" })
+            {
+                var stack = new NavigationStack { PanelTitle = name };
+                foreach (var title in new[] { "Favorite " + name, "All " + name })
+                {
+                    var pane = new NavigationSubPanel { TitleText = title, Height = 100 };
+                    pane.Controls.Add(new Label { Text = title + ": first\n" + title + ": second", Location = new Point(8, 26), AutoSize = true, BackColor = Color.Transparent });
+                    stack.Panels.Add(pane);
+                }
+                nav.Stacks.Add(stack);
+            }
+            nav.SelectedIndexChanged += (s, e) => Say(status, "NavigationHost: showing \"" + nav.SelectedStack.PanelTitle + "\"");
+            nav.VisibleButtonsChanged += (s, e) => Say(status, "NavigationHost: " + nav.VisibleButtons + " large buttons");
+        }
+        if (c is FloatingToolbar.d strip)
+        {
+            strip.Width = 460;
+            var standard = new FloatingToolbar.G { Text = "Standard" };
+            foreach (var name in new[] { "New", "Open", "Save" }) standard.Items.Add(new FloatingToolbar.MenuEntry(name));
+            standard.Items.Add(new FloatingToolbar.MenuEntry { Kind = FloatingToolbar.ItemKind.Separator });
+            var edit = new FloatingToolbar.MenuEntry("Edit");
+            foreach (var name in new[] { "Cut", "Copy", "Paste" })
+            {
+                var state = new MenuState(name);
+                state.Click += (s, e) => Say(status, "Toolbar menu: " + ((MenuItem)s).Text);
+                edit.Items.Add(state);
+            }
+            standard.Items.Add(edit);
+            var format = new FloatingToolbar.G { Text = "Format" };
+            foreach (var name in new[] { "Bold", "Italic", "Underline" }) format.Items.Add(new FloatingToolbar.MenuEntry(name));
+            foreach (var toolbar in new[] { standard, format })
+            {
+                strip.AddToolbar(toolbar);
+                toolbar.ItemClicked += (s, entry) => Say(status, "Toolbar \"" + s.Text + "\": " + entry.Text);
+                toolbar.DockChanged += (s, e) => Say(status, "Toolbar \"" + ((Control)s).Text + "\": " + (((FloatingToolbar.G)s).IsFloating ? "floating" : "docked"));
+            }
+        }
         if (c is StatusBarEx bar)
         {
             var icon = new Bitmap(16, 16);

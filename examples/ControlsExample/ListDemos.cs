@@ -75,7 +75,7 @@ static class ListDemos
         // Two buttons in the box: one at each side.
         ButtonCollection buttons = c is ButtonComboBox bc ? bc.IntegratedToolBar
             : c is ButtonBarComboBox bb ? bb.Buttons
-            : c is DropDownBox db ? db.Buttons : null;
+            : c.GetType() == typeof(DropDownBox) ? ((DropDownBox)c).Buttons : null;
         if (buttons != null)
             foreach (var side in new[] { ButtonAlignment.Left, ButtonAlignment.Right })
             {
@@ -102,6 +102,7 @@ static class ListDemos
         else if (c is TreeViewPanel folderBox)
         {
             folderBox.DropDownHeight = 240;
+            folderBox.ButtonStyle = BorderKind.DoubleClick;  // single clicks expand folders; a double click picks one
             folderBox.PropertyChanged += (s, p) => status.Text = name + ": \"" + folderBox.Text + "\"";
         }
         else if (c is TreeViewEx tree)

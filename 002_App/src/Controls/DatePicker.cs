@@ -11,7 +11,7 @@ namespace App.Controls
 	/// </summary>
     [DefaultEvent("ValueChange")]
     [ToolboxItem(true)]
-	public class DatePicker : DropDownBox
+	public partial class DatePicker : DropDownBox
 	{
 		#region Member Variables
 

@@ -28,6 +28,16 @@ namespace App.Controls
 				AssignHandle(handle);
 		}
 
+		/// <summary>The managed list control this window stands for (null for a native list).</summary>
+		internal Control ManagedList { get { return managedList; } }
+
+		/// <summary>Stops following the list (the combo box made a new one).</summary>
+		internal void Detach()
+		{
+			if (managedList != null)
+				owner.SelectionChangeCommitted -= OnManagedItemChosen;
+		}
+
 		/// <summary>The list's window handle.</summary>
 		public new IntPtr Handle { get { return managedList != null ? managedList.Handle : base.Handle; } }
 
@@ -75,16 +85,18 @@ namespace App.Controls
 	public partial class CheckComboBox
 	{
 		/// <summary>Where the drop-down list is a managed control, it never reports itself through
-		/// WM_CTLCOLORLISTBOX; it is hooked when it drops down.</summary>
+		/// WM_CTLCOLORLISTBOX; it is hooked each time it drops down.</summary>
 		protected override void OnDropDown(EventArgs e)
 		{
 			base.OnDropDown(e);
-			if (editControl == null)
+			FieldInfo f = typeof(ComboBox).GetField("listbox_ctrl", BindingFlags.Instance | BindingFlags.NonPublic);
+			Control list = f != null ? f.GetValue(this) as Control : null;
+			// A managed combo box may make a new list each time it drops down.
+			if (list != null && (editControl == null || editControl.ManagedList != list))
 			{
-				FieldInfo f = typeof(ComboBox).GetField("listbox_ctrl", BindingFlags.Instance | BindingFlags.NonPublic);
-				Control list = f != null ? f.GetValue(this) as Control : null;
-				if (list != null)
-					editControl = new DropDownListWindow(this, list.Handle);
+				if (editControl != null)
+					editControl.Detach();
+				editControl = new DropDownListWindow(this, list.Handle);
 			}
 		}
 	}

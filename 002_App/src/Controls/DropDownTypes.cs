@@ -30,19 +30,18 @@ namespace App.Controls
         Left = 1,
     }
 
-    /// <summary>Two uses under one name: the gesture that closes a popup (Default/A/Simple: a
-    /// click outside; DoubleClick, LeftClick, RightClick inside; Hover: leaving it), and a button
-    /// border (None, Single, Double).</summary>
+    /// <summary>The gesture on a popup's content that closes it (DropDownBox.ButtonStyle,
+    /// DropDownHost's border): a click (Default/A/Simple, or Single as DatePicker names it),
+    /// a double click (DoubleClick, Double), a left or right button release, the mouse entering
+    /// it (Hover), or none.</summary>
     public enum BorderKind
     {
-        Default = 0, A = 0, Simple = 0,
-        DoubleClick = 1,
+        Default = 0, A = 0, Simple = 0, Single = 0,
+        DoubleClick = 1, Double = 1,
         LeftClick = 2,
         RightClick = 3,
         Hover = 4,
         None = 10,
-        Single = 11,
-        Double = 12,
     }
 }
 

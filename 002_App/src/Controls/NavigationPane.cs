@@ -1104,8 +1104,9 @@ namespace App.Controls
 		/// <summary>
 		/// Applies a changed title gradient to the title bar.
 		/// </summary>
-		private void OnGradientColorL(ColorGradient gradientColor, GradientColorProperty property)
+		private void OnGradientColorL(object sender, GradientColorProperty property)
 		{
+			ColorGradient gradientColor = (ColorGradient)sender;
 			TitleBar.GradientStart		= gradientColor.StartColor;
 			TitleBar.GradientEnd		= gradientColor.EndColor;
 		}

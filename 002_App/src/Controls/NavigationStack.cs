@@ -427,6 +427,17 @@ namespace App.Controls
 			}
 		}
 
+		/// <summary>
+		/// The host, under the name the panes ask their stack for it.
+		/// </summary>
+		internal NavigationHost NavigationPane
+		{
+			get
+			{
+				return HostCore;
+			}
+		}
+
 		public NavigationHost Host
 		{
 			get
@@ -677,7 +688,7 @@ namespace App.Controls
 					}
 				}
 			}
-			this.HostCore.InLayout = true;
+			this.HostCore.InLayout = false;
 		}
 
 		private void SetStackAutoScroll(int panelIndex, bool enable) 

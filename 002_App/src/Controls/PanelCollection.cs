@@ -5,7 +5,7 @@ using System.Collections;
 
 namespace App.Controls
 {
-    public class PanelCollection : CollectionBase
+    public partial class PanelCollection : CollectionBase
     {
         private readonly StatusBarEx statusBar;
 

@@ -295,8 +295,10 @@ namespace App.Controls
             switch (message.Msg) {
                 case WM_DESTROY:
                     // Child nodes and the root id list are released while the tree window still
-                    // exists.
-                    ReleaseRootNode();
+                    // exists. A destroy that arrives for an earlier window of a recreated tree
+                    // (late, where windows are destroyed asynchronously) leaves the new tree alone.
+                    if (message.HWnd == this.Handle)
+                        ReleaseRootNode();
                     break;
 
                 case WM_DRAWITEM:

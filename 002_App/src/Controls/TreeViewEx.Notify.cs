@@ -58,7 +58,7 @@ namespace App.Controls
 		/// without child nodes gets a placeholder, so it shows an expand button.</summary>
 		internal void SetManagedChildren(TreeNode node, bool hasChildren)
 		{
-			if (placeholders.Contains(node))
+			if (IsPlaceholder(node))
 				return;
 			if (hasChildren && node.Nodes.Count == 0)
 			{
@@ -76,6 +76,8 @@ namespace App.Controls
 		}
 
 		private readonly System.Collections.ArrayList placeholders = new System.Collections.ArrayList();
+
+		internal bool IsPlaceholder(TreeNode node) { return placeholders.Contains(node); }
 
 		/// <summary>Takes the placeholder out of a node's children (when it expands, or when a
 		/// real child is set up under it).</summary>

@@ -203,6 +203,16 @@ namespace FloatingToolbar
 			Application.DoEvents();
 		}
 
+		/// <summary>
+		/// Docks the toolbar when the window is over a strip; what WM_MOVING does, for a window
+		/// the toolbar's container moves itself (Mono sends no WM_MOVING).
+		/// </summary>
+		internal void CheckDock()
+		{
+			Message m = new Message();
+			HandleMoving(ref m);
+		}
+
 		private void HandleMoving(ref Message m)
 		{
 			if (!dragging)
@@ -252,10 +262,10 @@ namespace FloatingToolbar
 		{
 			newIndex = 0;
 			Point mousePosition = Control.MousePosition;
-			int count = d.C().Count;
+			int count = d.Strips().Count;
 			for (int num = 0; num < count; num++)
 			{
-				d candidate = (d)d.C()[num];
+				d candidate = (d)d.Strips()[num];
 				if (candidate.fq())
 				{
 					Rectangle bounds = GdiNative.did(candidate.Handle);

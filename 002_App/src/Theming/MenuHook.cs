@@ -63,8 +63,8 @@ namespace App.Theming {
          UseLegacyDrawing = false;
          UseModernDrawing = false;
          cancel = false;
-         UseLegacyDrawing = OsCapabilities.SupportsLegacyMenuDrawing;
-         UseModernDrawing = OsCapabilities.SupportsModernMenuDrawing;
+         UseLegacyDrawing = OsCapabilities.SupportsLegacyMenuDrawing();
+         UseModernDrawing = OsCapabilities.SupportsModernMenuDrawing();
        }
       /// <summary>
       /// Constructor.

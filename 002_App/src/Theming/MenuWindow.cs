@@ -4,7 +4,11 @@ namespace App.Theming {
    using System.Runtime.InteropServices;
    using System.Drawing;
    using App.Bands;
+   using App.Controls;
    using Imaging;
+   using I;
+   using d;
+   using RectangleConverter = Imaging.RectangleConverter;
 
    /// <summary>
    /// MenuWindow
@@ -41,6 +45,21 @@ namespace App.Theming {
       private Point lastWindowLocation;
       private static MenuDrawMode currentDrawState = MenuDrawMode.Default;
       #endregion Fields 
+
+      #region Constructors 
+      /// <summary>
+      /// Follows one menu window of the menu hMenu; isFrame marks the first (popup) window of a
+      /// shortcut menu.
+      /// </summary>
+      public MenuWindow(IntPtr hMenu, IntPtr hParentMenu, bool systemMenu, bool isFrame) {
+         this.hMenu = hMenu;
+         this.hParentMenu = hParentMenu;
+         this.systemMenu = systemMenu;
+         this.popup = isFrame;
+         // The client area moves in by the two pixels HandlePrint copies the menu picture in by.
+         this.ncOffset = new Point(2, 2);
+      }
+      #endregion Constructors 
 
       #region Overridden Methods 
       /// <summary>
@@ -296,7 +315,7 @@ namespace App.Theming {
          } else {
             if (MenuState.Appearance == MenuAppearance.Custom) {
                ThemeColors info = MenuState.Colors;
-               clr = ColorUtility.ToColorRef(info.BorderColor);
+               clr = ColorUtility.ToColorRef(info.BorderColor());
             } else {
                clr = ColorUtility.ToColorRef(ColorUtility.MenuBackColor);
             }
@@ -307,7 +326,7 @@ namespace App.Theming {
          IntPtr tclr = GdiNative.CreateSolidBrush(clr);
          IntPtr old = GdiNative.SelectObject(memDC, tclr);
          rect = RectangleConverter.ToEdgeRectangle(rectangle);
-         GdiNative.Rectangle(memDC, rect.left, rect.top, rect.right, rect.bottom);
+         GdiNative.DrawRectangle(memDC, rect.left, rect.top, rect.right, rect.bottom);
          GdiNative.SelectObject(memDC, old);
          GdiNative.DeleteObject(tclr);
 
@@ -320,7 +339,7 @@ namespace App.Theming {
          old = GdiNative.SelectObject(hdcBmp, tclr);
          // Drawing from -1 to right+1 lets the filled rectangle cover the bitmap edges without its
          // one-pixel outline showing.
-         GdiNative.Rectangle(hdcBmp, -1, -1, rect.right + 1, rect.bottom + 1);
+         GdiNative.DrawRectangle(hdcBmp, -1, -1, rect.right + 1, rect.bottom + 1);
          GdiNative.SelectObject(hdcBmp, old);
          GdiNative.DeleteObject(tclr);
          DrawMenu(memDC);
@@ -342,7 +361,7 @@ namespace App.Theming {
             Color c = ColorUtility.BorderColor;
             if (MenuState.Appearance == MenuAppearance.Custom) {
                ThemeColors info = MenuState.Colors;
-               c = info.BorderColor;
+               c = info.BorderColor();
             }
 
             IntPtr pen = GdiNative.CreatePen(PenStyle.Solid, 1, ColorUtility.ToColorRef(c));
@@ -406,9 +425,9 @@ namespace App.Theming {
 
          if (MenuState.Appearance == MenuAppearance.Custom) {
             ThemeColors info = MenuState.Colors;
-            borders = info.BorderColor;
+            borders = info.BorderColor();
             // With the custom appearance both frame colors use the one border color.
-            borders2 = info.BorderColor;
+            borders2 = info.BorderColor();
          } else if (MenuState.Appearance == MenuAppearance.Alternate) {
             borders = ColorUtility.AlternateBorderColor;
          }
@@ -511,8 +530,8 @@ namespace App.Theming {
          Color frameColor = MenuState.BackColor;
          if (MenuState.Appearance == MenuAppearance.Custom) {
             ThemeColors info = MenuState.Colors;
-            lineColor = info.BorderColor;
-            fillColor = info.BorderColor;
+            lineColor = info.BorderColor();
+            fillColor = info.BorderColor();
          } else if (MenuState.Appearance == MenuAppearance.Alternate) {
             lineColor = ColorUtility.AlternateLineColor;
             frameColor = ColorUtility.AlternateBackColor;

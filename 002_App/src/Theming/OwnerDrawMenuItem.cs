@@ -9,7 +9,7 @@ namespace App.Theming {
    /// Represents an element in the ShortcutMenu
    /// </summary>
    [DefaultEvent("Click"),ToolboxItem(false)]
-   public class OwnerDrawMenuItem : Component
+   public partial class OwnerDrawMenuItem : Component
    {
       #region Events
       /// <summary>

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace App.Theming
 {
-    public class ThemeColors
+    public partial class ThemeColors
     {
         private System.Drawing.Color backgroundColor;
         private System.Drawing.Color stripeColor;

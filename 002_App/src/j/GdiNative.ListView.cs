@@ -53,14 +53,14 @@ namespace j
         }
 
         /// <summary>A column's rectangle in its header, from the widths in display order.</summary>
-        private static Rectangle HeaderItemRect(ListView list, int index, int height)
+        private static System.Drawing.Rectangle HeaderItemRect(ListView list, int index, int height)
         {
-            if (index < 0 || index >= list.Columns.Count) return Rectangle.Empty;
+            if (index < 0 || index >= list.Columns.Count) return System.Drawing.Rectangle.Empty;
             int left = 0;
             ColumnHeader column = list.Columns[index];
             foreach (ColumnHeader other in list.Columns)
                 if (other.DisplayIndex < column.DisplayIndex) left += other.Width;
-            return new Rectangle(left, 0, column.Width, height);
+            return new System.Drawing.Rectangle(left, 0, column.Width, height);
         }
 
         // ---- list-view messages -----------------------------------------------------------------
@@ -121,7 +121,7 @@ namespace j
                 if (wParam < 0 || wParam >= list.Items.Count) return 0;
                 ListViewItem row = list.Items[wParam];
                 int sub = rect.Top;
-                Rectangle bounds = sub > 0 && sub < row.SubItems.Count ? row.SubItems[sub].Bounds : row.Bounds;
+                System.Drawing.Rectangle bounds = sub > 0 && sub < row.SubItems.Count ? row.SubItems[sub].Bounds : row.Bounds;
                 rect = NativeRect.FromRectangle(bounds);
                 return 1;
             }
@@ -140,7 +140,7 @@ namespace j
             info.iItem = -1;
             for (int i = 0; i < owner.Columns.Count; i++)
             {
-                Rectangle r = HeaderItemRect(owner, i, height);
+                System.Drawing.Rectangle r = HeaderItemRect(owner, i, height);
                 if (pt.Y >= r.Top && pt.Y < r.Bottom && Math.Abs(pt.X - r.Right) <= 3)
                 {
                     info.flags = HeaderHitTestFlags.OnDivider;

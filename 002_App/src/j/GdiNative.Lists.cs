@@ -28,7 +28,7 @@ namespace j
 
         /// <summary>An item's rectangle by LB_GETITEMRECT / CB_GETDROPPEDCONTROLRECT-style messages
         /// that fill a RECT.</summary>
-        public static Rectangle GetItemRect(IntPtr hWnd, int msg, int index)
+        public static System.Drawing.Rectangle GetItemRect(IntPtr hWnd, int msg, int index)
         {
             NativeRect r = new NativeRect();
             if (IsWindows && hWnd != IntPtr.Zero) SendMessageRect(hWnd, msg, (IntPtr)index, ref r);

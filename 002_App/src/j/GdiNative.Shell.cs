@@ -197,12 +197,12 @@ namespace j
         {
             if (IsWindows) return ImageListDrawExNative(himl, index, hdc, x, y, dx, dy, back, fore, (int)style);
             if (himl != StandInImageList) return 0;
-            OnDc(hdc, g => DrawStandInIcon(g, index, new Rectangle(x, y, dx > 0 ? dx : 16, dy > 0 ? dy : 16), (style & (ImageDrawMode.Blend50 | ImageDrawMode.Disabled)) != 0));
+            OnDc(hdc, g => DrawStandInIcon(g, index, new System.Drawing.Rectangle(x, y, dx > 0 ? dx : 16, dy > 0 ? dy : 16), (style & (ImageDrawMode.Blend50 | ImageDrawMode.Disabled)) != 0));
             return 1;
         }
 
         /// <summary>Draws one picture of the stand-in system image list.</summary>
-        internal static void DrawStandInIcon(Graphics g, int index, Rectangle r, bool blend)
+        internal static void DrawStandInIcon(Graphics g, int index, System.Drawing.Rectangle r, bool blend)
         {
             int alpha = blend ? 128 : 255;
             using (Pen edge = new Pen(Color.FromArgb(alpha, 80, 80, 80)))

@@ -143,7 +143,7 @@ namespace j
                     for (int i = IconComputer; i <= IconFile; i++)
                     {
                         Bitmap b = new Bitmap(16, 16);
-                        using (Graphics g = Graphics.FromImage(b)) DrawStandInIcon(g, i, new Rectangle(0, 0, 16, 16), false);
+                        using (Graphics g = Graphics.FromImage(b)) DrawStandInIcon(g, i, new System.Drawing.Rectangle(0, 0, 16, 16), false);
                         list.Images.Add(b);
                     }
                     standInImages = list;

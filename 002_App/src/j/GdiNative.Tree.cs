@@ -78,7 +78,8 @@ namespace j
             if (tree is TreeViewEx)
             {
                 // an item being set up under a node is a real child of it
-                ((TreeViewEx)tree).RemovePlaceholder(node.Parent);
+                if (!((TreeViewEx)tree).IsPlaceholder(node))
+                    ((TreeViewEx)tree).RemovePlaceholder(node.Parent);
                 if ((item.mask & TVIF_CHILDREN) != 0)
                     ((TreeViewEx)tree).SetManagedChildren(node, item.cChildren != 0);
             }

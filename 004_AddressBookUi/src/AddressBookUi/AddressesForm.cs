@@ -97,7 +97,7 @@ namespace AddressBookUi
 			label.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			label.Location = new System.Drawing.Point(6, 16 + row * 20);
 			label.Name = name;
-			label.Size = new System.Drawing.Size(82, 16);
+			label.Size = new System.Drawing.Size(96, 16);
 			label.TabIndex = row * 2;
 			this.gboxAddressInfo.Controls.Add(label);
 			return label;
@@ -107,9 +107,9 @@ namespace AddressBookUi
 			System.Windows.Forms.TextBox textBox = new System.Windows.Forms.TextBox();
 			textBox.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			textBox.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
-			textBox.Location = new System.Drawing.Point(90, 14 + row * 20);
+			textBox.Location = new System.Drawing.Point(102, 14 + row * 20);
 			textBox.Name = name;
-			textBox.Size = new System.Drawing.Size(114, 18);
+			textBox.Size = new System.Drawing.Size(104, 18);
 			textBox.TabIndex = row * 2 + 1;
 			textBox.TextChanged += new System.EventHandler(this.txtContact_TextChanged);
 			this.gboxAddressInfo.Controls.Add(textBox);

@@ -40,7 +40,7 @@ namespace AddressBookUi
 				}
 				else if (answer == DialogResult.OK)
 				{
-					DpiHelper.g(choice.AccountName.Trim());
+					DpiHelper.g(choice.AccountName);
 					DpiHelper.F(choice.AccountSecret);
 				}
 			}

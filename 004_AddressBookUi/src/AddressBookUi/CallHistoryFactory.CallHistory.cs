@@ -32,11 +32,13 @@ namespace AddressBookUi
 		}
 
 		/// <summary>
-		/// The skin lays the chkExpandLeft tab out hidden; it shows once the window has its skin.
+		/// The skin lays the chkExpandLeft tab out hidden and btnPhoneBook disabled; both come
+		/// to life once the window has its skin.
 		/// </summary>
 		private void CallHistory_Load(object sender, EventArgs e)
 		{
 			chkExpandLeft.Visible = true;
+			btnPhoneBook.Enabled = true;
 		}
 
 		private void chkExpandLeft_CheckedChanged(object sender, EventArgs e)

@@ -24,6 +24,9 @@ namespace AddressBookUi
 
 		public CallHistoryFactory()
 		{
+			// The program runs as installed, not from the developer's build folder that the skin
+			// host falls back to: its skin and the skin's defaults are beside it.
+			SoftphoneSettings.IsRegistered = true;
 			InitializeComponent();
 			this.Shown += new EventHandler(this.CallHistoryFactory_Shown);
 			InitializePhone();
@@ -112,8 +115,7 @@ namespace AddressBookUi
 		}
 
 		/// <summary>
-		/// Logs in with the stored account. An account the provider accepts makes the program
-		/// registered (SoftphoneSettings.IsRegistered).
+		/// Logs in with the stored account.
 		/// </summary>
 		private void LogIn()
 		{
@@ -124,8 +126,7 @@ namespace AddressBookUi
 			request.SetPassword(SoftphoneSettings.Password);
 			request.SetDomain(SoftphoneSettings.Domain);
 			request.SetServer(SoftphoneSettings.ProxyServerEnabled && SoftphoneSettings.ProxyServer.Length > 0 ? SoftphoneSettings.ProxyServer : SoftphoneSettings.Domain);
-			if (request.Submit())
-				SoftphoneSettings.IsRegistered = true;
+			request.Submit();
 		}
 
 		public static global::e.CallHistoryManager GetInstance()

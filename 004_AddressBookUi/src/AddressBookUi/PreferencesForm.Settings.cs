@@ -249,13 +249,13 @@ namespace AddressBookUi
 				popup.StartPosition = FormStartPosition.Manual;
 				popup.ClientSize = new Size(text.PreferredWidth + 8, text.PreferredHeight + 8);
 				popup.Owner = this;
+				popup.TopMost = true;
 			}
 			popup.Location = this.UserNameBox.PointToScreen(new Point(0, this.UserNameBox.Height));
 			// Showing the pop-up takes the focus from the box, whose LostFocus closes the pop-up:
 			// it is kept only once the box has the focus back.
 			this.authSession = null;
 			popup.SetVisible(true);
-			this.Activate();
 			this.UserNameBox.Focus();
 			this.authSession = popup;
 		}

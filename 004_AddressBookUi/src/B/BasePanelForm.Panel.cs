@@ -19,8 +19,14 @@ namespace B
 		private bool attached;
 		private Point dragStart;
 
+		/// <summary>
+		/// The skinned windows have no frame: the skin's background is the whole window, and
+		/// their controls stay where the skin and the designer put them, whatever the font.
+		/// </summary>
 		public BasePanelForm()
 		{
+			this.FormBorderStyle = FormBorderStyle.None;
+			this.AutoScale = false;
 			this.VisibleChanged += new EventHandler(this.BasePanelForm_VisibleChanged);
 			this.LocationChanged += new EventHandler(this.BasePanelForm_LocationChanged);
 		}

@@ -88,6 +88,117 @@ namespace AppControls.Tests
             }
         }
 
+        class ClickTree : CheckedTreeView { public void Press(int x, int y) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); } }
+
+        [Fact]
+        public void DropDownBoxDropsItsContentAndClosesItWithAClick()
+        {
+            var box = new ClickTree { Width = 200 };
+            box.GetTreeView().Nodes.Add("One");
+            box.GetTreeView().Nodes.Add("Two");
+            using (Host(box))
+            {
+                int shown = 0, closed = 0;
+                box.ShowDropDown += (s, e) => shown++;
+                box.DropDownClosed += (s, e) => closed++;
+                box.Press(box.Width - 5, 5);           // the arrow opens the popup under the box
+                Application.DoEvents();
+                Form popup = box.GetTreeView().FindForm();
+                Assert.True(popup.Visible);
+                Assert.Equal(box.PointToScreen(new Point(0, box.Height)), popup.Location);
+                Assert.Equal(new Size(box.Width, box.DropDownHeight), popup.Size);
+                box.Press(box.Width - 5, 5);           // and a second click closes it
+                Assert.False(popup.Visible);
+                Assert.Equal(new[] { 1, 1 }, new[] { shown, closed });
+            }
+        }
+
+        [Fact]
+        public void TreeViewPanelShowsThePickedFolder()
+        {
+            var panel = new TreeViewPanel { Width = 220 };
+            using (Host(panel))
+            {
+                TreeNode desktop = panel.Tree.Nodes[0];
+                Assert.Equal("Desktop", panel.Text);
+                TreeNode computer = desktop.Nodes.Cast<TreeNode>().First(n => n.Text == "My Computer");
+                panel.Tree.SelectedNode = computer;
+                Assert.Equal("My Computer", panel.Text);
+                Assert.Equal(computer.ImageIndex, panel.SelectedIndex);
+            }
+        }
+
+        class TypingBox : TypeAheadComboBox { public void Type(char c) { OnKeyPress(new KeyPressEventArgs(c)); } }
+
+        [Fact]
+        public void TypeAheadComboBoxCompletesWhatIsTyped()
+        {
+            var box = new TypingBox();
+            box.Items.AddRange(new object[] { "First item", "Second item", "Third item" });
+            using (Host(box))
+            {
+                box.Text = "";
+                box.Type('T');
+                Assert.Equal(2, box.SelectedIndex);
+                Assert.Equal("Third item", box.Text);
+                Assert.Equal("hird item", box.SelectedText);   // the completion stays selected
+            }
+        }
+
+        class HistoryBox : HistoryComboBox { public void Enter(string text) { Text = text; OnValidated(EventArgs.Empty); } }
+
+        [Fact]
+        public void HistoryComboBoxKeepsItsHistoryInTheRegistry()
+        {
+            string category = @"Software\AppControlsTests\History" + Guid.NewGuid().ToString("N");
+            try
+            {
+                var box = new HistoryBox();
+                using (Host(box))
+                {
+                    box.Configure(Microsoft.Win32.Registry.CurrentUser, category, 10);
+                    box.Enter("alpha");
+                    box.Enter("beta");
+                    box.Enter("alpha");   // an entry used again moves to the top
+                    Assert.Equal(new object[] { "alpha", "beta" }, box.Items.Cast<object>().ToArray());
+                }
+                box.Dispose();             // the history is written when the box goes
+                var again = new HistoryBox();
+                using (Host(again))
+                {
+                    again.Configure(Microsoft.Win32.Registry.CurrentUser, category, 10);
+                    Assert.Equal(new object[] { "alpha", "beta" }, again.Items.Cast<object>().ToArray());
+                }
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\AppControlsTests", false);
+            }
+        }
+
+        class PressGrip : SizeGrip { public void Press() { OnClick(EventArgs.Empty); } }
+
+        [Fact]
+        public void ButtonComboBoxHostsItsButtonsInTheEditBox()
+        {
+            var box = new ButtonComboBox();
+            var left = new SizeGrip { Align = ButtonAlignment.Left, Text = "<" };
+            var right = new PressGrip { Align = ButtonAlignment.Right, Text = ">" };
+            box.IntegratedToolBar.Add(left);
+            box.IntegratedToolBar.Add(right);
+            using (Host(box))
+            {
+                Assert.NotNull(left.Parent);
+                Assert.Same(left.Parent, right.Parent);       // both sit in the edit child
+                Assert.NotSame(box, left.Parent);
+                Assert.True(left.Left < right.Left);
+                int clicks = 0;
+                right.Click += (s, e) => clicks++;
+                right.Press();
+                Assert.Equal(1, clicks);
+            }
+        }
+
         [Fact]
         public void DropDownHostShowsItsContentUnderTheOwnerAndClosesWhenAnItemIsChosen()
         {

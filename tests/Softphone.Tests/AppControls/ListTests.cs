@@ -162,3 +162,43 @@ namespace AppControls.Tests
         }
     }
 }
+
+namespace AppControls.Tests
+{
+    public class FolderTreeTests
+    {
+        [Fact]
+        public void ShellTreeViewBrowsesTheFoldersOfThisMachine()
+        {
+            string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "foldertree-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "beta"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(root, "alpha", "inner"));
+            try
+            {
+                var tree = new ShellTreeView { Size = new Size(250, 200) };
+                using (var f = new Form { ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Location = new Point(40, 40) })
+                {
+                    f.Controls.Add(tree);
+                    f.Show();
+                    Application.DoEvents();
+                    // the tree starts at the desktop: My Computer and Home under it
+                    Assert.Contains("My Computer", tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+
+                    tree.PopulateFromPath(root, true);
+                    TreeNode top = tree.Nodes[0];
+                    Assert.Equal(new[] { "alpha", "beta" }, top.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+                    TreeNode alpha = top.Nodes[0];
+                    alpha.Expand();   // reads the folder's children
+                    Assert.Equal(new[] { "inner" }, alpha.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+                    TreeNode beta = top.Nodes[1];
+                    beta.Expand();    // an empty folder loses its expand button
+                    Assert.Empty(beta.Nodes);
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(root, true);
+            }
+        }
+    }
+}

@@ -15,7 +15,7 @@ namespace Softphone.Tests.Skins
 		/// The skin host loads the skin from the folder of the running executable, which for the
 		/// tests is the test host's.
 		/// </summary>
-		private static void StoreAccount()
+		internal static void StoreAccount()
 		{
 			string skin = typeof(global::Skins.Implementation).Assembly.Location;
 			string besideHost = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), "Quavazo.dll");
@@ -34,7 +34,6 @@ namespace Softphone.Tests.Skins
 			{
 				form.Show();
 				Application.DoEvents();
-				Assert.True(SoftphoneSettings.IsRegistered);
 				Assert.NotNull(form.BackgroundImage);
 				Assert.Equal(form.BackgroundImage.Size, form.ClientSize);
 

@@ -1,0 +1,26 @@
+// Enums and delegates of the navigation host, its stacks and their panes (NavigationHost,
+// NavigationStack, NavigationPane; gaps/002_App-group-B.md §2a/§2b).
+namespace App.Controls
+{
+    /// <summary>How a NavigationStack fits its panes: None shares its height among them, Auto
+    /// stacks them at their own heights and scrolls.</summary>
+    public enum ScrollMode { None, Auto }
+
+    /// <summary>Border of a NavigationStack; with None a pane resize moves only the pane above.</summary>
+    public enum BorderStyle2 { None, FixedSingle }
+
+    /// <summary>NavigationStack property that changed.</summary>
+    public enum NavigationPanelProperty
+    {
+        TitleColor, BorderStyle, PanelTitle, ShowHeader, ScrollMode, Description, Expanded, ItemIndex, Spacing,
+    }
+
+    /// <summary>NavigationPane property that changed.</summary>
+    public enum NavigationSubPanelProperty
+    {
+        SelectedIndex, BackgroundGradient, TitleForeColor, TitleHeight, SplitterHeight, SplitterColor, TitleText,
+        BorderTopColor, BorderBottomColor, TitleGradient, IsTitleShown, Expanded, MinimumHeight,
+    }
+
+    public delegate void PanelChangedHandler(NavigationStack sender, NavigationPanelProperty property);
+}
