@@ -63,9 +63,13 @@ static class ListDemos
     public static void Wire(Control c, Label status)
     {
         string name = c.GetType().Name;
-        // These fill their own list when shown with none.
-        if (c is ColorComboBox || c is FontComboBox || c is DriveComboBox)
+        // These fill their own list (when shown with none, or, the font list, when made): the
+        // sample entries go again.
+        if (c is ColorComboBox || c is DriveComboBox)
             ((ComboBox)c).Items.Clear();
+        if (c is FontComboBox fonts)
+            foreach (var sample in fonts.Items.Cast<object>().Where(i => i is string).ToList())
+                fonts.Items.Remove(sample);
         if (c is ColorListBox colors)
         {
             colors.Items.Clear();

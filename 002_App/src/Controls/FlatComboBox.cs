@@ -147,8 +147,10 @@ namespace App.Controls {
         protected override void OnPaint(PaintEventArgs pe) {
 			base.OnPaint (pe);
 
-			// In DropDown style the edit child paints itself, so owner painting stops here.
-			if (base.DropDownStyle == ComboBoxStyle.DropDown) {
+			// In DropDown style the edit child paints itself, so owner painting stops here. A
+			// combo box that paints its own window (no UserPaint) gets no paint event from the
+			// native control; where the toolkit raises one anyway, the item it drew is kept.
+			if (base.DropDownStyle == ComboBoxStyle.DropDown || !GetStyle(ControlStyles.UserPaint)) {
 				return;
 			}
 

@@ -24,3 +24,15 @@ namespace App.Controls
 
     public delegate void PanelChangedHandler(NavigationStack sender, NavigationPanelProperty property);
 }
+
+namespace App.Controls
+{
+    /// <summary>What a NavigationBar shows of the chosen list entry: the whole item or one of its
+    /// sub-items.</summary>
+    public enum SelectionMode2 { Item, SubItem }
+
+    /// <summary>NavigationBar property that changed.</summary>
+    public enum NavigationProperty { Mode, SelectedIndex }
+
+    public delegate void SelectionChangedHandler(NavigationBar sender, NavigationProperty property);
+}

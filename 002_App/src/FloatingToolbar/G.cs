@@ -135,8 +135,9 @@ namespace FloatingToolbar
 			strip.C().dar(this);
 			strip.Controls.Remove(this);
 			strip.Invalidate();
-			ToolbarHost host = this.iu;
-			if (host == null || host.IsDisposed) host = new ToolbarHost(this);
+			// Each float gets a new window; the one the toolbar last floated in goes.
+			if (this.iu != null) this.iu.Dispose();
+			ToolbarHost host = new ToolbarHost(this);
 			host.ShowToolbar(this, this.style);
 			d container = this.Parent as d;
 			if (container != null) container.BeginCaptionDrag();
@@ -243,6 +244,8 @@ namespace FloatingToolbar
 				Rectangle r = this.GetButtonBounds(index);
 				MenuContainer menu = new MenuContainer(entry.Items);
 				menu.Show(this, new Point(r.Left, r.Bottom));
+				this.hot = -1;
+				this.Invalidate();
 				return;
 			}
 			this.RunEntry(entry);

@@ -176,6 +176,9 @@ namespace FloatingToolbar
 			base.ClientSize = new Size(width + padding * 2, toolbar.Height + captionHeight + borderWidth * 2 + num + adjust);
 			// The window is placed topmost, just under the cursor, without taking focus.
 			GdiNative.A(base.Handle, (IntPtr)(-1), point.X - cursorOffset, point.Y - cursorOffset, 0, 0, SetWindowPosFlags.NoActivate);
+			// The window was created without WS_VISIBLE while Visible already reads true; Mono
+			// shows it only on a change of Visible.
+			base.Visible = false;
 			base.Visible = true;
 			Cursor = Cursors.Default;
 			dragging = true;
@@ -196,6 +199,7 @@ namespace FloatingToolbar
 			container.Controls.Add(toolbar);
 			base.Controls.Add(container);
 			GdiNative.A(base.Handle, (IntPtr)(-1), rc.Left, rc.Top, rc.Width, rc.Height, (SetWindowPosFlags)0);
+			base.Visible = false;
 			base.Visible = visible;
 			Cursor = Cursors.Default;
 			dragging = true;

@@ -27,6 +27,7 @@ namespace FloatingToolbar
 		private bool floating;
 		private ArrowStyle style = ArrowStyle.Default;
 		private bool captionDrag;
+		private bool checking;
 		private Point grab;
 
 		public d()
@@ -214,8 +215,12 @@ namespace FloatingToolbar
 			}
 			Point mouse = Control.MousePosition;
 			host.Location = new Point(mouse.X - this.grab.X, mouse.Y - this.grab.Y);
-			// What WM_MOVING does on Windows: over a strip the toolbar docks there.
-			host.CheckDock();
+			// What WM_MOVING does on Windows: over a strip the toolbar docks there. Docking runs
+			// the message loop (DoEvents), which may bring the next move here meanwhile.
+			if (this.checking) return;
+			this.checking = true;
+			try { host.CheckDock(); }
+			finally { this.checking = false; }
 			if (!host.Visible) this.EndCaptionDrag();
 		}
 

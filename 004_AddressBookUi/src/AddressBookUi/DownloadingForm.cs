@@ -22,7 +22,7 @@ namespace AddressBookUi
 			// Clips the window to the bitmap's shape, so only the picture shows; with no image the
 			// form stays rectangular.
 			if( regionPictureBox1.Image != null)
-			   this.Region = RegionHelper.FromBitmap((Bitmap)regionPictureBox1.Image, 0);
+			   this.Region = SkinnedControls.BitmapTools.RegionFromAlphaValue((Bitmap)regionPictureBox1.Image, 0);
 		}
 
 		/// <summary>

@@ -448,7 +448,7 @@ namespace AddressBookUi
             this.alphaPicture.DoubleClick += new EventHandler(this.AlphaPicture_DoubleClick);
             this.colorsPicture.BorderStyle = BorderStyle.FixedSingle;
             this.colorsPicture.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.colorsPicture.Image = ColorsImage(resources);
+            this.colorsPicture.Image = (Image)resources.GetObject("pBoxColors.Image");
             this.colorsPicture.Location = new Point(56, 304);
             this.colorsPicture.Name = "pBoxColors";
             this.colorsPicture.Size = new Size(242, 27);

@@ -460,9 +460,11 @@ namespace AutoUpdate
             long fileLenght = 0;
             bool successFirstDownload = false;
             UpdateProgressForm downloadProcess = new UpdateProgressForm();            
+            ProgressSplash downloadSplash = new ProgressSplash();
             try
             {
                downloadProcess.Show();
+               downloadSplash.Start();
 
                for (int versionToDownload = DpiHelper.GetUpdateVersionNumber() + 1; versionToDownload <= currentVersionNumber; versionToDownload++)
                {
@@ -686,6 +688,7 @@ namespace AutoUpdate
                      downloadProcess.Dispose();
                      downloadProcess.Close();
                   }  
+               downloadSplash.Stop();
             }               
          }
          finally

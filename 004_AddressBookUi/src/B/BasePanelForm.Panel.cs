@@ -89,6 +89,7 @@ namespace B
 				{
 					Point location = this.Owner.Location;
 					location.Offset(attachOffset.X, attachOffset.Y);
+					Console.WriteLine("DBG reattach " + Name + " " + Location + " -> " + location);
 					if (this.Location != location)
 						this.Location = location;
 				}
@@ -119,6 +120,7 @@ namespace B
 			if (this.Visible && this.Owner != null)
 			{
 				attachOffset = new Point(this.Left - this.Owner.Left, this.Top - this.Owner.Top);
+				Console.WriteLine("DBG attach " + Name + " " + Location + " owner " + Owner.Location + "\n" + Environment.StackTrace);
 				attached = true;
 			}
 		}
@@ -184,6 +186,7 @@ namespace B
 
 		private void BasePanelForm_LocationChanged(object sender, EventArgs e)
 		{
+			Console.WriteLine("DBG moved " + Name + " " + Location + " " + DateTime.Now.ToString("ss.fff") + (Location.X < 100 ? Environment.StackTrace : ""));
 			OnLocationChanged(e);
 		}
 

@@ -43,8 +43,7 @@ namespace Softphone.Tests.Preferences
 			SoftphoneSettings.AuthorizationUsername = "alice";
 			SoftphoneSettings.Password = "secret";
 			SoftphoneSettings.Domain = "127.0.0.1";
-			// As the main window's log-in with this account makes it (the skin is read from the
-			// program's folder only then).
+			// As the main window does: the program runs installed, its skin beside it.
 			SoftphoneSettings.IsRegistered = true;
 			transparency = SoftphoneSettings.Transparency;
 			alwaysOnTop = SoftphoneSettings.AlwaysOnTop;
@@ -89,9 +88,13 @@ namespace Softphone.Tests.Preferences
 				Assert.Equal("alice", form.UserNameBox.Text);
 				Field<NumericUpDown>(form, "holdInJitterUpDown").Value = 180;
 				form.AlwaysOnTopCheck.Checked = true;
+				form.UserNameBox.Text = "bob";
+				form.PasswordBox.Text = "secret2";
 				Field<Button>(form, "okButton").PerformClick();
 			});
 			Assert.True(shown);
+			Assert.Equal("bob", SoftphoneSettings.AuthorizationUsername);
+			Assert.Equal("secret2", SoftphoneSettings.Password);
 			Assert.Equal(180, SoftphoneSettings.HoldInJitterBufferInMilliseconds);
 			Assert.True(SoftphoneSettings.AlwaysOnTop);
 			Assert.True(main.TopMost);
@@ -159,8 +162,9 @@ namespace Softphone.Tests.Preferences
 		}
 
 		[Fact]
-		public void TransparencySliderFadesTheMainWindowWhileItMoves()
+		public void TransparencySliderFadesTheMainWindowWhileItMovesAndCancelUndoesIt()
 		{
+			SoftphoneSettings.Transparency = 10;
 			OpenFromMainWindow(delegate(PreferencesForm form)
 			{
 				Field<TrackBar>(form, "transparencyTrackBar").Value = 30;
@@ -168,6 +172,8 @@ namespace Softphone.Tests.Preferences
 				Assert.Equal(0.7, main.Opacity, 2);
 				Field<Button>(form, "cancelButton").PerformClick();
 			});
+			Assert.Equal(0.9, main.Opacity, 2);
+			Assert.Equal(10, SoftphoneSettings.Transparency);
 		}
 
 		[Fact]
