@@ -66,6 +66,18 @@ static class Demos
             nav.SelectedIndexChanged += (s, e) => Say(status, "NavigationHost: showing \"" + nav.SelectedStack.PanelTitle + "\"");
             nav.VisibleButtonsChanged += (s, e) => Say(status, "NavigationHost: " + nav.VisibleButtons + " large buttons");
         }
+        if (c is NavigationBar navBar)
+        {
+            foreach (var r in new[] { "Inbox|12 unread", "Sent Items|3 today", "Drafts|1 draft" })
+            {
+                var parts = r.Split('|');
+                var item = new ListItem(parts[0]);
+                item.SubItems.Add(parts[1]);
+                navBar.ListBox.Items.Add(item);
+            }
+            navBar.SelectionChanged += (s, p) => Say(status, "NavigationBar: " + p + " -> \"" + navBar.Text + "\"");
+            navBar.ListBox.SelectedIndexChanged += (s, e) => Say(status, "NavigationBar: showing \"" + navBar.Text + "\"");
+        }
         if (c is FloatingToolbar.d strip)
         {
             strip.Width = 460;

@@ -928,7 +928,7 @@ namespace AddressBookUi
             // 
             // btnImport
             // 
-            this.btnImport.Location = new System.Drawing.Point(242, 548);
+            this.btnImport.Location = new System.Drawing.Point(244, 550);
             this.btnImport.Name = "btnImport";
             this.btnImport.TabIndex = 77;
             this.btnImport.Text = "Import CSV";
@@ -990,7 +990,7 @@ namespace AddressBookUi
             this.pnlContacts.Controls.Add(this.label8);
             this.pnlContacts.Controls.Add(this.btnAdd);
             this.pnlContacts.Controls.Add(this.label9);
-            this.pnlContacts.Controls.Add(this.btnImport);
+            this.Controls.Add(this.btnImport);
             this.pnlContacts.Controls.Add(this.lvAddressBook);
             this.pnlContacts.Controls.Add(this.btnRemove);
             this.pnlContacts.Controls.Add(this.lblStatus);
@@ -1690,9 +1690,10 @@ namespace AddressBookUi
 			try
 			{
 				CsvReader csv = new CsvReader();
-				// The return value of Read decides which panel is shown. When it is false, the
-				// mapping panel is built. Otherwise the contact panel stays in view.
-				bool b = csv.Read("C:\\CSV\\Outlook2000x.csv");
+				// A file with headers builds the mapping panel on the first press. Pressed again
+				// while the map is shown, the records are imported through it (ImportMapped) and the
+				// contact panel comes back, as it does for a file with no header line.
+				bool b = csv.Read("C:\\CSV\\Outlook2000x.csv") || ImportMapped(csv);
 				if(!b)
 				{
 					// The mapping panel is moved over the contact panel's position, so the two
@@ -1742,11 +1743,12 @@ namespace AddressBookUi
 
 							Y += 22;
 
-							// Every combo box is bound to the same CSVIn table taken from ds.
+							// Every combo box is bound to the CSVIn table taken from ds, each through a
+							// view of its own, so that each box keeps its own choice.
 							DataSet dseee       = CSVHeader(csv.CSVFields);
 							if(dseee.Tables["CSVIn"].Rows.Count != 0)
 							{
-								cboHeader.DataSource        = dseee.Tables["CSVIn"];
+								cboHeader.DataSource        = new DataView(dseee.Tables["CSVIn"]);
 								cboHeader.DisplayMember     = "Header";
 								cboHeader.ValueMember       = "HeaderValue";
 							}
@@ -1774,7 +1776,7 @@ namespace AddressBookUi
 							DataSet dseee       = CSVHeader(csv.CSVFields);
 							if(dseee.Tables["CSVIn"].Rows.Count != 0)
 							{
-								cboHeader.DataSource        = dseee.Tables["CSVIn"];
+								cboHeader.DataSource        = new DataView(dseee.Tables["CSVIn"]);
 								cboHeader.DisplayMember     = "Header";
 								cboHeader.ValueMember       = "HeaderValue";
 							}

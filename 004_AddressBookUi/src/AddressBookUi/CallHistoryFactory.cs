@@ -120,7 +120,10 @@ namespace AddressBookUi
 		private void LogIn()
 		{
 			if (SoftphoneSettings.AuthorizationUsername.Length == 0)
+			{
+				lblStatus.Text = Localizer.Translate("LoginUnknown");
 				return;
+			}
 			LoginRequest request = new LoginRequest();
 			request.SetUserName(SoftphoneSettings.AuthorizationUsername);
 			request.SetPassword(SoftphoneSettings.Password);

@@ -43,6 +43,9 @@ namespace AddressBookUi
             downloadingForm.TopMost = true;
 			downloadingForm.Show();
 			downloadingForm.Refresh();
+			// Mono paints a window from its queued messages (Windows paints in Refresh): they are
+			// handled once here, as this thread has no message loop.
+			Application.DoEvents();
 			isShown =true;
 			// Blocks this thread until Stop signals; only this thread touches the form, so it is
 			// also the one that closes it.

@@ -89,7 +89,6 @@ namespace B
 				{
 					Point location = this.Owner.Location;
 					location.Offset(attachOffset.X, attachOffset.Y);
-					Console.WriteLine("DBG reattach " + Name + " " + Location + " -> " + location);
 					if (this.Location != location)
 						this.Location = location;
 				}
@@ -120,7 +119,6 @@ namespace B
 			if (this.Visible && this.Owner != null)
 			{
 				attachOffset = new Point(this.Left - this.Owner.Left, this.Top - this.Owner.Top);
-				Console.WriteLine("DBG attach " + Name + " " + Location + " owner " + Owner.Location + "\n" + Environment.StackTrace);
 				attached = true;
 			}
 		}
@@ -186,7 +184,6 @@ namespace B
 
 		private void BasePanelForm_LocationChanged(object sender, EventArgs e)
 		{
-			Console.WriteLine("DBG moved " + Name + " " + Location + " " + DateTime.Now.ToString("ss.fff") + (Location.X < 100 ? Environment.StackTrace : ""));
 			OnLocationChanged(e);
 		}
 

@@ -1,6 +1,7 @@
 // Issue 19: the navigation pane (NavigationHost with NavigationStacks of NavigationSubPanels): a
 // click on a stack's button shows that stack and lays out its panes, and dragging the splitter
-// trades large buttons for room of the stack.
+// trades large buttons for room of the stack. The NavigationBar drop-down shows the entry chosen in
+// its list, whole or one column of it.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -67,6 +68,42 @@ namespace AppControls.Tests
                 Assert.True(contacts.Width < host.Width / 2);
                 host.Press(new Point(contacts.X + contacts.Width / 2, contacts.Y + contacts.Height / 2));
                 Assert.Equal(2, host.SelectedIndex);
+            }
+        }
+    
+        class DropBar : NavigationBar
+        {
+            public void Drop() { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, Width - 5, 5, 0)); }
+        }
+
+        [Fact]
+        public void NavigationBarShowsTheChosenEntry()
+        {
+            using (var form = new Form())
+            {
+                var bar = new DropBar();
+                foreach (var r in new[] { "Inbox|12 unread", "Sent Items|3 today" })
+                {
+                    var parts = r.Split('|');
+                    var item = new ListItem(parts[0]);
+                    item.SubItems.Add(parts[1]);
+                    bar.ListBox.Items.Add(item);
+                }
+                var changes = new System.Collections.Generic.List<NavigationProperty>();
+                bar.SelectionChanged += (s, p) => changes.Add(p);
+                form.Controls.Add(bar);
+                form.Show();
+                bar.Drop();
+                Application.DoEvents();
+                var keyDown = typeof(Control).GetMethod("OnKeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                keyDown.Invoke(bar.ListBox, new object[] { new KeyEventArgs(Keys.Down) });
+                Assert.Equal("Inbox", bar.Text);
+
+                bar.Mode = SelectionMode2.SubItem;
+                Assert.Equal(NavigationProperty.Mode, Assert.Single(changes));
+                keyDown.Invoke(bar.ListBox, new object[] { new KeyEventArgs(Keys.Down) });
+                Assert.Equal("3 today", bar.Text);
+                bar.Drop();
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using Microsoft.VisualBasic.FileIO;
 
 namespace Softphone.AddressBookServices
@@ -11,6 +12,7 @@ namespace Softphone.AddressBookServices
 	{
 		private string[] csvFields;
 		private object[,] mapArray;
+		private string[][] csvRows;
 
 		/// <summary>
 		/// The column headers of the file read, in file order.
@@ -18,6 +20,15 @@ namespace Softphone.AddressBookServices
 		public string[] CSVFields
 		{
 			get { return csvFields; }
+		}
+
+		/// <summary>
+		/// The records under the header line of the file read, each with its fields in file
+		/// order.
+		/// </summary>
+		public string[][] CSVRows
+		{
+			get { return csvRows; }
 		}
 
 		/// <summary>
@@ -32,18 +43,22 @@ namespace Softphone.AddressBookServices
 		}
 
 		/// <summary>
-		/// Reads the headers of the CSV file at path (quoted fields allowed). Returns true when
-		/// the file has no header line, so there is nothing to map; false when CSVFields holds
-		/// the headers. A missing file throws.
+		/// Reads the headers and the records of the CSV file at path (quoted fields allowed).
+		/// Returns true when the file has no header line, so there is nothing to map; false when
+		/// CSVFields holds the headers. A missing file throws.
 		/// </summary>
 		public bool Read(string path)
 		{
+			ArrayList rows = new ArrayList();
 			using (TextFieldParser parser = new TextFieldParser(path))
 			{
 				parser.SetDelimiters(",");
 				parser.HasFieldsEnclosedInQuotes = true;
 				csvFields = parser.ReadFields();
+				while (!parser.EndOfData)
+					rows.Add(parser.ReadFields());
 			}
+			csvRows = (string[][])rows.ToArray(typeof(string[]));
 			return csvFields == null;
 		}
 
