@@ -154,6 +154,17 @@ static class ListDemos
         if (c is ImageComboBox images)
             images.ImageList = Swatches();
 
+        // The bare drop-down box holds whatever its subclasses give its popup; here a list.
+        if (c.GetType() == typeof(DropDownBox))
+        {
+            var content = new ListBox { IntegralHeight = false };
+            content.Items.AddRange(new object[] { "Red", "Green", "Blue" });
+            content.SelectedIndexChanged += (s, e) => { c.Text = (string)content.SelectedItem; status.Text = name + ": picked " + c.Text; };
+            var popup = typeof(DropDownBox).GetField("dropDownHost", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c);
+            popup.GetType().GetMethod("SetContent").Invoke(popup, new object[] { content });
+            ((DropDownBox)c).DropDownHeight = 90;
+        }
+
         if (c is ComboBox combo)
             combo.SelectedIndexChanged += (s, e) => status.Text = name + ": picked " + combo.SelectedIndex + " \"" + combo.Text + "\"";
         if (c is CheckComboBox check)

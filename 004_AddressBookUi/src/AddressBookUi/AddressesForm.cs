@@ -94,7 +94,7 @@ namespace AddressBookUi
 		private System.Windows.Forms.Label NewLabel(string name, int row){
 			System.Windows.Forms.Label label = new System.Windows.Forms.Label();
 			label.BackColor = System.Drawing.Color.Transparent;
-			label.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			label.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
 			label.Location = new System.Drawing.Point(6, 16 + row * 20);
 			label.Name = name;
 			label.Size = new System.Drawing.Size(96, 16);
