@@ -47,17 +47,26 @@ static class InputDemos
         }
         else if (c is FlatDomainUpDown domain)
             domain.SelectedItemChanged += (s, e) => status.Text = name + ": " + domain.Text;
+        if (c is DatePicker date)
+        {
+            date.TextVisible = true; // its segment box: the arrows step the part under the caret
+            date.DateChanged += (s, e) => status.Text = name + ": DateChanged " + date.Text;
+            var formats = new ContextMenu();
+            foreach (DateDisplayStyle style in Enum.GetValues(typeof(DateDisplayStyle)))
+                formats.MenuItems.Add(style.ToString(), (s, e) => date.DisplayFormat = style);
+            date.ContextMenu = formats; // right-click the arrow: long/short date or time
+        }
         if (c is IpAddressBox ip)
             ip.AddAddressChanged((s, e) => status.Text = name + ": AddressChanged " + e.Field + " " + ip.GetAddressText().Replace(" ", ""));
         if (c is BorderedNumericUpDown number)
             number.ValueChanged += (s, e) => status.Text = name + ": Value " + number.Value;
         // A text or number box with buttons in it: one button at each side, each reporting its click.
-        ButtonCollection buttons = c is ButtonTextBox bt ? bt.RightButtons : c is TabStrip ts ? ts.Buttons : null;
+        ButtonCollection buttons = c is ButtonTextBox bt ? bt.RightButtons : c is TabStrip ts ? ts.Buttons : c is ButtonStrip strip ? strip.Buttons : null;
         if (buttons != null)
             foreach (var side in new[] { ButtonAlignment.Left, ButtonAlignment.Right })
             {
-                var b = new SizeGrip { StockImage = GripCursor.Resize, Layout = side, Size = new Size(16, 16) };
-                b.Click += (s, e) => status.Text = name + ": " + side + " button clicked";
+                var b = new SizeGrip { StockImage = GripCursor.Resize, Layout = side, Alignment = side, Size = new Size(16, 16) };
+                b.Click += (s, e) => status.Text = name + ": " + (side == ButtonAlignment.Left ? "Left" : "Right") + " button clicked";
                 buttons.Add(b);
             }
         if (c is StyledTextBox text && !(c is IpAddressBox))

@@ -90,6 +90,22 @@ namespace App.Controls {
       if(editBox != null)
         UpdateButtonPostion();
     }
+
+    // Mono's up-down lays its edit child under the spin buttons; the native one ends it where
+    // they start, and the right-hand buttons are placed from the edit's right edge.
+    protected override void OnLayout(LayoutEventArgs e) {
+      base.OnLayout(e);
+      Control edit = null, spin = null;
+      foreach(Control child in Controls) {
+        if(child is TextBoxBase) edit = child;
+        else if(!(child is SizeGrip)) spin = child;
+      }
+      if(edit != null && spin != null && spin.Left > edit.Left && edit.Right > spin.Left) {
+        edit.Width = spin.Left - edit.Left;
+        if(editBox != null)
+          UpdateButtonPostion();
+      }
+    }
     #endregion  
 
     #region 属于OnPropertyChanged的情况
@@ -284,7 +300,7 @@ namespace App.Controls {
       }
     }
 
-    private void OnButtonPropertyChange(SizeGrip buttonEx, ButtonExProperty property) {
+    private void OnButtonPropertyChange(ImageButton buttonEx, ButtonExProperty property) {
       // Only an alignment change alters layout; other button property changes are ignored here.
       if(property == ButtonExProperty.Alignment)
         UpdateButtonPostion();

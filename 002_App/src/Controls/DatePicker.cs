@@ -157,8 +157,8 @@ namespace App.Controls
                 // given only dates inside MinDate and MaxDate.
                 EnsureValidDate();
 
-                monthCalendar.SelectionStart = dateTimeValue;
-                monthCalendar.SelectionEnd   = dateTimeValue;
+                // The day alone is selected, and the calendar turns to its month.
+                monthCalendar.SetSelectionRange(new SelectionRange(dateTimeValue.Date, dateTimeValue.Date));
 
                 // The 2 extra pixels leave room for the 1-pixel drop-down border on each side; a
                 // 227x162 calendar gives a 229x164 drop-down.

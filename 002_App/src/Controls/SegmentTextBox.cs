@@ -151,6 +151,11 @@ namespace App.Controls
             case Keys.Up :
             case Keys.Down :
                break;
+            // Alt with Up or Down opens the drop-down (OnKeyDown); Mono's container would take it
+            // as focus navigation first.
+            case Keys.Alt | Keys.Up :
+            case Keys.Alt | Keys.Down :
+               break;
 
             default :
                isInput = base.IsInputKey (keyData);
@@ -841,6 +846,8 @@ namespace App.Controls
             {
                i3 = text.IndexOf (designator1, i2);
             }
+            // A 24-hour time has no designator: the seconds run to the end of the text.
+            if (i3 == -1) i3 = text.Length + 1;
 
             if (off >= 0 && off <= i1)
             {
@@ -866,6 +873,7 @@ namespace App.Controls
             {
                i3 = text.IndexOf (designator1, i1 + 1);
             }
+            if (i3 == -1) i3 = text.Length + 1;
 
             if (off >= 0 && off <= i1)
             {

@@ -1,7 +1,10 @@
 // A small self-painted button of the ImageButton kind: the side buttons of DropDownBox and the
 // button combo boxes (their layout calls it by obfuscated names: a() is the alignment, dpe()
 // ClearState, B(bool) Hot, C(bool) AutoTrack, ahf UseThemes, a(bool) Flat) and the sizing grip
-// of PopupForm (CursorKind, IsSelected, a(ArrowStyle)).
+// of PopupForm (CursorKind, IsSelected, a(ArrowStyle)). ButtonStrip lays its buttons out with the
+// steps ButtonTextBox takes on an ImageButton, under other names: UpdateButtonExSatus() is
+// DisableSelectable(), ShowFrame FocusRingThick, EnableBorder AllowResize, IsComboBoxButton
+// forceDimmed, ShowBorder DrawBorder.
 using System.ComponentModel;
 using System.Windows.Forms;
 
@@ -85,5 +88,17 @@ namespace App.Controls
         public event ButtonChangedHandler ButtonChanged { add { PropertyChanged += value; } remove { PropertyChanged -= value; } }
         public void a(ButtonChangedHandler handler) { PropertyChanged += handler; }
         public void B(ButtonChangedHandler handler) { PropertyChanged -= handler; }
+        public event ButtonChangedHandler OnButtonExPropertyChange { add { PropertyChanged += value; } remove { PropertyChanged -= value; } }
+
+        /// <summary>The button no longer takes the focus (it sits in its owner's edit box).</summary>
+        public void UpdateButtonExSatus() { DisableSelectable(); }
+        /// <summary>FocusRingThick.</summary>
+        public bool ShowFrame { get { return FocusRingThick; } set { FocusRingThick = value; } }
+        /// <summary>AllowResize: the owner opens it while it sets the button's bounds.</summary>
+        public bool EnableBorder { get { return AllowResize; } set { AllowResize = value; } }
+        /// <summary>The image is drawn dimmed when disabled, whatever the RenderMode.</summary>
+        public bool IsComboBoxButton { get { return forceDimmed; } set { forceDimmed = value; } }
+        /// <summary>DrawBorder.</summary>
+        public bool ShowBorder { get { return DrawBorder; } set { DrawBorder = value; } }
     }
 }

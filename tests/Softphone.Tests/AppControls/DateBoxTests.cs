@@ -1,0 +1,131 @@
+// Issues 14 and 15: the date picker (its calendar drop-down and its segment text box) and the
+// button strip, fed the mouse and keys the way a user gives them.
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using App.Controls;
+using Xunit;
+
+namespace AppControls.Tests
+{
+    public class DateBoxTests
+    {
+        const int WM_KEYDOWN = 0x100, WM_KEYUP = 0x101, WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202;
+
+        static void Post(Control c, int msg, int wParam, int lParam = 0)
+        {
+            Type xplat = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
+            Type m = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
+            MethodInfo post = xplat.GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
+                .First(x => x.Name == "PostMessage" && x.GetParameters().Length == 4 && x.GetParameters()[1].ParameterType == m);
+            post.Invoke(null, new object[] { c.Handle, Enum.ToObject(m, msg), (IntPtr)wParam, (IntPtr)lParam });
+            Application.DoEvents();
+        }
+
+        static Form Show(Control c)
+        {
+            var form = new Form { ClientSize = new Size(300, 80), ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Location = new Point(40, 40) };
+            form.Controls.Add(c);
+            form.Show();
+            form.Activate();
+            Application.DoEvents();
+            return form;
+        }
+
+        static void Key(Control c, Keys key)
+        {
+            Post(c, WM_KEYDOWN, (int)key);
+            Post(c, WM_KEYUP, (int)key);
+        }
+
+        [Fact]
+        public void DatePickedInTheDroppedCalendarBecomesTheCaption()
+        {
+            var picker = new DatePicker { Width = 220, TextVisible = true, SelectedDate = new DateTime(2024, 3, 5, 14, 30, 0) };
+            using (Form form = Show(picker))
+            {
+                Control box = picker.Controls.OfType<TextBox>().Single();
+                box.Focus();
+                Key(box, Keys.F4);                                  // F4 drops the calendar
+                MonthCalendarView calendar = picker.Calendar;
+                Assert.True(calendar.Visible && calendar.FindForm().Visible);
+                Assert.Equal(new DateTime(2024, 3, 5), calendar.SelectionStart);
+                using (var b = new Bitmap(calendar.Width, calendar.Height)) calendar.DrawToBitmap(b, calendar.ClientRectangle);
+                Point cell = Point.Empty;
+                for (int y = 0; y < calendar.Height && cell.IsEmpty; y += 2)
+                    for (int x = 0; x < calendar.Width && cell.IsEmpty; x += 2)
+                    {
+                        CalendarHit hit = calendar.HitTest(x, y);
+                        if (hit.HitArea == HitArea2.Date && hit.Date == new DateTime(2024, 3, 20)) cell = new Point(x + 3, y + 3);
+                    }
+                Post(calendar, WM_LBUTTONDOWN, 1, cell.Y << 16 | cell.X);
+                Post(calendar, WM_LBUTTONUP, 0, cell.Y << 16 | cell.X);
+                Assert.Equal(new DateTime(2024, 3, 20, 14, 30, 0), picker.SelectedDate);   // the time is kept
+                Assert.Equal(picker.SelectedDate.ToLongDateString(), picker.Text);
+                Key(calendar, Keys.Right);                          // and the keyboard moves on a day
+                Key(calendar, Keys.Enter);                          // Enter closes the calendar
+                Assert.Equal(new DateTime(2024, 3, 21), picker.SelectedDate.Date);
+                Assert.Equal(picker.SelectedDate.ToLongDateString(), box.Text);
+                Assert.False(calendar.FindForm().Visible);
+            }
+        }
+
+        [Fact]
+        public void SegmentBoxStepsTheDateAndTimePartUnderTheCaret()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                var picker = new DatePicker { Width = 220, TextVisible = true, SelectedDate = new DateTime(2024, 1, 31, 9, 15, 59) };
+                using (Form form = Show(picker))
+                {
+                    TextBox box = picker.Controls.OfType<TextBox>().Single();
+                    box.Focus();
+                    box.Select(box.Text.IndexOf("January") + 2, 0);
+                    Key(box, Keys.Up);                              // the month: 31 January -> 29 February
+                    Assert.Equal(new DateTime(2024, 2, 29, 9, 15, 59), picker.SelectedDate);
+                    Key(box, Keys.Right);                           // on to the year
+                    Key(box, Keys.Up);
+                    Assert.Equal(new DateTime(2025, 2, 28, 9, 15, 59), picker.SelectedDate);
+                    Assert.Equal("Friday, 28 February 2025", box.Text);
+                    picker.DisplayFormat = DateDisplayStyle.LongTime;
+                    box.Select(box.Text.LastIndexOf(':') + 1, 0);
+                    Key(box, Keys.Up);                              // the seconds of a 24-hour time wrap
+                    Assert.Equal(new DateTime(2025, 2, 28, 9, 15, 0), picker.SelectedDate);
+                    Key(box, Keys.Right);                           // past the last part: the hours
+                    Key(box, Keys.Down);
+                    Assert.Equal("08:15:00", box.Text);
+                }
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void ButtonStripHostsItsButtonsInTheEditBoxAndTheyRaiseTheirClicks()
+        {
+            var strip = new ButtonStrip { Width = 200 };
+            strip.Items.AddRange(new object[] { "One", "Two" });
+            var left = new SizeGrip { Alignment = ButtonAlignment.Left };
+            var right = new SizeGrip { Alignment = ButtonAlignment.Right };
+            strip.Buttons.Add(left);
+            strip.Buttons.Add(right);
+            using (Form form = Show(strip))
+            {
+                TextBox edit = strip.Controls.OfType<TextBox>().Single();
+                Control spinner = strip.Controls.Cast<Control>().First(c => !(c is TextBoxBase));
+                Assert.Same(edit, left.Parent);                 // both sit in the edit box
+                Assert.Same(edit, right.Parent);
+                Assert.True(left.Right <= right.Left);
+                Assert.True(edit.Left + right.Right <= spinner.Left, "right button " + right.Bounds + " spinner " + spinner.Bounds);
+                int clicks = 0;
+                right.Click += (s, e) => clicks++;
+                Post(right, WM_LBUTTONDOWN, 1, 4 << 16 | 4);
+                Post(right, WM_LBUTTONUP, 0, 4 << 16 | 4);
+                Assert.Equal(1, clicks);
+            }
+        }
+    }
+}
