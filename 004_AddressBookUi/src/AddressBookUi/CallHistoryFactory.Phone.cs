@@ -174,7 +174,7 @@ namespace AddressBookUi
 					callTimer.Stop();
 					break;
 				case PhoneEventSource.CallState.Idle:
-					if (lineID == line && callTimer.Enabled == false && lblStatus.Text == Localizer.Translate("eHungUp"))
+					if (lineID == line)
 						lblCallerId.Text = "";
 					break;
 			}

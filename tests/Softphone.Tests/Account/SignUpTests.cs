@@ -74,10 +74,7 @@ namespace Softphone.Tests.Account
 			{
 				// The setting's default comes from the skin, which loads only once the phone is
 				// registered (see the report): the address is read as stored.
-				string skin = typeof(global::Skins.Implementation).Assembly.Location;
-				string besideHost = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), "Quavazo.dll");
-				if (!System.IO.File.Exists(besideHost) || System.IO.File.GetLastWriteTime(besideHost) < System.IO.File.GetLastWriteTime(skin))
-					System.IO.File.Copy(skin, besideHost, true);
+				TestProgram.PutSkinBesideHost();
 				bool wasRegistered = SoftphoneSettings.IsRegistered;
 				SoftphoneSettings.IsRegistered = true;
 				SoftphoneSettings.RegisterAddress = "127.0.0.1:" + port + "/signup";

@@ -17,9 +17,7 @@ namespace Softphone.Tests.CallHistory
 	{
 		public static CallHistoryFactory LoggedInWindow()
 		{
-			SoftphoneSettings.AuthorizationUsername = "alice";
-			SoftphoneSettings.Password = "secret";
-			SoftphoneSettings.Domain = "127.0.0.1";
+			TestProgram.StoreAccount();
 			SoftphoneSettings.IncomingCallPort = 0;
 			CallHistoryFactory form = new CallHistoryFactory();
 			form.Show();

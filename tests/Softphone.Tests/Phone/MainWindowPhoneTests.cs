@@ -16,14 +16,7 @@ namespace Softphone.Tests.Phone
 	{
 		private static CallHistoryFactory Start()
 		{
-			SoftphoneSettings.AuthorizationUsername = "alice";
-			SoftphoneSettings.Password = "secret";
-			SoftphoneSettings.Domain = "127.0.0.1";
-			SoftphoneSettings.IncomingCallPort = 0;
-			CallHistoryFactory form = new CallHistoryFactory();
-			form.Show();
-			WaitFor(form, "lblStatus", Localizer.Translate("LoggedIn"));
-			return form;
+			return Softphone.Tests.CallHistory.MainWindowPanels.LoggedInWindow();
 		}
 
 		private static string Text(Form form, string name)

@@ -36,13 +36,7 @@ namespace Softphone.Tests.Preferences
 		/// </summary>
 		public PreferencesTests()
 		{
-			string skin = typeof(global::Skins.Implementation).Assembly.Location;
-			string besideHost = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Quavazo.dll");
-			if (!File.Exists(besideHost) || File.GetLastWriteTime(besideHost) < File.GetLastWriteTime(skin))
-				File.Copy(skin, besideHost, true);
-			SoftphoneSettings.AuthorizationUsername = "alice";
-			SoftphoneSettings.Password = "secret";
-			SoftphoneSettings.Domain = "127.0.0.1";
+			TestProgram.StoreAccount();
 			// As the main window does: the program runs installed, its skin beside it.
 			SoftphoneSettings.IsRegistered = true;
 			transparency = SoftphoneSettings.Transparency;

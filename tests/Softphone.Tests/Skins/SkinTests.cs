@@ -11,25 +11,10 @@ namespace Softphone.Tests.Skins
 {
 	public class SkinTests
 	{
-		/// <summary>
-		/// The skin host loads the skin from the folder of the running executable, which for the
-		/// tests is the test host's.
-		/// </summary>
-		internal static void StoreAccount()
-		{
-			string skin = typeof(global::Skins.Implementation).Assembly.Location;
-			string besideHost = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), "Quavazo.dll");
-			if (!System.IO.File.Exists(besideHost) || System.IO.File.GetLastWriteTime(besideHost) < System.IO.File.GetLastWriteTime(skin))
-				System.IO.File.Copy(skin, besideHost, true);
-			SoftphoneSettings.AuthorizationUsername = "alice";
-			SoftphoneSettings.Password = "secret";
-			SoftphoneSettings.Domain = "127.0.0.1";
-		}
-
 		[Fact]
 		public void MainWindowTakesTheSkinByName()
 		{
-			StoreAccount();
+			TestProgram.StoreAccount();
 			using (CallHistoryFactory form = new CallHistoryFactory())
 			{
 				form.Show();
@@ -53,7 +38,7 @@ namespace Softphone.Tests.Skins
 		[Fact]
 		public void SkinHandsOutItsStringsAndPictures()
 		{
-			StoreAccount();
+			TestProgram.StoreAccount();
 			using (CallHistoryFactory form = new CallHistoryFactory())
 			{
 				form.Show();

@@ -13,7 +13,7 @@ namespace Softphone.Tests.Start
 		[Fact]
 		public void StartShowsMainWindowAndClosingItEndsTheProgram()
 		{
-			Softphone.Tests.Skins.SkinTests.StoreAccount();
+			TestProgram.StoreAccount();
 			if (File.Exists(ErrorLogger.LogPath()))
 				File.Delete(ErrorLogger.LogPath());
 			MethodInfo main = typeof(Launcher).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
