@@ -30,7 +30,7 @@ namespace App.Controls
         /// One day in DateTime ticks (864,000,000,000). Dividing a tick difference by it gives
         /// whole days between two dates.
         /// </summary>
-        private const long TicksPerDay = 0x1e0d5316cc00L;
+        private const long TicksPerDay = TimeSpan.TicksPerDay;
         /// <summary>
         /// Upper limit for ScrollChange, checked in SetScrollChange.
         /// </summary>
@@ -4290,7 +4290,7 @@ namespace App.Controls
         /// </summary>
         private void ExtendSelection(Keys keyCode)
         {
-            bool canGrow = (this.selectionEnd.Ticks - this.selectionStart.Ticks) / 0x1e0d5316cc00L < (this.maxSelectionCount - 1);
+            bool canGrow = (this.selectionEnd.Ticks - this.selectionStart.Ticks) / TicksPerDay < (this.maxSelectionCount - 1);
             bool canShrink = this.maxSelectionCount > 1;
             bool isSingle = this.selectionStart == this.selectionEnd;
             if (keyCode == Keys.Right)
@@ -4369,7 +4369,7 @@ namespace App.Controls
         /// </summary>
         private void ExtendStartUp()
         {
-            long selectedDays = ((this.selectionEnd.Ticks - this.selectionStart.Ticks) / 0x1e0d5316cc00L) + 1L;
+            long selectedDays = ((this.selectionEnd.Ticks - this.selectionStart.Ticks) / TicksPerDay) + 1L;
             long remaining = this.maxSelectionCount - selectedDays;
             int step = 7;
             if (step > ((int)remaining))
@@ -4377,15 +4377,13 @@ namespace App.Controls
                 step = (int)remaining;
             }
             step *= -1;
-            this.selectionStart = this.ClampDate(this.selectionStart.AddDays((double)step));
-            this.UpdateSelection(this.selectionStart, this.selectionEnd, false);
+            this.UpdateSelection(this.ClampDate(this.selectionStart.AddDays((double)step)), this.selectionEnd, false);
             base.Invalidate();
         }
 
         private void ExtendStartLeft()
         {
-            this.selectionStart = this.ClampDate(this.selectionStart.AddDays(-1.0));
-            this.UpdateSelection(this.selectionStart, this.selectionEnd, false);
+            this.UpdateSelection(this.ClampDate(this.selectionStart.AddDays(-1.0)), this.selectionEnd, false);
             if (!this.IsLastDayOfLastMonth(this.selectionStart))
             {
                 SelectionRange currentSelectionRange = new SelectionRange(this.selectionStart, this.selectionEnd);
@@ -4399,23 +4397,21 @@ namespace App.Controls
         /// </summary>
         private void ShrinkStartDown()
         {
-            long selectedDays = ((this.selectionEnd.Ticks - this.selectionStart.Ticks) / 0x1e0d5316cc00L) + 1L;
+            long selectedDays = ((this.selectionEnd.Ticks - this.selectionStart.Ticks) / TicksPerDay) + 1L;
             int remaining = ((int)selectedDays) - 1;
             int step = 7;
             if (step > remaining)
             {
                 step = remaining;
             }
-            this.selectionStart = this.ClampDate(this.selectionStart.AddDays((double)step));
-            this.UpdateSelection(this.selectionStart, this.selectionEnd, false);
+            this.UpdateSelection(this.ClampDate(this.selectionStart.AddDays((double)step)), this.selectionEnd, false);
             base.Invalidate();
         }
 
         private void ShrinkStartRight()
         {
             System.DateTime oldStart = this.selectionStart;
-            this.selectionStart = this.ClampDate(this.selectionStart.AddDays(1.0));
-            this.UpdateSelection(this.selectionStart, this.selectionEnd, false);
+            this.UpdateSelection(this.ClampDate(this.selectionStart.AddDays(1.0)), this.selectionEnd, false);
             if (!this.IsLastDayOfLastMonth(this.selectionStart))
             {
                 SelectionRange currentSelectionRange = new SelectionRange(oldStart, oldStart);
@@ -4425,22 +4421,20 @@ namespace App.Controls
 
         private void ExtendEndDown()
         {
-            long selectedDays = ((this.selectionEnd.Ticks - this.selectionStart.Ticks) / 0x1e0d5316cc00L) + 1L;
+            long selectedDays = ((this.selectionEnd.Ticks - this.selectionStart.Ticks) / TicksPerDay) + 1L;
             long remaining = this.maxSelectionCount - selectedDays;
             int step = 7;
             if (step > ((int)remaining))
             {
                 step = (int)remaining;
             }
-            this.selectionEnd = this.ClampDate(this.selectionEnd.AddDays((double)step));
-            this.UpdateSelection(this.selectionStart, this.selectionEnd, false);
+            this.UpdateSelection(this.selectionStart, this.ClampDate(this.selectionEnd.AddDays((double)step)), false);
             base.Invalidate();
         }
 
         private void ExtendEndRight()
         {
-            this.selectionEnd = this.ClampDate(this.selectionEnd.AddDays(1.0));
-            this.UpdateSelection(this.selectionStart, this.selectionEnd, false);
+            this.UpdateSelection(this.selectionStart, this.ClampDate(this.selectionEnd.AddDays(1.0)), false);
             if (!this.IsLastDayOfLastMonth(this.selectionEnd))
             {
                 SelectionRange currentSelectionRange = new SelectionRange(this.selectionStart, this.selectionEnd);
@@ -4450,7 +4444,7 @@ namespace App.Controls
 
         private void ShrinkEndUp()
         {
-            long selectedDays = ((this.selectionEnd.Ticks - this.selectionStart.Ticks) / 0x1e0d5316cc00L) + 1L;
+            long selectedDays = ((this.selectionEnd.Ticks - this.selectionStart.Ticks) / TicksPerDay) + 1L;
             int remaining = ((int)selectedDays) - 1;
             int step = 7;
             if (step > remaining)
@@ -4458,16 +4452,14 @@ namespace App.Controls
                 step = remaining;
             }
             step *= -1;
-            this.selectionEnd = this.ClampDate(this.selectionEnd.AddDays((double)step));
-            this.UpdateSelection(this.selectionStart, this.selectionEnd, false);
+            this.UpdateSelection(this.selectionStart, this.ClampDate(this.selectionEnd.AddDays((double)step)), false);
             base.Invalidate();
         }
 
         private void ShrinkEndLeft()
         {
             System.DateTime oldEnd = this.selectionEnd;
-            this.selectionEnd = this.ClampDate(this.selectionEnd.AddDays(-1.0));
-            this.UpdateSelection(this.selectionStart, this.selectionEnd, false);
+            this.UpdateSelection(this.selectionStart, this.ClampDate(this.selectionEnd.AddDays(-1.0)), false);
             if (!this.IsFirstDayOfFirstMonth(this.selectionEnd))
             {
                 SelectionRange currentSelectionRange = new SelectionRange(oldEnd, oldEnd);
@@ -4577,7 +4569,7 @@ namespace App.Controls
             {
                 date2 = date1;
             }
-            if (((date2.Ticks - date1.Ticks) / 0x1e0d5316cc00L) >= this.maxSelectionCount)
+            if (((date2.Ticks - date1.Ticks) / TicksPerDay) >= this.maxSelectionCount)
             {
                 if (date1.Ticks == this.selectionStart.Ticks)
                 {
@@ -4657,7 +4649,7 @@ namespace App.Controls
                 {
                     this.selectionEnd = this.maxDate;
                 }
-                if (((this.selectionEnd.Ticks - date.Ticks) / 0x1e0d5316cc00L) >= this.maxSelectionCount)
+                if (((this.selectionEnd.Ticks - date.Ticks) / TicksPerDay) >= this.maxSelectionCount)
                 {
                     this.selectionEnd = date;
                     this.selectionEnd = this.selectionEnd.AddDays((double)((this.maxSelectionCount - 1)));
@@ -4691,7 +4683,7 @@ namespace App.Controls
                 {
                     this.selectionStart = this.minDate;
                 }
-                if (((date.Ticks - this.selectionStart.Ticks) / 0x1e0d5316cc00L) >= this.maxSelectionCount)
+                if (((date.Ticks - this.selectionStart.Ticks) / TicksPerDay) >= this.maxSelectionCount)
                 {
                     this.selectionStart = date;
                     this.selectionStart = this.selectionStart.AddDays((double)((1 - this.maxSelectionCount)));
@@ -5000,7 +4992,7 @@ namespace App.Controls
                             inCurrentMonth = belowCell.GetKind() == DateKind.Current;
                         }
                     }
-                    int dayCount = (int)((downDate.Ticks - this.dragStartCell.GetDate().Ticks) / 0x1e0d5316cc00L);
+                    int dayCount = (int)((downDate.Ticks - this.dragStartCell.GetDate().Ticks) / TicksPerDay);
                     if (dayCount > (this.maxSelectionCount - 1))
                     {
                         dayCount -= this.maxSelectionCount - 1;
@@ -5028,7 +5020,7 @@ namespace App.Controls
                         upDate = this.ClampDisplayStart(upDate.AddDays(-7.0));
                         index = (aboveCell.GetRow() * 7) + aboveCell.GetColumn();
                     }
-                    int dayCount2 = (int)((this.dragStartCell.GetDate().Ticks - upDate.Ticks) / 0x1e0d5316cc00L);
+                    int dayCount2 = (int)((this.dragStartCell.GetDate().Ticks - upDate.Ticks) / TicksPerDay);
                     if (dayCount2 > (this.maxSelectionCount - 1))
                     {
                         dayCount2 -= this.maxSelectionCount - 1;
@@ -5047,7 +5039,7 @@ namespace App.Controls
                     if (hit.GetArea() == HitArea2.Date)
                     {
                         System.DateTime hitDate = hit.GetDate();
-                        int dayCount3 = (int)((hitDate.Ticks - this.dragStartCell.GetDate().Ticks) / 0x1e0d5316cc00L);
+                        int dayCount3 = (int)((hitDate.Ticks - this.dragStartCell.GetDate().Ticks) / TicksPerDay);
                         if (dayCount3 > (this.maxSelectionCount - 1))
                         {
                             dayCount3 = this.maxSelectionCount - 1;
@@ -5062,7 +5054,7 @@ namespace App.Controls
                     if (hit2.GetArea() == HitArea2.Date)
                     {
                         System.DateTime hitDate2 = hit2.GetDate();
-                        int dayCount4 = (int)((this.dragStartCell.GetDate().Ticks - hitDate2.Ticks) / 0x1e0d5316cc00L);
+                        int dayCount4 = (int)((this.dragStartCell.GetDate().Ticks - hitDate2.Ticks) / TicksPerDay);
                         if (dayCount4 > (this.maxSelectionCount - 1))
                         {
                             dayCount4 = this.maxSelectionCount - 1;

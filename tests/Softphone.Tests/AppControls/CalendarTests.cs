@@ -1,5 +1,6 @@
 // Issue 17: the month calendar (MonthCalendarView): months shown and moved by the arrows and the
-// year editor, a day and a range picked with the mouse and the keyboard, today marked.
+// year editor, a day and a range picked with the mouse and the keyboard, today marked; issue 25:
+// the range held to MaxSelectionCount, each keyboard change reported.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -19,6 +20,7 @@ namespace AppControls.Tests
                 OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
                 if (modifiers != Keys.None) OnKeyUp(new KeyEventArgs(modifiers));
             }
+            public void Key(Keys key) { OnKeyDown(new KeyEventArgs(key)); }
             public void DragTo(Point from, Point to)
             {
                 OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
@@ -96,6 +98,51 @@ namespace AppControls.Tests
                 Assert.Equal(first.AddDays(1), c.GetSelectionStart());
                 Assert.Equal(first.AddDays(4), c.GetSelectionEnd());
                 Assert.Equal(first.AddDays(4), selected.End);
+            }
+        }
+
+        [Fact]
+        public void DragStopsAtMaxSelectionCount()
+        {
+            using (var form = new Form())
+            {
+                var c = Shown(form);
+                DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+                c.DragTo(CellOf(c, first), CellOf(c, first.AddDays(21)));      // three weeks down
+                Assert.Equal(first, c.GetSelectionStart());
+                Assert.Equal(first.AddDays(6), c.GetSelectionEnd());            // 7 days, the limit
+            }
+        }
+
+        // Shift held down as Mono keeps it for Control.ModifierKeys: its key state table.
+        static void HoldShift(bool down)
+        {
+            var any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            Type x11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+            object keyboard = x11.GetField("Keyboard", any).GetValue(x11.GetMethod("GetInstance", any).Invoke(null, null));
+            ((byte[])keyboard.GetType().GetField("key_state_table", any).GetValue(keyboard))[(int)Keys.ShiftKey] = (byte)(down ? 0x80 : 0);
+        }
+
+        [Fact]
+        public void ShiftArrowsReportEachChangeUpToMaxSelectionCount()
+        {
+            using (var form = new Form())
+            {
+                var c = Shown(form);
+                DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+                c.Down(CellOf(c, first));
+                var ends = new System.Collections.Generic.List<DateTime>();
+                c.AddDateChanged((s, e) => ends.Add(e.End));
+                HoldShift(true);
+                try
+                {
+                    c.Key(Keys.Down);       // a week more, up to 7 days
+                    c.Key(Keys.Down);       // no more
+                    c.Key(Keys.Up);         // back to the one day
+                }
+                finally { HoldShift(false); }
+                Assert.Equal(new[] { first.AddDays(6), first }, ends);
+                Assert.Equal(first, c.GetSelectionEnd());
             }
         }
 
