@@ -578,7 +578,7 @@ namespace App.Controls
 	    if (start > firstIndex && start <= secondIndex)
 	    {return TimePart.Minute;}
 
-	    if (start > secondIndex && start < amIndex)
+	    if (start > secondIndex && (start < amIndex || amIndex == -1))
 	    {return TimePart.Second;}
 
 	    if (start >= amIndex)

@@ -1,5 +1,5 @@
 // Issues 14 and 15: the date picker (its calendar drop-down and its segment text box) and the
-// button strip, fed the mouse and keys the way a user gives them.
+// button strip, fed the mouse and keys the way a user gives them; issue 25: the time picker's seconds.
 using System;
 using System.Drawing;
 using System.Linq;
@@ -98,6 +98,28 @@ namespace AppControls.Tests
                     Key(box, Keys.Right);                           // past the last part: the hours
                     Key(box, Keys.Down);
                     Assert.Equal("08:15:00", box.Text);
+                }
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
+        public void TimePickerStepsTheSecondsOfA24HourTime()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            try
+            {
+                var picker = new TimePicker { Width = 150 };    // "HH:mm:ss": no AM/PM in the text
+                using (Form form = Show(picker))
+                {
+                    TextBox edit = picker.Controls.OfType<TextBox>().Single();
+                    edit.Focus();
+                    edit.Select(7, 0);                              // in the seconds
+                    DateTime before = picker.GetCurrentTime();
+                    Key(edit, Keys.Up);
+                    Assert.Equal(before.Hour, picker.GetCurrentTime().Hour);
+                    Assert.Equal((before.Second + 1) % 60, picker.GetCurrentTime().Second);
                 }
             }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
