@@ -2,8 +2,10 @@
 // reflected notifications it handles (TVN_ITEMEXPANDING/ED, TVN_SELCHANGING), and an item cannot
 // show an expand button before it has children (TVIF_CHILDREN). This part raises those
 // notifications from the managed tree's events, as comctl32 would, and stands a placeholder child
-// in for "has children" until the item is expanded.
+// in for "has children" until the item is expanded. Without NM_CUSTOMDRAW the tree's own owner
+// drawing paints the selected nodes, the extra ones of a multi-selection too.
 using System;
+using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -22,12 +24,30 @@ namespace App.Controls
 			if (managedTree && !notificationsHooked)
 			{
 				notificationsHooked = true;
+				DrawMode = TreeViewDrawMode.OwnerDrawText;
 				BeforeExpand += (s, e) => { RemovePlaceholder(e.Node); Notify(TVN_ITEMEXPANDINGW, TVE_EXPAND, e.Node); };
 				BeforeCollapse += (s, e) => Notify(TVN_ITEMEXPANDINGW, TVE_COLLAPSE, e.Node);
 				AfterExpand += (s, e) => Notify(TVN_ITEMEXPANDEDW, TVE_EXPAND, e.Node);
 				AfterCollapse += (s, e) => Notify(TVN_ITEMEXPANDEDW, TVE_COLLAPSE, e.Node);
 				AfterSelect += (s, e) => Notify(TVN_SELCHANGINGW, (int)e.Action, e.Node);
 			}
+		}
+
+		/// <summary>Paints a selected node in the colours SetItemColors and HandleItemPostPaint give it;
+		/// the others the tree draws itself.</summary>
+		protected override void OnDrawNode( DrawTreeNodeEventArgs e )
+		{
+			base.OnDrawNode( e );
+			e.DrawDefault = ( e.State & TreeNodeStates.Selected ) == 0 && !SelectedContainsTreeNode( e.Node );
+			if( e.DrawDefault )
+				return;
+			bool unfocused = !this.Focused && !this.HideSelection;
+			Rectangle bounds = e.Node.Bounds;
+			using( Brush back = new SolidBrush( unfocused ? unfocusedSelectionColor : focusedSelectionColor ) )
+				e.Graphics.FillRectangle( back, bounds );
+			using( Pen border = new Pen( unfocused ? unfocusedSelectionColor : selectionBorderColor ) )
+				e.Graphics.DrawRectangle( border, bounds.Left, bounds.Top, bounds.Width - 1, bounds.Height - 1 );
+			TextRenderer.DrawText( e.Graphics, e.Node.Text, e.Node.NodeFont ?? this.Font, bounds, this.ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix );
 		}
 
 		/// <summary>Hands the tree's window procedure a reflected NMTREEVIEW notification.</summary>
