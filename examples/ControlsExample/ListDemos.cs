@@ -78,8 +78,7 @@ static class ListDemos
 
         // Two buttons in the box: one at each side.
         ButtonCollection buttons = c is ButtonComboBox bc ? bc.IntegratedToolBar
-            : c is ButtonBarComboBox bb ? bb.Buttons
-            : c.GetType() == typeof(DropDownBox) ? ((DropDownBox)c).Buttons : null;
+            : c is ButtonBarComboBox bb ? bb.Buttons : null;
         if (buttons != null)
             foreach (var side in new[] { ButtonAlignment.Left, ButtonAlignment.Right })
             {
@@ -153,17 +152,6 @@ static class ListDemos
 
         if (c is ImageComboBox images)
             images.ImageList = Swatches();
-
-        // The bare drop-down box holds whatever its subclasses give its popup; here a list.
-        if (c.GetType() == typeof(DropDownBox))
-        {
-            var content = new ListBox { IntegralHeight = false };
-            content.Items.AddRange(new object[] { "Red", "Green", "Blue" });
-            content.SelectedIndexChanged += (s, e) => { c.Text = (string)content.SelectedItem; status.Text = name + ": picked " + c.Text; };
-            var popup = typeof(DropDownBox).GetField("dropDownHost", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c);
-            popup.GetType().GetMethod("SetContent").Invoke(popup, new object[] { content });
-            ((DropDownBox)c).DropDownHeight = 90;
-        }
 
         if (c is ComboBox combo)
             combo.SelectedIndexChanged += (s, e) => status.Text = name + ": picked " + combo.SelectedIndex + " \"" + combo.Text + "\"";

@@ -17,6 +17,7 @@ static class Program
         Application.EnableVisualStyles();
         var types = typeof(ImageButton).Assembly.GetExportedTypes()
             .Where(t => typeof(Control).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+            .Where(t => t != typeof(DropDownBox))  // it drops only what the controls built on it give it
             .OrderBy(t => t.Name).ToList();
         var form = new Form { Text = "App.Controls example", ClientSize = new Size(720, 420) };
         var list = new ListBox { Dock = DockStyle.Left, Width = 200, IntegralHeight = false };
