@@ -35,19 +35,19 @@ namespace App.Controls
 
 		/// <summary>Paints a selected node in the colours SetItemColors and HandleItemPostPaint give it;
 		/// the others the tree draws itself.</summary>
-		protected override void OnDrawNode( DrawTreeNodeEventArgs e )
+		protected override void OnDrawNode(DrawTreeNodeEventArgs e)
 		{
-			base.OnDrawNode( e );
-			e.DrawDefault = ( e.State & TreeNodeStates.Selected ) == 0 && !SelectedContainsTreeNode( e.Node );
-			if( e.DrawDefault )
+			base.OnDrawNode(e);
+			e.DrawDefault = (e.State & TreeNodeStates.Selected) == 0 && !SelectedContainsTreeNode(e.Node);
+			if (e.DrawDefault)
 				return;
 			bool unfocused = !this.Focused && !this.HideSelection;
 			Rectangle bounds = e.Node.Bounds;
-			using( Brush back = new SolidBrush( unfocused ? unfocusedSelectionColor : focusedSelectionColor ) )
-				e.Graphics.FillRectangle( back, bounds );
-			using( Pen border = new Pen( unfocused ? unfocusedSelectionColor : selectionBorderColor ) )
-				e.Graphics.DrawRectangle( border, bounds.Left, bounds.Top, bounds.Width - 1, bounds.Height - 1 );
-			TextRenderer.DrawText( e.Graphics, e.Node.Text, e.Node.NodeFont ?? this.Font, bounds, this.ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix );
+			using (Brush back = new SolidBrush(unfocused ? unfocusedSelectionColor : focusedSelectionColor))
+				e.Graphics.FillRectangle(back, bounds);
+			using (Pen border = new Pen(unfocused ? unfocusedSelectionColor : selectionBorderColor))
+				e.Graphics.DrawRectangle(border, bounds.Left, bounds.Top, bounds.Width - 1, bounds.Height - 1);
+			TextRenderer.DrawText(e.Graphics, e.Node.Text, e.Node.NodeFont ?? this.Font, bounds, this.ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix);
 		}
 
 		/// <summary>Hands the tree's window procedure a reflected NMTREEVIEW notification.</summary>
