@@ -18,8 +18,9 @@
 //
 // Device id -1 is the wave mapper: the default device of its direction (speaker to play,
 // microphone to record). Volumes and gains run 0..65535 (the mixer's usual bounds) and are clamped;
-// levels run 0..32767. No sound is made or recorded: a line's level is what SetSignalLevel fed it,
-// scaled by its volume, and 0 while it is muted.
+// levels run 0..32767. No sound is made or recorded: every line carries a steady full-scale signal,
+// so a line's level is 32767 scaled by its volume, and 0 while it is muted. The phone engine's
+// stand-in (stubs/engine/PhoneEngine.cs) reports the speaker and microphone levels of a call so.
 using System;
 using System.Collections.Generic;
 using Audio.Controls;
@@ -28,8 +29,7 @@ using Audio.Selection;
 namespace E
 {
     /// <summary>
-    /// The stand-in's devices and mixer lines, and the switches a test or another stand-in (the
-    /// phone engine's, for the audio levels of a call) uses to drive them.
+    /// The stand-in's devices and mixer lines.
     /// </summary>
     public static class AudioStandIn
     {
@@ -76,7 +76,7 @@ namespace E
 
         /// <summary>
         /// Puts every line back to its start values: volume 49152 (three quarters), not muted,
-        /// gain 0, no signal.
+        /// gain 0.
         /// </summary>
         public static void Reset()
         {
@@ -89,47 +89,8 @@ namespace E
                         line.Volume = 49152;
                         line.Muted = false;
                         line.Gain = 0;
-                        line.Signal = 0;
                     }
                 }
-            }
-        }
-
-        /// <summary>
-        /// Feeds a line the level of the sound passing through it (0..32767, clamped), as a sound
-        /// card's peak meter would read it. Returns false for an unknown line.
-        /// </summary>
-        public static bool SetSignalLevel(uint lineId, int level)
-        {
-            lock (Sync)
-            {
-                StandInLine line = FindLine(lineId);
-                if (line == null)
-                {
-                    return false;
-                }
-                line.Signal = Clamp(level, 0, LevelMaximum);
-                return true;
-            }
-        }
-
-        /// <summary>The volume a line holds now (0..65535), or -1 for an unknown line.</summary>
-        public static int GetVolume(uint lineId)
-        {
-            lock (Sync)
-            {
-                StandInLine line = FindLine(lineId);
-                return line == null ? -1 : line.Volume;
-            }
-        }
-
-        /// <summary>Whether a line is muted now; false for an unknown line.</summary>
-        public static bool IsMuted(uint lineId)
-        {
-            lock (Sync)
-            {
-                StandInLine line = FindLine(lineId);
-                return line != null && line.Muted;
             }
         }
 
@@ -248,7 +209,6 @@ namespace E
         public int Volume;
         public bool Muted;
         public int Gain;
-        public int Signal;
 
         public StandInLine(uint id, string name, ControlFlags componentType, int channels, StandInLine destination, bool hasGain)
         {
@@ -278,14 +238,14 @@ namespace E
             return controls;
         }
 
-        /// <summary>The level a peak meter reads on this line: 0 when muted, else signal × volume.</summary>
+        /// <summary>The level a peak meter reads on this line: 0 when muted, else the steady signal × volume.</summary>
         public int Level()
         {
             if (this.Muted)
             {
                 return 0;
             }
-            return (int)((long)this.Signal * this.Volume / AudioStandIn.VolumeMaximum);
+            return (int)((long)AudioStandIn.LevelMaximum * this.Volume / AudioStandIn.VolumeMaximum);
         }
     }
 

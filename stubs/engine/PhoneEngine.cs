@@ -9,9 +9,13 @@
 //    server, and reports Connected, Registration/ProxyRegistration (Registering, then Registered),
 //    the idle lines and Ready;
 //  - Dial / Answer / HangUp: walk a call through LineState (Dialing, Ringing, Connected, Hangup,
-//    Idle) with CallerId, Codec, Started/Stopped and, while a call is up, AudioLevel;
+//    Idle) with CallerId, Codec (the first enabled one), Started/Stopped and, while a call is up,
+//    AudioLevel: the audio stand-in's steady signal through its speaker and microphone lines'
+//    volume and mute (stubs/audio/AudioStandIn.cs);
 //  - incoming calls: each line of text sent to a loopback TCP port (IncomingCallPort) rings a
-//    call (IncomingCall, CallerId, LineState Ringing); "BYE" ends it from the far end.
+//    call (IncomingCall, CallerId, LineState Ringing), or is refused as busy with DoNotDisturb on,
+//    or answered at once with AutoAnswer on; "BYE" ends it from the far end.
+// The settings come from SkinnedControls.AudioEngine, which SoftphoneSettings hands them to.
 // Every report goes through PhoneNative's own callback code with a native sink block, exactly as
 // the native engine's would.
 using System;
@@ -34,7 +38,7 @@ namespace Telephony
     /// on the engine's own thread, or through SynchronizingObject (a Form) when it is set.
     /// Lines are numbered from 1 to LineCount.
     /// </summary>
-    public sealed unsafe class PhoneEngine : IDisposable
+    public sealed unsafe class PhoneEngine
     {
         /// <summary>The port used when nothing sets IncomingCallPort.</summary>
         public const int DefaultIncomingCallPort = 5070;
@@ -103,10 +107,9 @@ namespace Telephony
         private readonly object sinkLock = new object();
         private readonly object queueLock = new object();
         private readonly List<Timed> queue = new List<Timed>();
-        private readonly Random random = new Random();
+        private readonly List<int> disabledCodecs = new List<int>();
         private readonly Thread worker;
         private long order;
-        private bool disposed;
 
         private IntPtr sink;               // Interop.ProxyHandle*: [vtable][root slot], 16 bytes
         private Call[] lines;
@@ -117,17 +120,20 @@ namespace Telephony
         private TcpListener listener;
         private IPEndPoint listenerEndPoint;
 
-        /// <summary>
-        /// A new engine with its own thread. Programs use Current; a test may make its own.
-        /// </summary>
-        public PhoneEngine()
+        /// <summary>The number of lines (chkLine1, chkLine2).</summary>
+        private const int LineCount = 2;
+        /// <summary>How long registering takes after a log-in.</summary>
+        private static readonly TimeSpan RegistrationDelay = TimeSpan.FromMilliseconds(200);
+        /// <summary>How long a placed call dials before the far end rings.</summary>
+        private static readonly TimeSpan RingDelay = TimeSpan.FromMilliseconds(500);
+        /// <summary>How long the far end rings before it answers a placed call.</summary>
+        private static readonly TimeSpan AnswerDelay = TimeSpan.FromMilliseconds(1500);
+        /// <summary>How often audio levels are reported while a call is connected.</summary>
+        private static readonly TimeSpan AudioLevelInterval = TimeSpan.FromMilliseconds(250);
+
+        /// <summary>A new engine with its own thread: Current.</summary>
+        private PhoneEngine()
         {
-            LineCount = 2;
-            CodecNumber = G711uCodec;
-            RegistrationDelay = TimeSpan.FromMilliseconds(200);
-            RingDelay = TimeSpan.FromMilliseconds(500);
-            AnswerDelay = TimeSpan.FromMilliseconds(1500);
-            AudioLevelInterval = TimeSpan.FromMilliseconds(250);
             lines = new Call[LineCount + 1];
             worker = new Thread(Work) { IsBackground = true, Name = "PhoneEngine" };
             worker.Start();
@@ -135,26 +141,25 @@ namespace Telephony
 
         #region Settings
 
-        /// <summary>The number of lines (2: chkLine1, chkLine2). Set it before logging in.</summary>
-        public int LineCount { get; set; }
+        /// <summary>When on, every incoming call is refused as busy.</summary>
+        public bool DoNotDisturb { get; set; }
+
+        /// <summary>When on, every incoming call is answered as it rings.</summary>
+        public bool AutoAnswer { get; set; }
 
         /// <summary>
-        /// The codec number reported for each call that connects: an RTP payload number,
-        /// G711uCodec (0), G711aCodec (8) or G729Codec (18).
+        /// Turns a codec (an RTP payload number: G711uCodec, G711aCodec, G729Codec) on or off; each
+        /// call that connects reports the first one on, in that order.
         /// </summary>
-        public int CodecNumber { get; set; }
-
-        /// <summary>How long registering takes after a log-in.</summary>
-        public TimeSpan RegistrationDelay { get; set; }
-
-        /// <summary>How long a placed call dials before the far end rings.</summary>
-        public TimeSpan RingDelay { get; set; }
-
-        /// <summary>How long the far end rings before it answers a placed call.</summary>
-        public TimeSpan AnswerDelay { get; set; }
-
-        /// <summary>How often audio levels are reported while a call is connected.</summary>
-        public TimeSpan AudioLevelInterval { get; set; }
+        public void SetCodec(int codec, bool enabled)
+        {
+            lock (stateLock)
+            {
+                disabledCodecs.Remove(codec);
+                if (!enabled)
+                    disabledCodecs.Add(codec);
+            }
+        }
 
         /// <summary>
         /// When set (to the main window), every report is made on its thread through BeginInvoke,
@@ -280,7 +285,7 @@ namespace Telephony
                 this.domain = string.IsNullOrEmpty(domain) ? server : domain;
                 registration = 1;
                 generation = ++loginGeneration;
-                lines = new Call[Math.Max(1, LineCount) + 1];
+                lines = new Call[LineCount + 1];
             }
             Report(p => PhoneNative.SetConnected(p, true));
             Report(p => PhoneNative.ReportRegistrationChanged(p, (int)PhoneEventSource.RegistrationState.Registering));
@@ -431,29 +436,12 @@ namespace Telephony
             return true;
         }
 
-        /// <summary>The line of the call with this call id, or 0.</summary>
-        public int FindLine(string callId)
-        {
-            lock (stateLock)
-            {
-                for (int line = 1; line < lines.Length; line++)
-                    if (lines[line] != null && lines[line].CallId == callId)
-                        return line;
-            }
-            return 0;
-        }
-
         /// <summary>
-        /// Rings an incoming call from this caller text, as a line sent to the port does: "Name
+        /// Rings an incoming call from this caller text (a line sent to the port): "Name
         /// &lt;sip:user@host&gt;", "sip:user@host" or a plain number. Returns the line it rings on,
-        /// 0 when not registered or every line is busy. Reports IncomingCall, CallerId and LineState
-        /// Ringing.
+        /// 0 when not registered, every line is busy or DoNotDisturb is on. Reports IncomingCall,
+        /// CallerId and LineState Ringing, then answers it when AutoAnswer is on.
         /// </summary>
-        public int Ring(string caller)
-        {
-            return Ring(caller, null);
-        }
-
         private int Ring(string caller, object connection)
         {
             caller = caller == null ? "" : caller.Trim();
@@ -462,7 +450,7 @@ namespace Telephony
             Call call;
             lock (stateLock)
             {
-                if (registration != 2)
+                if (registration != 2 || DoNotDisturb)
                     return 0;
                 int line = 1;
                 while (line < lines.Length && lines[line] != null)
@@ -492,6 +480,8 @@ namespace Telephony
             });
             ReportCallerId(call);
             Report(p => PhoneNative.ReportLineState(p, (uint)call.Line, 0, (int)PhoneEventSource.CallState.Ringing, true));
+            if (AutoAnswer)
+                Answer(call.Line);
             return call.Line;
         }
 
@@ -525,7 +515,9 @@ namespace Telephony
         // Runs on the engine's thread.
         private void DeliverConnected(Call call)
         {
-            int codec = CodecNumber;
+            int codec;
+            lock (stateLock)
+                codec = Array.Find(new[] { G711uCodec, G711aCodec, G729Codec }, c => !disabledCodecs.Contains(c));
             Deliver(p => PhoneNative.ReportLineState(p, (uint)call.Line, 0, (int)PhoneEventSource.CallState.Connected, false));
             Deliver(p => PhoneNative.ReportCodecChanged(p, (uint)call.Line, (uint)codec));
             Deliver(p => PhoneNative.ReportCallStarted(p));
@@ -549,18 +541,21 @@ namespace Telephony
                 if (!connected)
                     audioRunning = false;
             }
-            uint playback = 0, record = 0;
-            if (connected)
-            {
-                lock (random)
-                {
-                    playback = (uint)random.Next(20, 90);
-                    record = (uint)random.Next(10, 80);
-                }
-            }
+            uint playback = connected ? Level(E.AudioStandIn.SpeakersLineId) : 0;
+            uint record = connected ? Level(E.AudioStandIn.MicrophoneLineId) : 0;
             Deliver(p => PhoneNative.ReportAudioLevels(p, playback, record));
             if (connected)
                 Schedule(AudioLevelInterval, AudioTick);
+        }
+
+        /// <summary>
+        /// The level of a line of the audio stand-in (its steady signal through the line's volume
+        /// and mute) as the meters show it, 0 to 100.
+        /// </summary>
+        private static uint Level(uint lineId)
+        {
+            lock (E.AudioStandIn.Sync)
+                return (uint)(E.AudioStandIn.FindLine(lineId).Level() * 100 / E.AudioStandIn.LevelMaximum);
         }
 
         // The call is already off its line.
@@ -679,7 +674,7 @@ namespace Telephony
 
         /// <summary>
         /// One connection: each line of text rings a call from that caller and is answered with
-        /// "RINGING &lt;line&gt; &lt;call id&gt;", "BUSY" (every line taken) or "OFFLINE" (not
+        /// "RINGING &lt;line&gt; &lt;call id&gt;", "BUSY" (every line taken, or DoNotDisturb) or "OFFLINE" (not
         /// registered). "BYE" ends the last call this connection rang, "BYE &lt;line&gt;" the call
         /// on that line ("OK" or "NO CALL"). Closing the connection leaves its calls ringing.
         /// </summary>
@@ -824,8 +819,6 @@ namespace Telephony
                 {
                     while (next == null)
                     {
-                        if (disposed)
-                            return;
                         DateTime now = DateTime.UtcNow;
                         Timed first = null;
                         foreach (Timed t in queue)
@@ -850,37 +843,6 @@ namespace Telephony
                 {
                     System.Diagnostics.Trace.WriteLine("PhoneEngine: " + e);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Blocks until every report queued so far has been made (on the engine's thread; through
-        /// SynchronizingObject they are only posted by then). Returns false on time-out.
-        /// </summary>
-        public bool Flush(TimeSpan timeout)
-        {
-            using (ManualResetEvent done = new ManualResetEvent(false))
-            {
-                Post(() => done.Set());
-                return done.WaitOne(timeout);
-            }
-        }
-
-        /// <summary>Logs out, detaches and stops the engine's thread.</summary>
-        public void Dispose()
-        {
-            Logout();
-            Flush(TimeSpan.FromSeconds(5));
-            Detach();
-            lock (queueLock)
-            {
-                disposed = true;
-                Monitor.PulseAll(queueLock);
-            }
-            lock (currentLock)
-            {
-                if (current == this)
-                    current = null;
             }
         }
 

@@ -10,7 +10,7 @@ namespace AddressBookUi
 {
 	/// <summary>
 	/// The phone: the engine's events on the main window's labels, the keypad, dialling and
-	/// hanging up, and each ended call in the call history.
+	/// hanging up, the ring, do not disturb and auto answer, and each ended call in the call history.
 	/// </summary>
 	public partial class CallHistoryFactory
 	{
@@ -27,6 +27,7 @@ namespace AddressBookUi
 			phone.AddCallerId(new PhoneEventSource.CallerIdHandler(this.phone_CallerId));
 			phone.AddIncomingCall(new PhoneEventSource.IncomingCallHandler(this.phone_IncomingCall));
 			phone.AddCodec(new PhoneEventSource.CodecHandler(this.phone_Codec));
+			phone.AddCompleted(new PhoneEventSource.CompletedHandler(this.phone_Completed));
 			PhoneEngine.IncomingCallPort = SoftphoneSettings.IncomingCallPort;
 			PhoneEngine.Current.SynchronizingObject = this;
 			PhoneEngine.Current.Attach(phone);
@@ -48,6 +49,14 @@ namespace AddressBookUi
 			btnClose.Click += new EventHandler(this.btnClose_Click);
 			btnMenu.Click += new EventHandler(this.btnMenu_Click);
 			btnHelp.Click += new EventHandler(this.btnHelp_Click);
+			lblDoNotDisturb.Click += new EventHandler(this.lblDoNotDisturb_Click);
+			lblAutoAnswer.Click += new EventHandler(this.lblAutoAnswer_Click);
+			// The engine takes the stored settings at the start, as it takes each change.
+			SoftphoneSettings.DndEnabled = lblDoNotDisturb.Clicked = SoftphoneSettings.DndEnabled;
+			SoftphoneSettings.AutoAnswerEnabled = lblAutoAnswer.Clicked = SoftphoneSettings.AutoAnswerEnabled;
+			SoftphoneSettings.G711uEnabled = SoftphoneSettings.G711uEnabled;
+			SoftphoneSettings.G711aEnabled = SoftphoneSettings.G711aEnabled;
+			SoftphoneSettings.G729Enabled = SoftphoneSettings.G729Enabled;
 			chkLine1.Checked = true;
 			lblMyNumber.Text = Localizer.Translate("YourNumber") + " " + SoftphoneSettings.AuthorizationUsername;
 			lblStatus.Text = Localizer.Translate("WaitForRegistration");
@@ -143,6 +152,16 @@ namespace AddressBookUi
 			Help.ShowHelp(this, Path.Combine(B.DpiHelper.A(), "Helps\\English.chm"));
 		}
 
+		private void lblDoNotDisturb_Click(object sender, EventArgs e)
+		{
+			SoftphoneSettings.DndEnabled = lblDoNotDisturb.Clicked;
+		}
+
+		private void lblAutoAnswer_Click(object sender, EventArgs e)
+		{
+			SoftphoneSettings.AutoAnswerEnabled = lblAutoAnswer.Clicked;
+		}
+
 		private void phone_Registration(PhoneEventSource.RegistrationState registered)
 		{
 			if (registered == PhoneEventSource.RegistrationState.Registering)
@@ -176,6 +195,7 @@ namespace AddressBookUi
 				case PhoneEventSource.CallState.Idle:
 					if (lineID == line)
 						lblCallerId.Text = "";
+					phone_Codec(lineID, -1);
 					break;
 			}
 		}
@@ -190,13 +210,23 @@ namespace AddressBookUi
 			lblStatus.Text = Localizer.Translate("eIncoming");
 			if (inLineID == 1 || inLineID == 2)
 				(inLineID == 1 ? chkLine1 : chkLine2).Checked = true;
+			// The ring tone chosen in Preferences, or the program's own, until the call is answered or ends.
+			if (File.Exists(SoftphoneSettings.RingTonePath))
+				Codes.NativeMethods.PlayFile(SoftphoneSettings.RingTonePath, true);
+			else
+				Codes.NativeMethods.PlayStream(Modes.ToneLibrary.GetTone(Modes.Mode.Level100), true);
+		}
+
+		private void phone_Completed()
+		{
+			Codes.NativeMethods.PlayFile(null, false);
 		}
 
 		private void phone_Codec(int lineID, int codecMagicNumber)
 		{
-			lblG711u.Enabled = codecMagicNumber == SoftphoneSettings.G711uCodecId;
-			lblG711a.Enabled = codecMagicNumber == SoftphoneSettings.G711aCodecId;
-			lblG729.Enabled = codecMagicNumber == SoftphoneSettings.G729CodecId;
+			lblG711u.Visible = codecMagicNumber == SoftphoneSettings.G711uCodecId;
+			lblG711a.Visible = codecMagicNumber == SoftphoneSettings.G711aCodecId;
+			lblG729.Visible = codecMagicNumber == SoftphoneSettings.G729CodecId;
 		}
 
 		private void callTimer_Tick(object sender, EventArgs e)

@@ -112,6 +112,8 @@ namespace AddressBookUi
 		{
 			LogIn();
 			base.OnLoad(e);
+			// The skin lays the speaker's mute box out disabled.
+			chkMuteSpeaker.Enabled = true;
 		}
 
 		/// <summary>

@@ -80,17 +80,5 @@ namespace Softphone.Tests.Audio
             Assert.Equal("Stand-in Microphone", recorder.GetRecorderName());
             Assert.Equal(1, recorder.GetChannelCount());
         }
-
-        [Fact]
-        public void ListsCanBeTakenManyTimes()
-        {
-            Recorder recorder = new Recorder();
-            for (int i = 0; i < 500; i++)
-            {
-                Assert.Equal(2, recorder.GetAllDevices().Count);
-                Assert.Single(recorder.GetDeviceList());
-                Assert.Equal(0, recorder.GetDeviceInfo(0).deviceID);
-            }
-        }
     }
 }

@@ -1,8 +1,8 @@
 using System.Windows.Forms;
 using AddressBookUi;
 using E;
-using SkinnedControls;
 using Xunit;
+using static Softphone.Tests.CallHistory.MainWindowPanels;
 
 namespace Softphone.Tests.MainWindowAudio
 {
@@ -10,29 +10,23 @@ namespace Softphone.Tests.MainWindowAudio
 	public class MainWindowAudioTests
 	{
 		[Fact]
-		public void SpeakerSliderAndMuteDriveTheSpeakerLine()
+		public void MetersFollowTheSlidersAndTheMuteBoxesDuringACall()
 		{
 			AudioStandIn.Reset();
-			using (CallHistoryFactory form = new CallHistoryFactory())
+			using (CallHistoryFactory form = LoggedInWindow())
 			{
-				B.SkinnedTrackBar speaker = (B.SkinnedTrackBar)form.Controls["tbSpeaker"];
-				speaker.Value = 12000;
-				Assert.Equal(12000, AudioStandIn.GetVolume(AudioStandIn.SpeakersLineId));
+				B.SkinnedLevelMeter speaker = (B.SkinnedLevelMeter)form.Controls["lmSpeaker"];
+				B.SkinnedLevelMeter microphone = (B.SkinnedLevelMeter)form.Controls["lmMicrophone"];
+				form.Dial("123");
+				((B.SkinnedTrackBar)form.Controls["tbSpeaker"]).Value = 65535;
+				WaitUntil(() => speaker.Level == 100);
+				Assert.True(form.Controls["chkMuteSpeaker"].Enabled);
 				((CheckBox)form.Controls["chkMuteSpeaker"]).Checked = true;
-				Assert.True(AudioStandIn.IsMuted(AudioStandIn.SpeakersLineId));
-			}
-		}
-
-		[Fact]
-		public void MicrophoneSliderAndMuteDriveTheMicrophone()
-		{
-			AudioStandIn.Reset();
-			using (CallHistoryFactory form = new CallHistoryFactory())
-			{
-				((B.SkinnedTrackBar)form.Controls["tbMicrophone"]).Value = 3000;
-				Assert.Equal(3000, AudioStandIn.GetVolume(AudioStandIn.MicrophoneLineId));
+				WaitUntil(() => speaker.Level == 0);
 				((CheckBox)form.Controls["chkMuteMic"]).Checked = true;
-				Assert.True(AudioStandIn.IsMuted(AudioStandIn.MicrophoneLineId));
+				WaitUntil(() => microphone.Level == 0);
+				Click(form, "btnHangUp");
+				form.Close();
 			}
 		}
 	}

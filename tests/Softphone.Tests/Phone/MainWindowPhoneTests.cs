@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using AddressBookUi;
@@ -92,6 +93,122 @@ namespace Softphone.Tests.Phone
 				Assert.Equal("Bob", call.CallerId);
 				Assert.Equal("alice", call.CalledId);
 				form.Close();
+			}
+		}
+
+		private static string Ring(string caller)
+		{
+			using (TcpClient client = new TcpClient())
+			{
+				client.Connect(PhoneEngine.Current.IncomingCallEndPoint);
+				StreamWriter writer = new StreamWriter(client.GetStream());
+				writer.WriteLine(caller);
+				writer.Flush();
+				return new StreamReader(client.GetStream()).ReadLine();
+			}
+		}
+
+		private static void ClickLabel(Form form, string name)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form.Controls[name], new object[] { EventArgs.Empty });
+		}
+
+		[Fact]
+		public void DoNotDisturbAndAutoAnswerLabelsReadInFull()
+		{
+			using (CallHistoryFactory form = Start())
+			{
+				// Each sizes itself to its text, so Do Not Disturb no longer covers Auto Answer.
+				foreach (Control label in new[] { form.Controls["lblDoNotDisturb"], form.Controls["lblAutoAnswer"] })
+					Assert.Equal(label.PreferredSize, label.Size);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void ClickTogglesDoNotDisturbAndTheNextStartShowsIt()
+		{
+			try
+			{
+				using (CallHistoryFactory form = Start())
+				{
+					ClickLabel(form, "lblDoNotDisturb");
+					Assert.True(((B.BiStateLabel)form.Controls["lblDoNotDisturb"]).Clicked);
+					Assert.True(SoftphoneSettings.DndEnabled);
+					form.Close();
+				}
+				using (CallHistoryFactory form = Start())
+				{
+					Assert.True(((B.BiStateLabel)form.Controls["lblDoNotDisturb"]).Clicked);
+					ClickLabel(form, "lblDoNotDisturb");
+					Assert.False(SoftphoneSettings.DndEnabled);
+					form.Close();
+				}
+			}
+			finally
+			{
+				SoftphoneSettings.DndEnabled = false;
+			}
+		}
+
+		[Fact]
+		public void WithDoNotDisturbAnIncomingCallIsBusy()
+		{
+			using (CallHistoryFactory form = Start())
+			{
+				ClickLabel(form, "lblDoNotDisturb");
+				try
+				{
+					Assert.Equal("BUSY", Ring("Bob <sip:bob@example.org>"));
+					Assert.Null(PhoneEngine.Current.GetCall(1));
+				}
+				finally
+				{
+					ClickLabel(form, "lblDoNotDisturb");
+				}
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void WithAutoAnswerAnIncomingCallIsConnected()
+		{
+			using (CallHistoryFactory form = Start())
+			{
+				ClickLabel(form, "lblAutoAnswer");
+				try
+				{
+					Assert.StartsWith("RINGING 1 ", Ring("Bob <sip:bob@example.org>"));
+					WaitFor(form, "lblStatus", Localizer.Translate("eEstablished"));
+				}
+				finally
+				{
+					ClickLabel(form, "lblAutoAnswer");
+				}
+				Click(form, "btnHangUp");
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void TheCallShowsTheFirstEnabledCodec()
+		{
+			SoftphoneSettings.G711uEnabled = false;
+			try
+			{
+				using (CallHistoryFactory form = Start())
+				{
+					form.Dial("123");
+					WaitFor(form, "lblStatus", Localizer.Translate("eEstablished"));
+					Assert.True(((B.BiStateLabel)form.Controls["lblG711a"]).Visible);
+					Assert.False(((B.BiStateLabel)form.Controls["lblG711u"]).Visible);
+					Click(form, "btnHangUp");
+					form.Close();
+				}
+			}
+			finally
+			{
+				SoftphoneSettings.G711uEnabled = true;
 			}
 		}
 
