@@ -10,7 +10,8 @@ namespace AddressBookUi
 	/// <summary>
 	/// The address book panel (frmAddresses) that the left panel opens beside itself: the
 	/// contacts of AddressBook.xml, the selected one's nick name and numbers, New, Delete and
-	/// Call. Call dials the contact through the main window's phone.
+	/// Call. Call dials the contact through the main window's phone; the menu also opens the
+	/// address book editor.
 	/// </summary>
 	public class AddressesForm : BasePanelForm
 	{
@@ -37,6 +38,7 @@ namespace AddressBookUi
 		private System.Windows.Forms.MenuItem fNewContact;
 		private System.Windows.Forms.MenuItem fDeleteContact;
 		private System.Windows.Forms.MenuItem fCall;
+		private System.Windows.Forms.MenuItem fAddressBook;
 		private System.Windows.Forms.MenuItem fExit;
 
 		private ContactManager addressBook;
@@ -58,7 +60,7 @@ namespace AddressBookUi
 			addressBook.ContactAdded += new EventHandler(this.addressBook_ContactAdded);
 			addressBook.ContactRemove += new EventHandler(this.addressBook_ContactRemove);
 			addressBook.BookCleared += new EventHandler(this.addressBook_BookCleared);
-			addressBook.Open();
+			OpenBook();
 			ShowContact(null);
 		}
 
@@ -76,6 +78,7 @@ namespace AddressBookUi
 			fNewContact.Text    = Localizer.Translate("fNewContact");
 			fDeleteContact.Text = Localizer.Translate("fDeleteContact");
 			fCall.Text          = Localizer.Translate("fCall");
+			fAddressBook.Text   = Localizer.Translate("frmAddressBook");
 			fExit.Text          = Localizer.Translate("fExit");
 		}
 
@@ -126,6 +129,7 @@ namespace AddressBookUi
 			this.fNewContact = new System.Windows.Forms.MenuItem();
 			this.fDeleteContact = new System.Windows.Forms.MenuItem();
 			this.fCall = new System.Windows.Forms.MenuItem();
+			this.fAddressBook = new System.Windows.Forms.MenuItem();
 			this.fExit = new System.Windows.Forms.MenuItem();
 			this.gboxAddressInfo.SuspendLayout();
 			this.SuspendLayout();
@@ -207,10 +211,11 @@ namespace AddressBookUi
 			// 
 			// cmContacts
 			// 
-			this.cmContacts.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] { this.fNewContact, this.fDeleteContact, this.fCall, this.fExit });
+			this.cmContacts.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] { this.fNewContact, this.fDeleteContact, this.fCall, this.fAddressBook, this.fExit });
 			this.fNewContact.Click += new System.EventHandler(this.btnNewContact_Click);
 			this.fDeleteContact.Click += new System.EventHandler(this.btnDeleteContact_Click);
 			this.fCall.Click += new System.EventHandler(this.btnCall_Click);
+			this.fAddressBook.Click += new System.EventHandler(this.fAddressBook_Click);
 			this.fExit.Click += new System.EventHandler(this.fExit_Click);
 			// 
 			// AddressesForm
@@ -241,7 +246,7 @@ namespace AddressBookUi
 		/// The book is written back when the panel closes, with the edits made in the fields.
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e){
-			addressBook.Save();
+			SaveBook();
 			base.OnClosing(e);
 		}
 
@@ -265,6 +270,27 @@ namespace AddressBookUi
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Reads AddressBook.xml into the panel; a file that can't be read is said.
+		/// </summary>
+		private void OpenBook(){
+			try{
+				addressBook.Open();
+			}
+			catch(Exception){
+				MessageBox.Show(Localizer.Translate("FailLoadAddressBook"),Localizer.Translate("Error"),MessageBoxButtons.OK,MessageBoxIcon.Error);
+			}
+		}
+
+		private void SaveBook(){
+			try{
+				addressBook.Save();
+			}
+			catch(Exception){
+				MessageBox.Show(Localizer.Translate("FailSaveAddressBook"),Localizer.Translate("Error"),MessageBoxButtons.OK,MessageBoxIcon.Error);
+			}
+		}
 
 		private Contact SelectedContact(){
 			if(lBoxContacts.SelectedIndex == -1)
@@ -361,7 +387,7 @@ namespace AddressBookUi
 			Contact contact = new Contact();
 			contact.NickName = Localizer.Translate("NewContact");
 			addressBook.ContactList.Add(contact);
-			addressBook.Save();
+			SaveBook();
 
 			lBoxContacts.SelectedItem = contact;
 			txtNick.Focus();
@@ -377,7 +403,7 @@ namespace AddressBookUi
 				return;
 
 			addressBook.ContactList.Remove(contact);
-			addressBook.Save();
+			SaveBook();
 		}
 
 		private void btnCall_Click(object sender, System.EventArgs e){
@@ -389,6 +415,17 @@ namespace AddressBookUi
 			CallHistoryFactory mainWindow = MainWindow();
 			if(number.Length > 0 && mainWindow != null)
 				mainWindow.Dial(number);
+		}
+
+		/// <summary>
+		/// The address book editor on the same file: the panel's edits are written first, and
+		/// the panel shows what the editor saved once it closes.
+		/// </summary>
+		private void fAddressBook_Click(object sender, System.EventArgs e){
+			SaveBook();
+			using(AddressBookForm editor = new AddressBookForm())
+				editor.ShowDialog(this);
+			OpenBook();
 		}
 
 		/// <summary>

@@ -86,7 +86,15 @@ namespace AddressBookUi
                 DpiHelper.g(this.UserNameBox.Text.Trim());
                 if (this.PasswordBox.Text.Length != 0)
                 {
-                    DpiHelper.F(this.PasswordBox.Text);
+                    // A new password is stored only when it is typed again the same in the
+                    // confirmation; Cancel or a different one keeps the stored password.
+                    using (ConfirmPasswordForm confirm = new ConfirmPasswordForm())
+                    {
+                        if ((confirm.ShowDialog(this) == DialogResult.OK) && (confirm.PasswordBox.Text == this.PasswordBox.Text))
+                        {
+                            DpiHelper.F(this.PasswordBox.Text);
+                        }
+                    }
                 }
             }
             CallHistoryFactory main = Launcher.GetActiveForm();

@@ -26,9 +26,12 @@ namespace B
 			return H();
 		}
 
+		/// <summary>
+		/// The name the buddy icon is kept under: the stored user name, else the account's.
+		/// </summary>
 		public static string UserName()
 		{
-			return SoftphoneSettings.UserName;
+			return SoftphoneSettings.UserName.Length != 0 ? SoftphoneSettings.UserName : H();
 		}
 
 		public static string Domain()

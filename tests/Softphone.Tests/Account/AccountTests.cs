@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Windows.Forms;
 using AddressBookUi;
 using SkinnedControls;
 using Xunit;
@@ -74,24 +73,6 @@ namespace Softphone.Tests.Account
 				{
 				}
 			}
-		}
-
-		[Fact]
-		public void ConfirmPasswordHandsBackWhatWasTyped()
-		{
-			using (ConfirmPasswordForm confirm = new ConfirmPasswordForm())
-			using (Dialogs dialogs = new Dialogs().Then<ConfirmPasswordForm>(form =>
-				{
-					form.PasswordBox.Text = "again";
-					Dialogs.Click(form, "btnOK");
-				}))
-			{
-				Assert.Equal(DialogResult.OK, confirm.ShowDialog());
-				Assert.Equal("again", confirm.PasswordBox.Text);
-			}
-			using (ConfirmPasswordForm confirm = new ConfirmPasswordForm())
-			using (Dialogs dialogs = new Dialogs().Then<ConfirmPasswordForm>(form => form.Close()))
-				Assert.Equal(DialogResult.Cancel, confirm.ShowDialog());
 		}
 	}
 }

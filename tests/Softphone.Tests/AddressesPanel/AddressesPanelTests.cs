@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using AddressBookUi;
 using B;
 using Softphone.AddressBookServices;
+using Softphone.Tests.Account;
 using Telephony;
 using Xunit;
 using static Softphone.Tests.CallHistory.MainWindowPanels;
@@ -75,6 +76,58 @@ namespace Softphone.Tests.AddressesPanel
 				ContactManager book = new ContactManager(new AddressBookFile("AddressBook.xml"));
 				book.Open();
 				Assert.Equal(0, book.ContactList.Count);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void TheEditorOpensFromThePanelWhichThenListsTheContactsItImported()
+		{
+			// On Mono the path the editor reads is a file of that literal name in the current directory.
+			File.WriteAllText("C:\\CSV\\Outlook2000x.csv", "\"First Name\",\"Business Phone\"\r\n\"Ann\",\"5551234\"\r\n\"Bob\",\"5559876\"\r\n\"Cy\",\"5550001\"\r\n");
+			using (CallHistoryFactory form = LoggedInWindow())
+			using (Dialogs dialogs = new Dialogs().Then<AddressBookForm>(editor =>
+				{
+					Click(editor, "btnImport");
+					// The map's first box is the nick name's: the first name column.
+					Field<Panel>(editor, "pnlMapping").Controls.OfType<ComboBox>().First().SelectedValue = "0";
+					Click(editor, "btnImport");
+					editor.Close();
+				}))
+			{
+				AddressesForm addresses = OpenAddresses(form);
+				Field<MenuItem>(addresses, "fAddressBook").PerformClick();
+				Assert.True(dialogs.Done);
+				Assert.Equal(new[] { "Ann", "Bob", "Cy" }, Nicks(addresses));
+				form.Close();
+			}
+			ContactManager book = new ContactManager(new AddressBookFile("AddressBook.xml"));
+			book.Open();
+			Assert.Equal(3, book.ContactList.Count);
+		}
+
+		[Fact]
+		public void ABrokenAddressBookIsSaidWhenThePanelOpens()
+		{
+			File.WriteAllText("AddressBook.xml", "<AddressBook><Contact>");
+			string said = null;
+			using (CallHistoryFactory form = LoggedInWindow())
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+						if (open.GetType().Name == "MessageBoxForm")
+						{
+							said = Field<string>(open, "msgbox_text");
+							open.Close();
+						}
+				};
+				timer.Start();
+				AddressesForm addresses = OpenAddresses(form);
+				Assert.Equal(Localizer.Translate("FailLoadAddressBook"), said);
+				Assert.Empty(Nicks(addresses));
 				form.Close();
 			}
 		}

@@ -9,6 +9,7 @@ using AddressBookUi;
 using Microsoft.CSharp;
 using Microsoft.Win32;
 using SkinnedControls;
+using Softphone.Tests.Account;
 using Xunit;
 
 namespace Softphone.Tests.Preferences
@@ -27,7 +28,6 @@ namespace Softphone.Tests.Preferences
 		private readonly int speakerDevice;
 		private readonly string ringTone;
 		private readonly string server;
-		private readonly string userName;
 		private CallHistoryFactory main;
 
 		/// <summary>
@@ -46,7 +46,6 @@ namespace Softphone.Tests.Preferences
 			speakerDevice = SoftphoneSettings.SpeakerAudioDeviceId;
 			ringTone = SoftphoneSettings.RingTonePath;
 			server = SoftphoneSettings.ConfigServerAddress;
-			userName = SoftphoneSettings.UserName;
 			// The dialog asks the icon server for the user's icon: nothing answers here.
 			SoftphoneSettings.ConfigServerAddress = "127.0.0.1:9/";
 		}
@@ -66,7 +65,6 @@ namespace Softphone.Tests.Preferences
 			SoftphoneSettings.SpeakerAudioDeviceId = speakerDevice;
 			SoftphoneSettings.RingTonePath = ringTone;
 			SoftphoneSettings.ConfigServerAddress = server;
-			SoftphoneSettings.UserName = userName;
 		}
 
 		[Fact]
@@ -83,16 +81,34 @@ namespace Softphone.Tests.Preferences
 				Field<NumericUpDown>(form, "holdInJitterUpDown").Value = 180;
 				form.AlwaysOnTopCheck.Checked = true;
 				form.UserNameBox.Text = "bob";
-				form.PasswordBox.Text = "secret2";
 				Field<Button>(form, "okButton").PerformClick();
 			});
 			Assert.True(shown);
 			Assert.Equal("bob", SoftphoneSettings.AuthorizationUsername);
-			Assert.Equal("secret2", SoftphoneSettings.Password);
 			Assert.Equal(180, SoftphoneSettings.HoldInJitterBufferInMilliseconds);
 			Assert.True(SoftphoneSettings.AlwaysOnTop);
 			Assert.True(main.TopMost);
 			Assert.False(Field<CheckBox>(main, "chkPreferences").Checked);
+		}
+
+		/// <summary>
+		/// A new password is stored only when the confirmation that Apply or OK asks for repeats it.
+		/// </summary>
+		[Fact]
+		public void NewPasswordIsStoredOnlyWhenItsConfirmationMatches()
+		{
+			using (Dialogs dialogs = new Dialogs()
+				.Then<ConfirmPasswordForm>(confirm => { confirm.PasswordBox.Text = "other"; Dialogs.Click(confirm, "btnOK"); })
+				.Then<ConfirmPasswordForm>(confirm => { confirm.PasswordBox.Text = "secret3"; Dialogs.Click(confirm, "btnOK"); }))
+				OpenFromMainWindow(delegate(PreferencesForm form)
+				{
+					form.PasswordBox.Text = "secret2";
+					Field<Button>(form, "applyButton").PerformClick();
+					Assert.Equal("secret", SoftphoneSettings.Password);
+					form.PasswordBox.Text = "secret3";
+					Field<Button>(form, "okButton").PerformClick();
+				});
+			Assert.Equal("secret3", SoftphoneSettings.Password);
 		}
 
 		[Fact]
@@ -191,7 +207,8 @@ namespace Softphone.Tests.Preferences
 
 		/// <summary>
 		/// The icon sent from the Personal tab is kept by the icon server (the stand-in on
-		/// 127.0.0.1) and shows in the next dialog, which asks the server for it.
+		/// 127.0.0.1) under the account's user name, and shows in the next dialog, which asks the
+		/// server for it.
 		/// </summary>
 		[Fact]
 		public void BuddyIconGoesToTheServerAndComesBack()
@@ -201,13 +218,12 @@ namespace Softphone.Tests.Preferences
 			{
 				int port = (int)web.GetType().GetProperty("Port").GetValue(web, null);
 				SoftphoneSettings.ConfigServerAddress = "127.0.0.1:" + port + "/";
-				SoftphoneSettings.UserName = "alice";
 				Bitmap icon = new Bitmap(20, 20);
 				icon.SetPixel(3, 4, Color.FromArgb(255, 10, 200, 30));
 				using (PreferencesForm form = new PreferencesForm())
 				{
 					form.Show();
-					Field<IconUpdater>(form, "iconUpdater").SetIcon("alice", "127.0.0.1", icon);
+					Field<IconUpdater>(form, "iconUpdater").SetIcon(B.DpiHelper.UserName(), B.DpiHelper.Domain(), icon);
 					PictureBox shown = Field<PictureBox>(form, "iconPicture");
 					Pump(delegate() { return shown.Image == icon; });
 					Assert.Same(icon, shown.Image);
