@@ -13,12 +13,6 @@ namespace Softphone.Tests.SkinnedControls005
 	/// </summary>
 	public class StoreAndSoundTests
 	{
-
-		public StoreAndSoundTests()
-		{
-			Win32StandIn.Load();
-		}
-
 		[Fact]
 		public void ReadOnlyFileIsMadeWritableAndGivenBackItsAttributes()
 		{
