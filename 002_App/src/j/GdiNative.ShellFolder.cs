@@ -1,7 +1,7 @@
 // GdiNative members the folder tree calls: the shell namespace (desktop folder, allocator, special
 // folders, paths, icons, drive types), HRESULT helpers and the tree messages that sort children and
 // set the system image list. On Windows they are shell32/kernel32/comctl32; elsewhere the shell
-// namespace stand-in (ShellNamespaceStandIn.cs) and the managed tree answer.
+// namespace stand-in (stubs/shell/ShellNamespaceStandIn.cs) and the managed tree answer.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
