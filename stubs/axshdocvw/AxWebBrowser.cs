@@ -4,7 +4,7 @@
 // NavigateComplete2, DocumentComplete, NavigateError) on the control's thread, hands out the
 // page as Document (mshtml.HTMLDocumentClass), and shows it plainly: text, line breaks, links,
 // and the text, password and check boxes and submit buttons of its forms, which send their
-// fields to the form's action (GET or POST) as a browser does. No scripts, styles or pictures.
+// fields to the form's action by GET. No scripts, styles or pictures.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -23,66 +23,18 @@ namespace AxSHDocVw
 
 	public class DWebBrowserEvents2_BeforeNavigate2Event
 	{
-		public object pDisp;
-		public object uRL;
-		public object flags;
-		public object targetFrameName;
-		public object postData;
-		public object headers;
-		public bool cancel;
-
-		public DWebBrowserEvents2_BeforeNavigate2Event(object pDisp, object uRL, object flags, object targetFrameName, object postData, object headers, bool cancel)
-		{
-			this.pDisp = pDisp;
-			this.uRL = uRL;
-			this.flags = flags;
-			this.targetFrameName = targetFrameName;
-			this.postData = postData;
-			this.headers = headers;
-			this.cancel = cancel;
-		}
 	}
 
 	public class DWebBrowserEvents2_NavigateComplete2Event
 	{
-		public object pDisp;
-		public object uRL;
-
-		public DWebBrowserEvents2_NavigateComplete2Event(object pDisp, object uRL)
-		{
-			this.pDisp = pDisp;
-			this.uRL = uRL;
-		}
 	}
 
 	public class DWebBrowserEvents2_DocumentCompleteEvent
 	{
-		public object pDisp;
-		public object uRL;
-
-		public DWebBrowserEvents2_DocumentCompleteEvent(object pDisp, object uRL)
-		{
-			this.pDisp = pDisp;
-			this.uRL = uRL;
-		}
 	}
 
 	public class DWebBrowserEvents2_NavigateErrorEvent
 	{
-		public object pDisp;
-		public object uRL;
-		public object frame;
-		public object statusCode;
-		public bool cancel;
-
-		public DWebBrowserEvents2_NavigateErrorEvent(object pDisp, object uRL, object frame, object statusCode, bool cancel)
-		{
-			this.pDisp = pDisp;
-			this.uRL = uRL;
-			this.frame = frame;
-			this.statusCode = statusCode;
-			this.cancel = cancel;
-		}
 	}
 
 	public class AxWebBrowser : Panel, ISupportInitialize
@@ -129,11 +81,6 @@ namespace AxSHDocVw
 			get { return document; }
 		}
 
-		public string LocationURL
-		{
-			get { return location == null ? "" : location.ToString(); }
-		}
-
 		void ISupportInitialize.BeginInit()
 		{
 		}
@@ -144,11 +91,9 @@ namespace AxSHDocVw
 
 		public void Navigate(string URL, ref object Flags, ref object TargetFrameName, ref object PostData, ref object Headers)
 		{
-			byte[] post = PostData as byte[];
-			DWebBrowserEvents2_BeforeNavigate2Event before = new DWebBrowserEvents2_BeforeNavigate2Event(this, URL, Flags, TargetFrameName, PostData, Headers, false);
 			if (BeforeNavigate2 != null)
-				BeforeNavigate2(this, before);
-			if (before.cancel || this.IsDisposed)
+				BeforeNavigate2(this, new DWebBrowserEvents2_BeforeNavigate2Event());
+			if (this.IsDisposed)
 				return;
 			Uri uri = new Uri(URL);
 			int number;
@@ -156,7 +101,7 @@ namespace AxSHDocVw
 			{
 				number = ++navigation;
 			}
-			Thread fetch = new Thread(delegate() { Fetch(number, uri, post); });
+			Thread fetch = new Thread(delegate() { Fetch(number, uri); });
 			fetch.IsBackground = true;
 			fetch.Name = "AxWebBrowser";
 			fetch.Start();
@@ -174,35 +119,18 @@ namespace AxSHDocVw
 			}
 		}
 
-		private void Fetch(int number, Uri uri, byte[] post)
+		private void Fetch(int number, Uri uri)
 		{
 			string html = null;
-			int status = 0;
 			try
 			{
 				using (WebClient client = new WebClient())
-				{
-					byte[] data;
-					if (post != null)
-					{
-						client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-						data = client.UploadData(uri, "POST", post);
-					}
-					else
-						data = client.DownloadData(uri);
-					html = Encoding.UTF8.GetString(data);
-				}
-			}
-			catch (WebException e)
-			{
-				HttpWebResponse response = e.Response as HttpWebResponse;
-				status = response != null ? (int)response.StatusCode : -1;
+					html = Encoding.UTF8.GetString(client.DownloadData(uri));
 			}
 			catch (Exception)
 			{
-				status = -1;
 			}
-			RunOnControlThread(number, delegate() { Loaded(uri, html, status); });
+			RunOnControlThread(number, delegate() { Loaded(uri, html); });
 		}
 
 		/// <summary>
@@ -254,26 +182,25 @@ namespace AxSHDocVw
 				this.BeginInvoke(run);
 		}
 
-		private void Loaded(Uri uri, string html, int status)
+		private void Loaded(Uri uri, string html)
 		{
 			if (html == null)
 			{
-				DWebBrowserEvents2_NavigateErrorEvent error = new DWebBrowserEvents2_NavigateErrorEvent(this, uri.ToString(), "", status, false);
 				if (NavigateError != null)
-					NavigateError(this, error);
-				if (error.cancel || this.IsDisposed)
+					NavigateError(this, new DWebBrowserEvents2_NavigateErrorEvent());
+				if (this.IsDisposed)
 					return;
 				html = "<html><body><h2>The page cannot be displayed</h2><p>" + WebUtility.HtmlEncode(uri.ToString()) + "</p></body></html>";
 			}
 			location = uri;
 			document = new mshtml.HTMLDocumentClass(html);
 			if (NavigateComplete2 != null)
-				NavigateComplete2(this, new DWebBrowserEvents2_NavigateComplete2Event(this, uri.ToString()));
+				NavigateComplete2(this, new DWebBrowserEvents2_NavigateComplete2Event());
 			if (this.IsDisposed)
 				return;
 			Show(document.body.innerHTML);
 			if (DocumentComplete != null)
-				DocumentComplete(this, new DWebBrowserEvents2_DocumentCompleteEvent(this, uri.ToString()));
+				DocumentComplete(this, new DWebBrowserEvents2_DocumentCompleteEvent());
 		}
 
 		#region Showing the page
@@ -284,7 +211,6 @@ namespace AxSHDocVw
 		private class PageForm
 		{
 			public string Action = "";
-			public string Method = "get";
 			public readonly List<KeyValuePair<string, Control>> Fields = new List<KeyValuePair<string, Control>>();
 			public readonly List<KeyValuePair<string, string>> Hidden = new List<KeyValuePair<string, string>>();
 		}
@@ -350,7 +276,6 @@ namespace AxSHDocVw
 					case "form":
 						form = new PageForm();
 						form.Action = Attribute(attributes, "action");
-						form.Method = Attribute(attributes, "method").ToLowerInvariant();
 						break;
 					case "/form":
 						form = null;
@@ -419,7 +344,7 @@ namespace AxSHDocVw
 			{
 				LinkLabel linkLabel = new LinkLabel();
 				string target = link;
-				linkLabel.LinkClicked += delegate { Go(target, null); };
+				linkLabel.LinkClicked += delegate { Go(target); };
 				label = linkLabel;
 			}
 			else
@@ -493,16 +418,11 @@ namespace AxSHDocVw
 				else if (box.Checked)
 					Append(query, field.Key, (string)box.Tag);
 			}
-			if (form.Method == "post")
-				Go(form.Action, Encoding.ASCII.GetBytes(query.ToString()));
-			else
-			{
-				string action = form.Action;
-				int mark = action.IndexOf('?');
-				if (mark >= 0)
-					action = action.Substring(0, mark);
-				Go(action + "?" + query, null);
-			}
+			string action = form.Action;
+			int mark = action.IndexOf('?');
+			if (mark >= 0)
+				action = action.Substring(0, mark);
+			Go(action + "?" + query);
 		}
 
 		private static void Append(StringBuilder query, string name, string value)
@@ -515,12 +435,11 @@ namespace AxSHDocVw
 		/// <summary>
 		/// Follows a link or sends a form: the address is taken relative to the page shown.
 		/// </summary>
-		private void Go(string address, byte[] post)
+		private void Go(string address)
 		{
 			Uri target = location == null ? new Uri(address) : new Uri(location, address);
 			object none = null;
-			object data = post;
-			Navigate(target.ToString(), ref none, ref none, ref data, ref none);
+			Navigate(target.ToString(), ref none, ref none, ref none, ref none);
 		}
 
 		#endregion

@@ -5,7 +5,7 @@ namespace mshtml
 {
 	public interface IHTMLElement
 	{
-		string innerHTML { get; set; }
+		string innerHTML { get; }
 	}
 
 	public class HTMLDocumentClass
@@ -41,7 +41,7 @@ namespace mshtml
 
 	public class HTMLBodyClass : IHTMLElement
 	{
-		private string html;
+		private readonly string html;
 
 		public HTMLBodyClass(string html)
 		{
@@ -51,7 +51,6 @@ namespace mshtml
 		public string innerHTML
 		{
 			get { return html; }
-			set { html = value; }
 		}
 	}
 }

@@ -6,13 +6,13 @@
 //  - /update/<file>        GET and HEAD serve the files of one folder: <N>Setup.txt,
 //                          <N>Details.rtf and <N>.zip (UpdateAddress = 127.0.0.1:<port>/update/);
 //  - /signup               the sign-up page (RegisterAddress = 127.0.0.1:<port>/signup, plain
-//                          http): a form (GET, any query) that sends user, password and
-//                          voip2phone to /signup/create (GET or POST); that makes the account and
-//                          answers with the hidden fields sft_success_, sft_user_,
-//                          sft_voip2phone_ and sft_password_, which the program reads;
-//  - /icons/<domain>/<user> the buddy icons (ConfigServerAddress = 127.0.0.1:<port>/): PUT or
-//                          POST keeps the picture sent (an empty body removes it), DELETE removes
-//                          it, GET answers with it (404 when there is none).
+//                          http): a form (any query) that sends user, password and voip2phone
+//                          to /signup/create by GET; that makes the account and answers with
+//                          the hidden fields sft_success_, sft_user_, sft_voip2phone_ and
+//                          sft_password_, which the program reads;
+//  - /icons/<domain>/<user> the buddy icons (ConfigServerAddress = 127.0.0.1:<port>/): PUT keeps
+//                          the picture sent, DELETE removes it, GET answers with it (404 when
+//                          there is none).
 // Accounts and icons are kept in memory for the life of the server.
 using System;
 using System.Collections.Generic;
@@ -31,7 +31,6 @@ namespace WebServerStandIn
 		private readonly object sync = new object();
 		private readonly Dictionary<string, string[]> accounts = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 		private readonly Dictionary<string, byte[]> icons = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
-		private readonly Dictionary<string, string> iconTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
 		/// A server on 127.0.0.1:port (0 picks a free port) that serves updateFolder under /update/.
@@ -99,7 +98,6 @@ namespace WebServerStandIn
 					if (request.Length < 2)
 						return;
 					int length = 0;
-					string contentType = "";
 					for (int i = 1; i < lines.Length; i++)
 					{
 						int colon = lines[i].IndexOf(':');
@@ -109,8 +107,6 @@ namespace WebServerStandIn
 						string value = lines[i].Substring(colon + 1).Trim();
 						if (name == "content-length")
 							length = int.Parse(value);
-						else if (name == "content-type")
-							contentType = value;
 					}
 					byte[] body = new byte[length];
 					for (int read = 0; read < length; )
@@ -133,7 +129,7 @@ namespace WebServerStandIn
 					foreach (string segment in target.Split('/'))
 						if (segment.Length != 0)
 							path.Add(Uri.UnescapeDataString(segment));
-					Response response = Handle(method, path, query, contentType, body);
+					Response response = Handle(method, path, query, body);
 					Write(stream, method, response);
 				}
 			}
@@ -179,7 +175,7 @@ namespace WebServerStandIn
 
 		private static void Write(Stream stream, string method, Response response)
 		{
-			string reason = response.Status == 200 ? "OK" : response.Status == 404 ? "Not Found" : response.Status == 405 ? "Method Not Allowed" : "Bad Request";
+			string reason = response.Status == 200 ? "OK" : "Not Found";
 			string head = "HTTP/1.1 " + response.Status + " " + reason + "\r\n"
 				+ "Content-Type: " + response.Type + "\r\n"
 				+ "Content-Length: " + response.Body.Length + "\r\n"
@@ -191,23 +187,16 @@ namespace WebServerStandIn
 			stream.Flush();
 		}
 
-		private Response Handle(string method, List<string> path, string query, string contentType, byte[] body)
+		private Response Handle(string method, List<string> path, string query, byte[] body)
 		{
 			if (path.Count == 2 && path[0] == "update")
-				return Update(method, path[1]);
-			if (path.Count >= 1 && path[0] == "signup")
-			{
-				Dictionary<string, string> fields = Fields(query);
-				if (method == "POST" && contentType.StartsWith("application/x-www-form-urlencoded"))
-					foreach (KeyValuePair<string, string> field in Fields(Encoding.ASCII.GetString(body)))
-						fields[field.Key] = field.Value;
-				if (path.Count == 1)
-					return SignUpPage("");
-				if (path.Count == 2 && path[1] == "create")
-					return CreateAccount(fields);
-			}
+				return Update(path[1]);
+			if (path.Count == 1 && path[0] == "signup")
+				return SignUpPage("");
+			if (path.Count == 2 && path[0] == "signup" && path[1] == "create")
+				return CreateAccount(Fields(query));
 			if (path.Count == 3 && path[0] == "icons")
-				return Icon(method, path[1], path[2], contentType, body);
+				return Icon(method, path[1], path[2], body);
 			return new Response(404, "not found");
 		}
 
@@ -230,21 +219,12 @@ namespace WebServerStandIn
 
 		#region The update server
 
-		private Response Update(string method, string file)
+		private Response Update(string file)
 		{
-			if (method != "GET" && method != "HEAD")
-				return new Response(405, "GET or HEAD");
 			string full = Path.Combine(updateFolder, file);
 			if (file.IndexOfAny(new char[] { '/', '\\' }) >= 0 || file.StartsWith(".") || !File.Exists(full))
 				return new Response(404, "no such file: " + file);
-			string type = "application/octet-stream";
-			if (file.EndsWith(".txt", StringComparison.OrdinalIgnoreCase))
-				type = "text/plain";
-			else if (file.EndsWith(".rtf", StringComparison.OrdinalIgnoreCase))
-				type = "application/rtf";
-			else if (file.EndsWith(".zip", StringComparison.OrdinalIgnoreCase))
-				type = "application/zip";
-			return new Response(200, type, File.ReadAllBytes(full));
+			return new Response(200, "application/octet-stream", File.ReadAllBytes(full));
 		}
 
 		#endregion
@@ -315,33 +295,21 @@ namespace WebServerStandIn
 
 		#region The buddy-icon server
 
-		private Response Icon(string method, string domain, string user, string contentType, byte[] body)
+		private Response Icon(string method, string domain, string user, byte[] body)
 		{
 			string key = user + "@" + domain;
 			lock (sync)
 			{
-				if (method == "GET" || method == "HEAD")
-				{
-					if (!icons.ContainsKey(key))
-						return new Response(404, "no icon for " + key);
-					return new Response(200, iconTypes[key], icons[key]);
-				}
-				if (method == "PUT" || method == "POST" || method == "DELETE")
-				{
-					if (method == "DELETE" || body.Length == 0)
-					{
-						icons.Remove(key);
-						iconTypes.Remove(key);
-					}
-					else
-					{
-						icons[key] = body;
-						iconTypes[key] = contentType.Length == 0 ? "application/octet-stream" : contentType;
-					}
-					return new Response(200, "OK");
-				}
+				if (method == "PUT")
+					icons[key] = body;
+				else if (method == "DELETE")
+					icons.Remove(key);
+				else if (!icons.ContainsKey(key))
+					return new Response(404, "no icon for " + key);
+				else
+					return new Response(200, "application/octet-stream", icons[key]);
+				return new Response(200, "OK");
 			}
-			return new Response(405, "GET, PUT, POST or DELETE");
 		}
 
 		#endregion
