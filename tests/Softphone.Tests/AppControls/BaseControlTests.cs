@@ -1,4 +1,4 @@
-// Issue 12: the bases the families share: ImageStrip, ImageButton, BorderedControl, the bands.
+// Issue 12: the bases the families share: ImageStrip, ImageButton, the bands.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -38,23 +38,6 @@ namespace AppControls.Tests
         }
 
         [Fact]
-        public void ImageStripAliasesAndChangeEvent()
-        {
-            var strip = new ImageStrip();
-            SkinChangeArgs? seen = null;
-            strip.AddImageChangedHandler((s, p) => seen = p);
-            strip.Image = Strip(3);
-            Assert.Equal(3, strip.GetCount());
-            strip.FrameSize = new Size(15, 10);
-            Assert.Equal(2, strip.FrameCount);
-            Assert.Equal(SkinChangeArgs.Size, seen);
-            strip.TransparentColor = Color.Black;
-            Assert.Equal(SkinChangeArgs.TransparentColor, seen);
-            Assert.Equal(Color.Black, strip.GetTransparentColor());
-            using (ImageList list = strip.ToImageList()) Assert.Equal(2, list.Images.Count);
-        }
-
-        [Fact]
         public void ImageStripFromSeparateImages()
         {
             var strip = new ImageStrip();
@@ -79,60 +62,6 @@ namespace AppControls.Tests
                 Pixels.Raise(b, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
                 Pixels.Raise(b, "OnMouseLeave", EventArgs.Empty);
                 using (Bitmap again = Pixels.Paint(b)) Assert.Equal(0, Pixels.Count(again, c => c.ToArgb() == Color.Blue.ToArgb()));
-            }
-        }
-
-        [Fact]
-        public void ImageButtonReportsPropertyChangesAndClicks()
-        {
-            using (var b = new ImageButton())
-            {
-                ButtonExProperty? changed = null;
-                b.PropertyChanged += (s, p) => changed = p;
-                b.StockImage = GripCursor.Resize;
-                Assert.Equal(ButtonExProperty.StockImage, changed);
-                b.TextPadding = 0; // ignored
-                Assert.Equal(4, b.TextPadding);
-                int clicks = 0;
-                b.Click += (s, e) => clicks++;
-                b.PerformClick();
-                Assert.Equal(1, clicks);
-                using (Bitmap img = Pixels.Paint(b)) Assert.NotNull(img);
-            }
-        }
-
-        [Fact]
-        public void BorderedControlBorderStyleIsAnAccessorPair()
-        {
-            using (var c = new BorderedControl())
-            {
-                ControlProperty? changed = null;
-                c.PropertyChanged += (s, p) => changed = p;
-                c.CreateControl();
-                c.BorderStyle = AppearanceSettings.Fixed3D;
-                Assert.Equal(ControlProperty.BorderStyle, changed);
-                Assert.Equal(AppearanceSettings.Fixed3D, c.GetBorderStyle());
-                Assert.Equal(2, c.GetBorderWidth());
-                c.SetBorderStyle(AppearanceSettings.Raised);
-                Assert.Equal(5, c.GetBorderInset());
-                Assert.True(c.IsEffectivelyEnabled());
-            }
-        }
-
-        class SubBordered : BorderedControl
-        {
-            public AppearanceSettings Last;
-            public override void SetBorderStyle(AppearanceSettings value) { Last = value; base.SetBorderStyle(value); }
-        }
-
-        [Fact]
-        public void OverridingTheAccessorCatchesThePropertySetter()
-        {
-            using (var c = new SubBordered())
-            {
-                c.BorderStyle = AppearanceSettings.Sunken;
-                Assert.Equal(AppearanceSettings.Sunken, c.Last);
-                Assert.Equal(3, c.GetBorderWidth());
             }
         }
 

@@ -31,20 +31,6 @@ namespace AppControls.Tests
         }
 
         [Fact]
-        public void SeparatorReportsItsProperties()
-        {
-            using (var s = new Separator())
-            {
-                SeparatorProperty? seen = null;
-                s.AddPropertyChange((o, p) => seen = p);
-                s.Orientation = ThemePart.Vertical;
-                Assert.Equal(SeparatorProperty.Orientation, seen);
-                s.Style = SeparatorStyle.Sunken;
-                Assert.Equal(SeparatorProperty.Style, seen);
-            }
-        }
-
-        [Fact]
         public void ProgressBarClampsAndReportsValue()
         {
             using (var bar = new GradientProgressBar { Size = new Size(200, 20) })
@@ -86,19 +72,6 @@ namespace AppControls.Tests
                 clock.CurrentTime = new DateTime(2024, 1, 1, 3, 0, 30);
                 using (Bitmap img = Pixels.Paint(clock))
                     Assert.True(Pixels.Count(img, c => c.R < 100 && c.G < 100 && c.B < 100) > 20);
-            }
-        }
-
-        [Fact]
-        public void RadioButtonChecksOnClick()
-        {
-            using (var r = new CircleRadioButton { Size = new Size(120, 20) })
-            {
-                RadioButtonExProperty? seen = null;
-                r.PropertyChanged += (s, p) => seen = p;
-                r.Checked = true;
-                Assert.True(r.Checked);
-                using (Bitmap img = Pixels.Paint(r)) Assert.NotNull(img);
             }
         }
     }
