@@ -1,4 +1,4 @@
-// Win32 RECT. The files name its fields three ways (Left/Top/Right/Bottom, left/top/right/bottom,
+// Win32 RECT. The files name its fields three ways (left/top/right/bottom, Left/Top/Right/Bottom,
 // A/B/a/b): the fields are the first set, the others are properties over them.
 using System.Drawing;
 using System.Runtime.InteropServices;
@@ -8,20 +8,20 @@ namespace App.Bands
     [StructLayout(LayoutKind.Sequential)]
     public struct NativeRect
     {
-        public int Left;
-        public int Top;
-        public int Right;
-        public int Bottom;
+        public int left;
+        public int top;
+        public int right;
+        public int bottom;
 
         public NativeRect(int left, int top, int right, int bottom)
         {
-            Left = left; Top = top; Right = right; Bottom = bottom;
+            this.left = left; this.top = top; this.right = right; this.bottom = bottom;
         }
 
-        public int left { get { return Left; } set { Left = value; } }
-        public int top { get { return Top; } set { Top = value; } }
-        public int right { get { return Right; } set { Right = value; } }
-        public int bottom { get { return Bottom; } set { Bottom = value; } }
+        public int Left { get { return left; } set { left = value; } }
+        public int Top { get { return top; } set { top = value; } }
+        public int Right { get { return right; } set { right = value; } }
+        public int Bottom { get { return bottom; } set { bottom = value; } }
         public int A { get { return Left; } set { Left = value; } }
         public int a { get { return Top; } set { Top = value; } }
         public int B { get { return Right; } set { Right = value; } }

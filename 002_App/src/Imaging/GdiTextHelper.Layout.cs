@@ -1,9 +1,7 @@
-// The other half of GdiTextHelper: placing a measured label in its bounds, and turning DrawText
-// flags into TextRenderer's.
+// The other half of GdiTextHelper: placing a measured label in its bounds.
 using System;
 using System.Drawing;
 using e;
-using TextFormatFlags = k.TextFormatFlags;
 
 namespace Imaging
 {
@@ -31,17 +29,6 @@ namespace Imaging
 					break;
 			}
 			bounds = new Rectangle(x, bounds.Top, Math.Max(abc.abcB, 0), bounds.Height);
-		}
-
-		/// <summary>DT_* flags to TextRenderer flags (the values are the same; DT_CALCRECT and
-		/// DT_MODIFYSTRING have no TextRenderer meaning and are dropped).</summary>
-		internal static System.Windows.Forms.TextFormatFlags ToTextRenderer(TextFormatFlags flags, bool processAmpersand)
-		{
-			int v = (int)flags & ~((int)TextFormatFlags.DT_CALCRECT | (int)TextFormatFlags.DT_MODIFYSTRING);
-			System.Windows.Forms.TextFormatFlags tf = (System.Windows.Forms.TextFormatFlags)v | System.Windows.Forms.TextFormatFlags.NoPadding;
-			if(!processAmpersand)
-				tf |= System.Windows.Forms.TextFormatFlags.NoPrefix;
-			return tf;
 		}
 	}
 }

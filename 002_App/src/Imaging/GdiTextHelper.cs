@@ -509,16 +509,50 @@ namespace Imaging
 		/// </summary>
 		private static Size MeasureText(Graphics g, string text, Font font, ref Rectangle rc, TextFormatFlags flags, bool drawAmperSand, IntPtr hFont)
 		{
-			// Measured by TextRenderer, which does the work of GDI DrawText(DT_CALCRECT) on
-			// Windows and under Mono alike. The rectangle keeps its origin and gets the text size.
-			if(string.IsNullOrEmpty(text))
-				return Size.Empty;
-			Font useFont = hFont != IntPtr.Zero ? Font.FromHfont(hFont) : font;
-			System.Windows.Forms.TextFormatFlags tf = ToTextRenderer(flags, drawAmperSand);
-			Size proposed = (flags & TextFormatFlags.DT_SINGLELINE) == 0 && rc.Width > 0 ? new Size(rc.Width, int.MaxValue) : new Size(int.MaxValue, int.MaxValue);
-			Size size = g != null ? TextRenderer.MeasureText(g, text, useFont, proposed, tf) : TextRenderer.MeasureText(text, useFont, proposed, tf);
-			rc = new Rectangle(rc.Left, rc.Top, size.Width, size.Height);
-			return size;
+			IntPtr hDC = IntPtr.Zero;
+			if(g != null)
+				hDC = g.GetHdc();
+			else
+				hDC = GdiNative.GetDC(IntPtr.Zero);
+
+			IntPtr hOldFont = IntPtr.Zero;
+
+			IntPtr hUseFont = hFont;
+			// ToHfont creates a new GDI font each call, so it is deleted below. A handle supplied
+			// by the caller is left alone.
+			if(hUseFont == IntPtr.Zero)
+				hUseFont = font.ToHfont();
+
+			// The old font is kept so it can be selected back before the DC is released.
+			hOldFont = GdiNative.SelectObject(hDC, hUseFont);
+
+			NativeRect r;
+			r.left = rc.Left;
+			r.right = rc.Right;
+			r.top = rc.Top;
+			r.bottom = rc.Bottom;
+
+			// DT_CALCRECT is forced so that any flags passed in only measure and never paint.
+			flags |= TextFormatFlags.DT_CALCRECT;
+			
+			if(drawAmperSand)
+				flags |= TextFormatFlags.DT_MNEMONIC;
+
+			// With DT_CALCRECT, r is rewritten to the text extent. For example, starting from
+			// (10,10,10,10), a 42x15 single line yields (10,10,52,25), so the size is 42x15.
+			GdiNative.DrawText(hDC, text, text.Length, ref r, flags);
+
+			GdiNative.SelectObject(hDC, hOldFont);
+
+			if(hFont == IntPtr.Zero)
+				GdiNative.DeleteObject(hUseFont);
+
+			if(g != null)
+				g.ReleaseHdc(hDC);
+			else
+				GdiNative.ReleaseDC(IntPtr.Zero, hDC);
+
+			return new Size(r.right - r.left, r.bottom - r.top);
 		}
 
 		/// <summary>
@@ -527,21 +561,62 @@ namespace Imaging
 		/// </summary>
 		private static void DrawText(Graphics g, string text, Font font, Rectangle rect, Color textColor, TextFormatFlags flags, Rectangle clipRect, IntPtr hFont)
 		{
-			// Drawn by TextRenderer (GDI DrawText on Windows, its own text path under Mono) with a
-			// transparent background; an empty textColor draws in the control text colour.
-			if(string.IsNullOrEmpty(text))
-				return;
-			Font useFont = hFont != IntPtr.Zero ? Font.FromHfont(hFont) : font;
-			Color color = textColor == Color.Empty ? SystemColors.ControlText : textColor;
-			System.Drawing.Drawing2D.GraphicsState state = null;
+			IntPtr hDC = g.GetHdc();
+
+			IntPtr hClip = IntPtr.Zero;
 			if(clipRect != Rectangle.Empty)
 			{
-				state = g.Save();
-				g.SetClip(clipRect, System.Drawing.Drawing2D.CombineMode.Intersect);
+				// The region uses device coordinates of the DC, and it is deleted below once it
+				// has been deselected.
+				hClip = GdiNative.CreateRectRgn(clipRect.Left, clipRect.Top, clipRect.Right, clipRect.Bottom);
+				GdiNative.SelectClipRgn(hDC, hClip);
 			}
-			TextRenderer.DrawText(g, text, useFont, rect, color, ToTextRenderer(flags, (flags & TextFormatFlags.DT_NOPREFIX) == 0) | System.Windows.Forms.TextFormatFlags.PreserveGraphicsClipping);
-			if(state != null)
-				g.Restore(state);
+
+			IntPtr hUseFont = hFont;
+			if(hUseFont == IntPtr.Zero)
+				hUseFont = font.ToHfont();
+
+			IntPtr hOldFont = GdiNative.SelectObject(hDC, hUseFont);
+
+			if(textColor != Color.Empty)
+			{
+				// GDI expects a COLORREF laid out as 0x00BBGGRR, so the ARGB colour is reordered
+				// and the alpha channel is dropped.
+				int color = ColorUtility.GetBGR(textColor);
+				GdiNative.SetTextColor(hDC, color);
+			}
+
+			// A transparent background stops DrawText from filling the rectangle behind the
+			// glyphs. The previous mode is returned and restored below so the DC is left as found.
+			int mode = GdiNative.SetBkMode(hDC, TextAlignMode.Transparent);
+
+			NativeRect r;
+			r.left = rect.Left;
+			r.top = rect.Top;
+			// Right and bottom are computed from width and height, giving the same exclusive edges
+			// as Rectangle.Right and Rectangle.Bottom.
+			r.right = r.left + rect.Width;
+			r.bottom = r.top + rect.Height;
+
+			GdiNative.DrawText(hDC, text, text.Length, ref r, flags);
+			
+			// The old font is selected back before any delete, because GDI should not delete a
+			// font that is still selected into a DC.
+			GdiNative.SelectObject(hDC, hOldFont);
+
+			if(hFont == IntPtr.Zero)
+				GdiNative.DeleteObject(hUseFont);
+
+			GdiNative.SetBkMode(hDC, (TextAlignMode)mode);
+
+			if(hClip != IntPtr.Zero)
+			{
+				// Selecting a null region removes the clip before the region object is destroyed.
+				GdiNative.SelectClipRgn(hDC, IntPtr.Zero);
+				GdiNative.DeleteObject(hClip);
+			}
+
+			g.ReleaseHdc(hDC);
 		}
 
 		/// <summary>
@@ -556,7 +631,15 @@ namespace Imaging
 				height = 0;
 				return;
 			}
+			
+			IntPtr hDC = IntPtr.Zero;
+			if(g != null)
+				hDC = g.GetHdc();
+			else
+				hDC = GdiNative.GetDC(IntPtr.Zero);
 
+			IntPtr hFont = font.ToHfont();
+			
 			if(useMnemonic)
 			{
 				int ampersandIdx = text.IndexOf("&");
@@ -564,14 +647,34 @@ namespace Imaging
 					text = text.Remove(ampersandIdx, 1);
 			}
 
-			// TextRenderer gives the extent of the string; it reports no overhangs, so the whole
-			// extent is the ink width (abcB) and abcA/abcC are 0.
-			System.Windows.Forms.TextFormatFlags tf = System.Windows.Forms.TextFormatFlags.NoPadding | System.Windows.Forms.TextFormatFlags.SingleLine | System.Windows.Forms.TextFormatFlags.NoPrefix;
-			Size size = g != null ? TextRenderer.MeasureText(g, text, font, new Size(int.MaxValue, int.MaxValue), tf) : TextRenderer.MeasureText(text, font, new Size(int.MaxValue, int.MaxValue), tf);
-			height = size.Height;
-			abc.abcA = 0;
-			abc.abcB = size.Width;
-			abc.abcC = 0;
+			IntPtr hOldFont = GdiNative.SelectObject(hDC, hFont);
+			TextMetric size = new TextMetric();
+
+			CharAbc ttmp = new CharAbc();
+
+			// The extent width includes the first glyph's A overhang and the last glyph's C
+			// overhang. The next steps strip them out, so abcB is the inked width. For example,
+			// extent 50, A of 2 and C of 1 give abcB 47.
+			GdiNative.GetTextExtentPoint32(hDC, text, text.Length, ref size);
+			height = size.cy;
+			abc.abcB = size.cx;
+
+			// Text is non-empty here because of the early return, so indexing text[0] is in range.
+			GdiNative.GetCharABCWidths(hDC, (int)text[0], (int)text[0], ref ttmp);
+			abc.abcB -= ttmp.abcA;
+			abc.abcA = ttmp.abcA;
+
+			GdiNative.GetCharABCWidths(hDC, (int)text[text.Length - 1], (int)text[text.Length - 1], ref ttmp);
+			abc.abcB -= ttmp.abcC;
+			abc.abcC = ttmp.abcC;
+			
+			GdiNative.DeleteObject(hFont);
+			GdiNative.SelectObject(hDC, hOldFont);
+
+			if(g != null)
+				g.ReleaseHdc(hDC);
+			else
+				GdiNative.ReleaseDC(IntPtr.Zero, hDC);
 		}
 
 		/// <summary>

@@ -29,9 +29,10 @@ namespace j
         [DllImport("user32.dll", EntryPoint = "GetWindowDC")] private static extern IntPtr GetWindowDCNative(IntPtr hWnd);
         [DllImport("user32.dll", EntryPoint = "ReleaseDC")] private static extern int ReleaseDCNative(IntPtr hWnd, IntPtr hdc);
 
-        // Managed GDI objects (off Windows): handle -> pen colour/width or brush colour.
-        private sealed class GdiObject { public bool IsPen; public Color Color; public int Width; }
-        private sealed class DcState { public IntPtr Pen; public IntPtr Brush; public int Rop = 13; public Point Position; }
+        // Managed GDI objects (off Windows): handle -> pen colour/width, brush colour or clip region.
+        // A handle that is not in the table is a font from Font.ToHfont() (see GdiNative.Text.cs).
+        private sealed class GdiObject { public bool IsPen; public Color Color; public int Width; public Rectangle Region; }
+        private sealed class DcState { public IntPtr Pen; public IntPtr Brush; public IntPtr Font = StockFont; public int TextColor; public int BkMode = 2; public Rectangle? Clip; public int Rop = 13; public Point Position; }
         private static readonly Dictionary<IntPtr, GdiObject> objects = new Dictionary<IntPtr, GdiObject>();
         private static readonly Dictionary<IntPtr, DcState> dcs = new Dictionary<IntPtr, DcState>();
         private static long nextHandle = 0x7F000000;
@@ -86,7 +87,8 @@ namespace j
             lock (objects) objects.TryGetValue(obj, out o);
             DcState s = Dc(hdc);
             IntPtr old;
-            if (o != null && !o.IsPen) { old = s.Brush; s.Brush = obj; }
+            if (o == null && obj != IntPtr.Zero) { old = s.Font; s.Font = obj; }
+            else if (o != null && !o.IsPen) { old = s.Brush; s.Brush = obj; }
             else { old = s.Pen; s.Pen = obj; }
             return old;
         }
