@@ -709,7 +709,7 @@ namespace App.Controls
                 if (displayMode == ArrowStyle.Themed && !renderStyleSaved)
                 {
                     savedRenderStyle = scrollBar.GetRenderMode();
-                    scrollBar.SetRenderMode(RenderStyle.System);
+                    scrollBar.SetRenderMode(RenderStyle.Themed);
                     renderStyleSaved = true;
                 }
                 else if (displayMode == ArrowStyle.Standard && renderStyleSaved)

@@ -9,6 +9,11 @@ namespace App.Controls
 	{
 		public ImageStrip(Bitmap image, int frameWidth) : this(image, new Size(frameWidth, image != null ? image.Height : 0)) { }
 
+		// SkinnedSlider sets and reads RangeControl.BackgroundImage, the thumb's strip, as a picture:
+		// a picture is a strip of one frame, and a strip's picture is its bitmap.
+		public static implicit operator ImageStrip(Bitmap image) { return image == null ? null : new ImageStrip(image, image.Size); }
+		public static implicit operator Image(ImageStrip strip) { return strip == null ? null : strip.Image; }
+
 		/// <summary>The first picture added to an empty strip sets the frame size.</summary>
 		private void m_imageList_ImageCollectionChanged(object sender, EventArgs e)
 		{

@@ -130,9 +130,6 @@ namespace App.Controls
 
 		#endregion Event Methods
 		
-		/// <summary>
-		/// Releases the font field from the finalizer; it runs on the finalizer thread.
-		/// </summary>
 		#region Constructor
 
 		/// <summary>
@@ -160,6 +157,9 @@ namespace App.Controls
 
 		#endregion Constructor
 
+		/// <summary>
+		/// Releases the font field from the finalizer; it runs on the finalizer thread.
+		/// </summary>
 		~IpAddressBox()
 		{
 			if (this.defaultFont != null)

@@ -278,7 +278,7 @@ namespace App.Controls
             }
         }
 
-        public ImageStrip TrackerImageList
+        public new ImageStrip BackgroundImage
         {
             get
             {
@@ -294,14 +294,14 @@ namespace App.Controls
             }
         }
 
-        private bool ShouldSerializeTrackerImageList()
+        private bool ShouldSerializeBackgroundImage()
         {
             return (this.backgroundImage != this.defaultImage);
         }
 
-        private void ResetTrackerImageList()
+        private void ResetBackgroundImage()
         {
-            this.TrackerImageList = this.defaultImage;
+            this.BackgroundImage = this.defaultImage;
         }
 
         public Bitmap Picture
@@ -384,16 +384,16 @@ namespace App.Controls
             set { this.Picture = value; }
         }
 
-        /// <summary>The built-in track picture of the default skin (DefaultBitmap).</summary>
-        public new Image BackgroundImage
+        /// <summary>The thumb's strip (BackgroundImage).</summary>
+        public ImageStrip TrackerImageList
         {
-            get { return this.defaultBitmap; }
-            set { this.defaultBitmap = value; }
+            get { return this.BackgroundImage; }
+            set { this.BackgroundImage = value; }
         }
 
         public void SetBackgroundImage(Bitmap value) { this.Picture = value; }
-        public void SetImage(Image value) { this.BackgroundImage = value; }
-        public void SetTrackerImageList(ImageStrip value) { this.TrackerImageList = value; }
+        public void SetImage(Image value) { this.DefaultBitmap = value; }
+        public void SetTrackerImageList(ImageStrip value) { this.BackgroundImage = value; }
         internal void SetUseStandardThumb(ImageStrip value) { this.DefaultImage = value; }
         public void SetValue(int value) { this.Value = value; }
 

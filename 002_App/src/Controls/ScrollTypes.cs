@@ -9,8 +9,8 @@ namespace App.Controls
     public enum ScrollBarDisplay { Auto = 0, Continuous = 1, Realtime = 1 }
 
     /// <summary>How a scroll bar is drawn: its own colours and images (Custom) or like the system
-    /// scroll bar (System; ArrowScrollBar names it Native).</summary>
-    public enum RenderStyle { Custom = 0, System = 1, Native = 1 }
+    /// scroll bar (System; ArrowScrollBar names it Native, CollapsibleBar Themed).</summary>
+    public enum RenderStyle { Custom = 0, System = 1, Native = 1, Themed = 1 }
 
     /// <summary>The scroll bar property that changed.</summary>
     public enum ChangeKind

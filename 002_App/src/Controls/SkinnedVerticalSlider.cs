@@ -412,7 +412,7 @@ namespace App.Controls
     /// </summary>
     public void FitWidthToImage()
     {
-      Image image = this.BackgroundImage;
+      Image image = this.DefaultBitmap;
 
       if (image != null)
       {
