@@ -124,41 +124,6 @@ namespace App.Controls
 			return BorderInset;
 		}
 
-		/// <summary>
-		/// Window styles for the border: WS_BORDER for the single styles, WS_EX_CLIENTEDGE for the
-		/// sunken ones, WS_EX_DLGMODALFRAME for Raised. GdiNative.SetNCBorderStyle makes WinForms
-		/// read them again when the style changes.
-		/// </summary>
-		protected override CreateParams CreateParams
-		{
-			get
-			{
-				const int WS_BORDER = 0x00800000;
-				const int WS_EX_CLIENTEDGE = 0x00000200;
-				const int WS_EX_STATICEDGE = 0x00020000;
-				const int WS_EX_DLGMODALFRAME = 0x00000001;
-				CreateParams cp = base.CreateParams;
-				switch(borderStyle)
-				{
-					case AppearanceSettings.Fixed:
-					case AppearanceSettings.FixedSingle:
-						cp.Style |= WS_BORDER;
-						break;
-					case AppearanceSettings.Fixed3D:
-						cp.ExStyle |= WS_EX_CLIENTEDGE;
-						break;
-					case AppearanceSettings.FixedDouble:
-					case AppearanceSettings.Sunken:
-						cp.ExStyle |= WS_EX_CLIENTEDGE | WS_EX_STATICEDGE;
-						break;
-					case AppearanceSettings.Raised:
-						cp.ExStyle |= WS_EX_DLGMODALFRAME;
-						break;
-				}
-				return cp;
-			}
-		}
-
 		internal int BorderWidth
 		{
 			// Width and inset share one mapping from the border style.

@@ -118,8 +118,7 @@ namespace j
         }
 
         /// <summary>Sets the non-client border of a window: for a managed control the styles are
-        /// recomputed by WinForms (UpdateStyles reads CreateParams, where BorderedControl asks for
-        /// WS_BORDER / WS_EX_CLIENTEDGE).</summary>
+        /// recomputed by WinForms (UpdateStyles reads CreateParams).</summary>
         public static void SetNCBorderStyle(IntPtr hWnd, AppearanceSettings style)
         {
             Control c = ControlOf(hWnd);
