@@ -17,8 +17,6 @@ BOOL RedrawWindow(HANDLE hwnd, const void *rect, HANDLE rgn, unsigned int flags)
 /* gdi32 */
 BOOL DeleteObject(HANDLE obj) { return 0; }
 /* uxtheme: visual styles off, no theme. */
-BOOL IsThemeActive(void) { return 0; }
-BOOL IsAppThemed(void) { return 0; }
 HANDLE OpenThemeData(HANDLE hwnd, const uint16_t *classes) { return 0; }
 intptr_t CloseThemeData(HANDLE theme) { return 0; }
 intptr_t DrawThemeBackground(HANDLE theme, HANDLE hdc, int part, int state, const void *rect, const void *clip) { return 0; }

@@ -63,17 +63,11 @@ namespace App.Controls
         private Color collapsedForeColor = SystemColors.WindowText;
 
         public ThemeSkin GetExpandedSkin() { return this.expandedSkin; }
-        public void SetExpandedSkin(ThemeSkin value) { this.expandedSkin = value; }
         public ThemeSkin GetCollapsedSkin() { return this.collapsedSkin; }
-        public void SetCollapsedSkin(ThemeSkin value) { this.collapsedSkin = value; }
         public Color GetExpandedBackColor() { return this.expandedBackColor; }
-        public void SetExpandedBackColor(Color value) { this.expandedBackColor = value; }
         public Color GetExpandedForeColor() { return this.expandedForeColor; }
-        public void SetExpandedForeColor(Color value) { this.expandedForeColor = value; }
         public Color GetCollapsedBackColor() { return this.collapsedBackColor; }
-        public void SetCollapsedBackColor(Color value) { this.collapsedBackColor = value; }
         public Color GetCollapsedForeColor() { return this.collapsedForeColor; }
-        public void SetCollapsedForeColor(Color value) { this.collapsedForeColor = value; }
 
         public void Dispose()
         {

@@ -46,7 +46,6 @@ namespace App.Controls
         public ItemCollection(ColumnListBox owner) { this.owner = owner; }
 
         public void AddChanged(EventHandler handler) { changed += handler; }
-        public void RemoveChanged(EventHandler handler) { changed -= handler; }
 
         public ListItem GetItem(int index) { return (ListItem)List[index]; }
         public ListItem this[int index] { get { return GetItem(index); } }

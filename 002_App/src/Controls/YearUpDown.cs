@@ -21,11 +21,6 @@ namespace App.Controls
             this.autoHide = value;
         }
 
-        public bool GetAutoHide()
-        {
-            return this.autoHide;
-        }
-
         /// <summary>Width of the spin buttons, -1 while they don't exist.</summary>
         public int GetButtonWidth()
         {

@@ -21,8 +21,6 @@ namespace I
         private static extern int CloseThemeDataNative(IntPtr hTheme);
         [DllImport("uxtheme.dll", EntryPoint = "DrawThemeBackground")]
         private static extern int DrawThemeBackgroundNative(IntPtr hTheme, IntPtr hdc, int partId, int stateId, ref NativeRect rect, ref NativeRect clip);
-        [DllImport("uxtheme.dll", EntryPoint = "IsThemeActive")]
-        private static extern int IsThemeActiveNative();
 
         /// <summary>Opens the theme data of a window class ("BUTTON", "COMBOBOX", ...); zero when
         /// no theme is active.</summary>

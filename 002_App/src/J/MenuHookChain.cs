@@ -51,11 +51,6 @@ namespace J
             this.callback = new GdiNative.ac(this.Callback);
         }
 
-        public bool IsInstalled
-        {
-            get { return this.hook != IntPtr.Zero; }
-        }
-
         /// <summary>Adds a procedure and installs the hook if it isn't yet.</summary>
         public void AddHook(GdiNative.HookProc proc)
         {
@@ -69,12 +64,6 @@ namespace J
         {
             this.procs = null;
             this.AddHook(proc);
-        }
-
-        public void RemoveHook(GdiNative.HookProc proc)
-        {
-            this.procs -= proc;
-            if (this.procs == null) this.Uninstall();
         }
 
         private IntPtr Callback(int code, IntPtr wParam, IntPtr lParam)

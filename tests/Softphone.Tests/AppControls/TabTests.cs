@@ -1,6 +1,7 @@
 // Issue 20: tab pages (TabStripControl with TabPageControls): a click or the keyboard switches the
 // page, the close box closes a page as the TabClosing options say, hidden headers scroll in.
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using App.Controls;
 using Xunit;
@@ -31,6 +32,12 @@ namespace AppControls.Tests
 
         static Point Middle(Rectangle r) { return new Point(r.Left + 8, r.Top + r.Height / 2); }
 
+        /// <summary>Where the page's header is drawn (TabPageControl.HeaderBounds).</summary>
+        static Rectangle Header(Tabs tabs, int index)
+        {
+            return (Rectangle)typeof(TabPageControl).GetProperty("HeaderBounds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tabs.TabPages[index], null);
+        }
+
         [Fact]
         public void ClicksAndKeysSwitchPages()
         {
@@ -41,7 +48,7 @@ namespace AppControls.Tests
                 tabs.SelectedIndexChanged += (s, e) => changes++;
                 Assert.Equal(0, tabs.SelectedIndex);
                 Assert.True(tabs.TabPages[0].Visible);
-                tabs.Click(Middle(tabs.GetTabRect(2)));
+                tabs.Click(Middle(Header(tabs, 2)));
                 Assert.Equal(2, tabs.SelectedIndex);
                 Assert.True(tabs.TabPages[2].Visible);
                 Assert.False(tabs.TabPages[0].Visible);
@@ -61,14 +68,14 @@ namespace AppControls.Tests
             {
                 var tabs = Shown(form, "Keep", "Close", "Last");
                 tabs.TabClosing += (s, page, options) => options.CloseTab = page.Title != "Keep";
-                tabs.Click(Middle(tabs.GetTabRect(1)));
-                Rectangle close = tabs.GetTabRect(1);
+                tabs.Click(Middle(Header(tabs, 1)));
+                Rectangle close = Header(tabs, 1);
                 tabs.Click(new Point(close.Right - 10, close.Top + close.Height / 2));
                 Assert.Equal(2, tabs.TabPages.Count);
                 Assert.Equal("Last", tabs.TabPages[1].Title);
                 Assert.Equal("Last", tabs.SelectedTab.Title);
                 Assert.True(tabs.SelectedTab.Visible);
-                close = tabs.GetTabRect(0);
+                close = Header(tabs, 0);
                 tabs.Click(new Point(close.Right - 10, close.Top + close.Height / 2));
                 Assert.Equal(2, tabs.TabPages.Count);
             }
