@@ -55,8 +55,7 @@ namespace Telephony
 
         /// <summary>
         /// The loopback TCP port (on 127.0.0.1) on which a logged-in engine takes incoming calls,
-        /// one line of text per call. It is read at each log-in. 0 picks a free port (see
-        /// IncomingCallEndPoint); a negative number turns the port off.
+        /// one line of text per call. It is read at each log-in. A negative number turns the port off.
         /// </summary>
         public static int IncomingCallPort { get; set; } = DefaultIncomingCallPort;
 
@@ -118,7 +117,6 @@ namespace Telephony
         private string userName, server, domain;
         private bool audioRunning;
         private TcpListener listener;
-        private IPEndPoint listenerEndPoint;
 
         /// <summary>The number of lines (chkLine1, chkLine2).</summary>
         private const int LineCount = 2;
@@ -175,14 +173,6 @@ namespace Telephony
         public bool IsRegistered
         {
             get { lock (stateLock) return registration == 2; }
-        }
-
-        /// <summary>
-        /// Where the incoming-call port listens while logged in (127.0.0.1 and the port), or null.
-        /// </summary>
-        public IPEndPoint IncomingCallEndPoint
-        {
-            get { lock (stateLock) return listenerEndPoint; }
         }
 
         /// <summary>The call on a line as it is now, or null when the line is idle.</summary>
@@ -635,7 +625,6 @@ namespace Telephony
             lock (stateLock)
             {
                 listener = started;
-                listenerEndPoint = (IPEndPoint)started.LocalEndpoint;
             }
             Thread accept = new Thread(() => Accept(started)) { IsBackground = true, Name = "PhoneEngine port" };
             accept.Start();
@@ -648,7 +637,6 @@ namespace Telephony
             {
                 stopping = listener;
                 listener = null;
-                listenerEndPoint = null;
             }
             if (stopping != null)
                 stopping.Stop();

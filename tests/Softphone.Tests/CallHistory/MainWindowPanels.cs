@@ -18,7 +18,7 @@ namespace Softphone.Tests.CallHistory
 		public static CallHistoryFactory LoggedInWindow()
 		{
 			TestProgram.StoreAccount();
-			SoftphoneSettings.IncomingCallPort = 0;
+			SoftphoneSettings.IncomingCallPort = Telephony.PhoneEngine.DefaultIncomingCallPort;
 			CallHistoryFactory form = new CallHistoryFactory();
 			form.Show();
 			WaitUntil(() => form.Controls["lblStatus"].Text == Localizer.Translate("LoggedIn"));

@@ -77,7 +77,7 @@ namespace Softphone.Tests.Phone
 			{
 				using (TcpClient caller = new TcpClient())
 				{
-					caller.Connect(PhoneEngine.Current.IncomingCallEndPoint);
+					caller.Connect("127.0.0.1", SoftphoneSettings.IncomingCallPort);
 					StreamWriter writer = new StreamWriter(caller.GetStream());
 					writer.WriteLine("Bob <sip:bob@example.org>");
 					writer.Flush();
@@ -100,7 +100,7 @@ namespace Softphone.Tests.Phone
 		{
 			using (TcpClient client = new TcpClient())
 			{
-				client.Connect(PhoneEngine.Current.IncomingCallEndPoint);
+				client.Connect("127.0.0.1", SoftphoneSettings.IncomingCallPort);
 				StreamWriter writer = new StreamWriter(client.GetStream());
 				writer.WriteLine(caller);
 				writer.Flush();
