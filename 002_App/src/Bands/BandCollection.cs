@@ -63,8 +63,9 @@ namespace App.Bands
 
 		public void Insert(int index,ImageItem item)
 		{
-			// Unlike Add, insertion neither checks for duplicates nor links the item to the band.
+			// Unlike Add, insertion does not check for duplicates.
 			InnerList.Insert(index,item);
+			item.SetHost(parentBand);
 			OnItemsChanged();
 		}
 
