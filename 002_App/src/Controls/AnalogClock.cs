@@ -1404,7 +1404,7 @@ namespace App.Controls
 				}
 				// Take the value of minutes and convert it to
 				// courser hours, 5 minutes = 1 hour, 7 minutes = 1 hour, 40 minutes = 8 hours!
-				this.CurrentTime = new DateTime(time.Year, time.Month, time.Day, minute/5, time.Minute, time.Second);
+				this.CurrentTime = new DateTime(time.Year, time.Month, time.Day, minute/5 + (time.Hour >= 12 ? 12 : 0), time.Minute, time.Second);
 			}
 		}
 		/// <summary>
