@@ -27,6 +27,7 @@ namespace App.Controls
         /// </summary>
         private bool skipNextMove = false;
         private bool dragging = false;
+        private double dragStartValue = 0.0;
         private int lastMouseX = 0;
         /// <summary>
         /// Area pressed when the repeat loop began. Timer ticks step the value only while the
@@ -184,6 +185,7 @@ namespace App.Controls
                     // Seeds the pixel position from the current value so the first drag delta
                     // starts where the thumb is drawn.
                     this.thumbPixelPos = this.LogicalToPixel(this.Value);
+                    this.dragStartValue = this.Value;
                     base.Invalidate();
                 }
                 // Thumb drags and presses outside every area start no repeat loop. The repeating
@@ -270,8 +272,12 @@ namespace App.Controls
                     // matches the release point.
                     this.DragThumbTo(e.X);
                     this.dragging = false;
-                    // Reports the last step of the drag using the same direction rule as
-                    // mouse-move.
+                    // Reports the last step of the drag, or the whole drag when moves were not
+                    // reported, using the same direction rule as mouse-move.
+                    if (this.DisplayMode != x5.Continuous)
+                    {
+                        this.PreviousValue = this.dragStartValue;
+                    }
                     if (this.Value > this.PreviousValue)
                     {
                         this.RaiseTrackMoved((int) this.Value - (int) this.PreviousValue);
