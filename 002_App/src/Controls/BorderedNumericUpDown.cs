@@ -169,7 +169,10 @@ namespace App.Controls
         protected override void WndProc(ref Message m)
         {
             if (!BitmapUtility.IsRunTime(this))
+            {
+                base.WndProc(ref m);
                 return;
+            }
 
             if (!supportsTheming_)
             {
