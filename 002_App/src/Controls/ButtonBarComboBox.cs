@@ -76,8 +76,7 @@ namespace App.Controls
 
 		/// <summary>
 		/// In the edit area the text starts after the left buttons. The width is computed lazily
-		/// the first time it is needed and kept afterwards, so adding buttons later does not
-		/// refresh it.
+		/// the first time it is needed and recomputed whenever the buttons are placed again.
 		/// </summary>
 		protected override int GetCheckBoxWidth( bool edit )
 		{
@@ -258,6 +257,8 @@ namespace App.Controls
 
 		private void PlaceButtonEx()
 		{
+			ComputeRequiredWidth();
+
 			// make button collections
 			ButtonCollection controlsOnLeft = MakeCollectionAtLeft();
 			ButtonCollection controlsOnRight = MakeCollectionAtRight();
