@@ -79,7 +79,7 @@ namespace App.Controls
             int msg = message.Msg;
             // Only message 794 leads on; it re-applies the sidebar theme exactly as a ThemeChanged
             // notice from the bar would.
-            if (msg != 794)
+            if (msg != 794 || this.bar == null)
             {
                 return;
             }
@@ -119,7 +119,7 @@ namespace App.Controls
             // on expanding, and the real bounds are left unchanged. A collapsed panel therefore
             // stays at zero height, and the next expand uses the requested value. Requests that do
             // not include the height, or a height of zero, pass straight through.
-            if ((specified & BoundsSpecified.Height) != 0 && this.dockState == DockState.Collapsed && height != 0 && !this.bar.DesignTimeValue())
+            if ((specified & BoundsSpecified.Height) != 0 && this.dockState == DockState.Collapsed && height != 0 && (this.bar == null || !this.bar.DesignTimeValue()))
             {
                 if (this.expandedHeight != height)
                 {
