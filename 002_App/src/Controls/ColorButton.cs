@@ -400,11 +400,17 @@ namespace App.Controls
 		{
 			if (state == ArrowState.b)
 			{
-				// A new Bitmap copy of Image is made on every paint and is never disposed.
-				BitmapUtility.A(g, Color.Black, this.colorPicker.E(), x, y, new Bitmap(base.Image), FlipMode.A);
+				// A new Bitmap copy of Image is made on every paint and is disposed after drawing.
+				using (Bitmap bitmap = new Bitmap(base.Image))
+				{
+					BitmapUtility.A(g, Color.Black, this.colorPicker.E(), x, y, bitmap, FlipMode.A);
+				}
 				return;
 			}
-			BitmapUtility.A(g, Color.Black, this.colorPicker.d(), x, y, new Bitmap(base.Image), FlipMode.A);
+			using (Bitmap bitmap2 = new Bitmap(base.Image))
+			{
+				BitmapUtility.A(g, Color.Black, this.colorPicker.d(), x, y, bitmap2, FlipMode.A);
+			}
 		}
 
 		private ColorPicker colorPicker = null;
