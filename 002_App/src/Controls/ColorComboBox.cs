@@ -109,8 +109,11 @@ namespace App.Controls
 					// DisabledBorderColor, so the selected color is not shown.
 					BitmapUtility.A(graphics, this.swatchStyle, r2, this.BackColor, this.DisabledBorderColor);
 					int selectedIndex = base.SelectedIndex;
-					// Reads Items[SelectedIndex] with no check; this throws if nothing is selected
-					// or the list is empty.
+					// With nothing selected (including an empty list) only the swatch is drawn.
+					if (selectedIndex == -1)
+					{
+						return;
+					}
 					Size size = GdiTextHelper.MeasureText(graphics, this.Items[selectedIndex].ToString(), this.Font);
 					int top = clientRectangle.Top + (clientRectangle.Height - size.Height) / 2;
 					Rectangle layoutRectangle = new Rectangle(clientRectangle.Left + 25, top, clientRectangle.Width - 31 - this.ButtonWidth - 4, top + size.Height);
