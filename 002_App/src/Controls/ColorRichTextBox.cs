@@ -226,9 +226,9 @@ namespace App.Controls{
 			if (!Enabled){
 				rectColor = SystemColors.ControlDark;
 			} else if (mouseState == C2.a) {
-				// Inverted-looking rule as written: with hover colours enabled the frame takes the
-				// back colour, otherwise the hover colour.
-				if (hoverColorEnabled) {
+				// With hover colours enabled the frame takes the hover colour, otherwise the
+				// back colour.
+				if (!hoverColorEnabled) {
 					rectColor = BackColor;
 					if (showFocusBackground) {
 						rectColor = focusBackColor;
