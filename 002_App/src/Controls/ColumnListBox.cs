@@ -195,7 +195,7 @@ namespace App.Controls {
 		protected override bool ProcessDialogKey(Keys key) {		
 			// Ctrl+Down is handled as a plain key press with the Control flag removed, and it is
 			// consumed before dialog navigation sees it.
-			if ( (key & Keys.Down) != 0 && 
+			if ( (key & Keys.KeyCode) == Keys.Down && 
 				(key & Keys.Control) != 0 ) {
 				key &= ~Keys.Control;
 				OnKeyPress( key );
@@ -511,7 +511,7 @@ namespace App.Controls {
 						// If setting the value left the scroll bar at or past its last reachable
 						// position, the top index is recomputed from the actual scroll value plus
 						// one, so TopIndex can differ from the value assigned.
-						if ( this.scrollBar.GetValue() >= this.scrollBar.GetEdgeEnd() - this.scrollBar.GetMaximum() ) {
+						if ( this.scrollBar.GetValue() >= this.scrollBar.GetMaximum() - this.scrollBar.GetLargeChange() ) {
 							offset = this.scrollBar.GetValue() / m_itemHeight + 1;
 						}
 						// The drawing offset is always the negated scroll value, so row drawing
@@ -1504,7 +1504,7 @@ namespace App.Controls {
 
 					// After the list shrinks, a value past the reachable end resets the view to
 					// the top rather than leaving blank space.
-					if ( this.scrollBar.GetValue() > this.scrollBar.GetEdgeEnd() ) {
+					if ( this.scrollBar.GetValue() > this.scrollBar.GetMaximum() - this.scrollBar.GetLargeChange() ) {
 						this.scrollBar.SetValue( 0 );
 						m_offset = 0;
 					}
@@ -1591,10 +1591,10 @@ namespace App.Controls {
 				ClientRectangle.Left,
 				itemTop,
 				ClientRectangle.Width - bufferWidth,
-				ClientRectangle.Height);
+				m_itemHeight);
 
-			// The region is copied from the item's top to the full client height, so rows below
-			// are copied from the temporary surface as well.
+			// The region covers only the item's own row, so rows below are left as they are on
+			// screen.
 			ourGraphics.DrawTo( newGraphics, rect, rect );	
 			ourGraphics.Release();
 
