@@ -66,7 +66,7 @@ namespace App.Controls
 		private bool dateTimeValueSet;
 
         /// <summary>
-        /// Never assigned in the code shown, so they hold DateTime's default value;
+        /// Taken from the calendar's own starting range when a DatePicker is built;
         /// ShouldSerializeMinDate and ShouldSerializeMaxDate compare against them, and ResetMinDate
         /// and ResetMaxDate assign them.
         /// </summary>
@@ -103,6 +103,8 @@ namespace App.Controls
             this.Controls.Add(segmentTextBox);
 			
 			monthCalendar = new MonthCalendarView();
+            defaultMinDate = monthCalendar.MinDate;
+            defaultMaxDate = monthCalendar.MaxDate;
             monthCalendar.DateChanged += new DateRangeEventHandler(MonthCalendar_DateChanged);
             monthCalendar.KeyDown += new KeyEventHandler(MonthCalendar_KeyDown);
             monthCalendar.ShadowedDates = false;
