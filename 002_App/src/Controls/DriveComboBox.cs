@@ -72,7 +72,10 @@ namespace App.Controls
             if (base.Visible)
             {
                 FillItems();
-                SelectedIndex = 0;
+                if (SelectedIndex == -1)
+                {
+                    SelectedIndex = 0;
+                }
             }
         }
 
