@@ -1580,13 +1580,16 @@ namespace App.Controls {
 
 		internal void OpenDropDown() {
 			// The flag is set before ShowDropDown, so handlers see the control as open; if a
-			// handler cancels, it stays set though no popup is shown.
+			// handler cancels, it is cleared again.
 			isDroppedDown = true;
 			ResetDropDownDock();
 
 			cancelDropDown = false;
 			OnShowDropDown();
-			if (cancelDropDown) return;
+			if (cancelDropDown) {
+				isDroppedDown = false;
+				return;
+			}
 
 			Point pt = Point.Empty;
 			if (itemWidthOverride == -1)
