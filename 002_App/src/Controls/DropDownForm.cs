@@ -244,6 +244,10 @@ namespace App.Controls
                 // nothing.
                 if (value != null)
                 {
+                    if (this.contentControl != null)
+                    {
+                        this.Content = null;
+                    }
                     this.contentControl = value;
                     base.Controls.Add(this.contentControl);
                     this.contentControl.Click += new EventHandler(this.OnContentClick);
