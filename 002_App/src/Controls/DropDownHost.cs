@@ -385,6 +385,14 @@ namespace App.Controls
 		{
 			if (value != null)
 			{
+				if (this.content != null && this.content != value)
+				{
+					this.popup.Controls.Remove(this.content);
+					this.content.Click -= this.popup.HandleHoverMove;
+					this.content.DoubleClick -= this.popup.HandleHoverEnter;
+					this.content.KeyUp -= this.popup.HandleKeyDown;
+					this.content.MouseUp -= this.popup.HandleMouseSelect;
+				}
 				this.content = value;
 				// Docking is cleared because the popup sizes itself from the content's width and
 				// height.
