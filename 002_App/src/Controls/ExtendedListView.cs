@@ -328,7 +328,8 @@ namespace App.Controls
 
 		protected override void OnHandleDestroyed(EventArgs e)
 		{
-			VirtualItemCount = 0;
+			if (!RecreatingHandle)
+				VirtualItemCount = 0;
 			base.OnHandleDestroyed(e);
 		}
 
@@ -2075,9 +2076,7 @@ namespace App.Controls
 		/// </summary>
 		public void InvalidateItemRow(ListViewItem item)
 		{
-			Rectangle itemRect = item.Bounds;
-			int top = itemRect.Top;
-			GdiNative.Send(Handle, 4116, 0, top); // LVM_REDRAWITEMS
+			GdiNative.Send(Handle, 4117, item.Index, item.Index); // LVM_REDRAWITEMS
 		}
 
 		/// <summary>
@@ -2607,10 +2606,13 @@ namespace App.Controls
 
 			if (backgroundImageEnabled)
 			{
-				// The index is reset before asking the handler, so a handler that returns the same
-				// index still sets it.
-				item.ImageIndex = -1;
-				item.ImageIndex = GetItemImageIndex(item);
+				// The temporary owner-data item is reset before asking the handler; a stored item
+				// is set only when its index changes, so painting does not invalidate it.
+				if (ownerData)
+					item.ImageIndex = -1;
+				int requestedImage = GetItemImageIndex(item);
+				if (item.ImageIndex != requestedImage)
+					item.ImageIndex = requestedImage;
 			}
 
 			// Item and sub item icons

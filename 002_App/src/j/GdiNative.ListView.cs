@@ -202,7 +202,7 @@ namespace j
                         return true;
                     }
                     return false;
-                case 0x1014: // sent by ExtendedListView.InvalidateItemRow to redraw a row
+                case 0x1015: // LVM_REDRAWITEMS, sent by ExtendedListView.InvalidateItemRow to redraw a row
                     list.Invalidate();
                     return true;
             }
