@@ -27,7 +27,7 @@ namespace App.Controls {
 		private const int WM_RBUTTONUP		= 0x0205;
 		private const int WM_THEMECHANGED	= 0x031A;
 		private const int OCM_COMMAND		= 0x2111;
-		private const int CBN_KILLFOCUS		= 8;
+		private const int CBN_KILLFOCUS		= 4;
 
 		public event PropertyChangedHandler4 PropertyChanged;
 		public event EventHandler ValueChanged;
@@ -254,7 +254,7 @@ namespace App.Controls {
 					insideEditor = true;
 					break;
 				case OCM_COMMAND:
-					// The extracted notification code is compared with CBN_KILLFOCUS (8).
+					// The extracted notification code is compared with CBN_KILLFOCUS (4).
 					// ValueChanged is raised when the edit part loses focus.
 					int action = global::j.GdiNative.c( m.WParam.ToInt32() );
 					if ( action == CBN_KILLFOCUS ) {
@@ -711,7 +711,7 @@ namespace App.Controls {
 		}
 
         private void AdjustRect(ref Message m) {
-            Graphics g				=	Graphics.FromHwnd( Handle );
+            using (Graphics g		=	Graphics.FromHwnd( Handle )) {
 
             if ( !Enabled ) {
                 DrawDisabled();
@@ -733,6 +733,7 @@ namespace App.Controls {
 
             PaintBorder( g, focusColor );
             PaintDropDownButton( g, false );
+            }
         }
 
 		private void HookKeyboard() {
