@@ -178,9 +178,11 @@ namespace App.Controls {
 
     /// <summary>  消息响应  </summary>
     protected override void WndProc(ref Message m) {
-      // Messages that arrive before the component is fully created are dropped, and are not passed
-      // to the base procedure either.
-      if(!BitmapUtility.IsComponentCreated(this)) return;
+      // Messages that arrive before the component is fully created get stock handling only.
+      if(!BitmapUtility.IsComponentCreated(this)) {
+        base.WndProc (ref m);
+        return;
+      }
 
       // With custom painting off, every message gets stock handling and no children are ever
       // subclassed.
