@@ -388,10 +388,11 @@ namespace App.Controls
 
 				// Measures with a Graphics from the control handle; the item height is the text
 				// height plus 4 pixels.
-				System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(base.Handle);
-				
-				Size size = GdiTextHelper.MeasureText(g, fontName, fontData);
-				e.ItemHeight = size.Height + 4;
+				using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(base.Handle))
+				{
+					Size size = GdiTextHelper.MeasureText(g, fontName, fontData);
+					e.ItemHeight = size.Height + 4;
+				}
 
 				if (switchFont)
 					fontData.Dispose();
