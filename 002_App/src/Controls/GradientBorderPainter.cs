@@ -265,9 +265,9 @@ namespace App.Controls
             // Top and bottom together with one side mean a rounded end on that side; top and
             // bottom alone mean a middle segment that draws only horizontal lines.
             bool topAndBottom = HasSide(borderSide, BorderSide.Top) && HasSide(borderSide, BorderSide.Bottom);
-            bool roundLeft = HasSide(borderSide, BorderSide.Left) && topAndBottom;
-            bool roundRight = HasSide(borderSide, BorderSide.Right) && topAndBottom;
-            bool linesOnly = topAndBottom && !roundLeft && !roundRight;
+            bool roundLeft = HasSide(borderSide, BorderSide.Left) && !HasSide(borderSide, BorderSide.Right) && topAndBottom;
+            bool roundRight = HasSide(borderSide, BorderSide.Right) && !HasSide(borderSide, BorderSide.Left) && topAndBottom;
+            bool linesOnly = topAndBottom && !HasSide(borderSide, BorderSide.Left) && !HasSide(borderSide, BorderSide.Right);
 
             GraphicsPath path = null;
             if (useRoundedCorners)
