@@ -336,6 +336,17 @@ namespace App.Controls
 			}
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if(disposing)
+			{
+				mrTimer.Stop();
+				mrTimer.Tick -= new EventHandler(Animate);
+				mrTimer.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
 		#endregion
 
 		#region Event
@@ -1420,7 +1431,7 @@ namespace App.Controls
 				// Tiles are as wide as three quarters of the height, minus 2. A work height of 22
 				// gives 22*3/4 = 16, then 14.
 				int m_Width = workRect.Height * 3 / 4;
-				m_Width -= 2;
+				m_Width = Math.Max(m_Width - 2, 1);
 
 				Rectangle drawRect = new Rectangle(workRect.Left, workRect.Top, m_Width, workRect.Height);
 
@@ -1439,7 +1450,7 @@ namespace App.Controls
 			else
 			{
 				int m_Height = workRect.Width * 3 / 4;
-				m_Height -= 2;
+				m_Height = Math.Max(m_Height - 2, 1);
 
 				Rectangle drawRect = new Rectangle(workRect.Left, workRect.Top, workRect.Width, m_Height);
 
@@ -1534,7 +1545,7 @@ namespace App.Controls
 			{
 				// Tick marks are spaced at 67 percent of the bar thickness. A height of 22 gives a
 				// spacing of 14, and only the ticks that fit inside the filled length are drawn.
-				int width = workRect.Width * miValue / (miMaxValue - miMinValue);
+				int width = workRect.Width * (miValue - miMinValue) / (miMaxValue - miMinValue);
 				// A value that maps to zero pixels draws nothing, because a gradient brush cannot
 				// be made from a zero-size area.
 				if(width == 0)
@@ -1585,7 +1596,7 @@ namespace App.Controls
 			}
 			else
 			{
-				int height = workRect.Height * miValue / (miMaxValue - miMinValue);
+				int height = workRect.Height * (miValue - miMinValue) / (miMaxValue - miMinValue);
 				if(height == 0)
 				{
 					return;
