@@ -237,6 +237,7 @@ namespace App.Controls
 			// Repaints the selected item as if in the edit area, inside a 3 pixel inset that
 			// leaves room for the drop-down button.
 			this.PaintItem(g, ClientRect, this.SelectedIndex ,false, true);
+			g.Dispose();
 		}
 		#endregion
 
