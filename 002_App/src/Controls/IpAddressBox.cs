@@ -286,7 +286,7 @@ namespace App.Controls
 			}
 			else
 			{
-				return false;
+				return base.ProcessCmdKey(ref msg, controlDown ? keyData | System.Windows.Forms.Keys.Control : keyData);
 			}
 		}
 
@@ -705,6 +705,11 @@ namespace App.Controls
 		/// </summary>
 		private void HandleKeyPress(System.Windows.Forms.KeyPressEventArgs e)
 		{
+			if (char.IsDigit(e.KeyChar) && this.GetSelectionLength() > 0)
+			{
+				this.HandleKeyDown(new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Delete));
+			}
+			
 			int firstDigits = this.FirstDigitCount();
 			int secondDigits = this.SecondDigitCount();
 			int thirdDigits = this.ThirdDigitCount();
@@ -1802,8 +1807,8 @@ namespace App.Controls
 				int preFirst = -1;
 				try
 				{ 
-					// The saved text may be null or blank. Then the parse fails, -1 never matches
-					// a byte, and the plain number is used.
+					// The saved text may be null or blank. A blank text fails to parse, -1 never
+					// matches a byte, and the plain number is used; a null text is not reused.
 					preFirst = System.Convert.ToByte(this.firstText);
 				}
 				catch(System.Exception ex)
@@ -1811,7 +1816,7 @@ namespace App.Controls
 					string message = ex.Message;
 				}
 				
-				if (first == preFirst)
+				if (first == preFirst && this.firstText != null)
 				{
 					firstNumber = this.PadField(this.firstText);
 				}
@@ -1839,7 +1844,7 @@ namespace App.Controls
 					string message = ex.Message;
 				}
 				
-				if (second == preSecond)
+				if (second == preSecond && this.secondText != null)
 				{
 					secondNumber = this.PadField(this.secondText);
 				}
@@ -1867,7 +1872,7 @@ namespace App.Controls
 					string message = ex.Message;
 				}
 				
-				if (third == preThird)
+				if (third == preThird && this.thirdText != null)
 				{
 					thirdNumber = this.PadField(this.thirdText);
 				}
@@ -1895,7 +1900,7 @@ namespace App.Controls
 					string  message = ex.Message;
 				}
 				
-				if (fourth == preFourth)
+				if (fourth == preFourth && this.fourthText != null)
 				{
 					fourthNumber = this.PadField(this.fourthText);
 				}
