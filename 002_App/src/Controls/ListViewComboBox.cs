@@ -189,7 +189,7 @@ namespace App.Controls
 
                 if (intColumn == 0)
                     strText = _AdvancedListView.Items[selectedIndex].Text;
-                else
+                else if (intColumn < _AdvancedListView.Items[selectedIndex].SubItems.Count)
                     strText = _AdvancedListView.Items[selectedIndex].SubItems[intColumn].Text;
             }
             else if (m_DisplayMode == DisplayMode2.AllColumns)
@@ -206,7 +206,8 @@ namespace App.Controls
                     }
                     else
                     {
-                        strText += _AdvancedListView.Items[selectedIndex].SubItems[i].Text;
+                        if (i < _AdvancedListView.Items[selectedIndex].SubItems.Count)
+                            strText += _AdvancedListView.Items[selectedIndex].SubItems[i].Text;
                         if (i != intColumnCount - 1)
                             strText += ", ";
                     }
