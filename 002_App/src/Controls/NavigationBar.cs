@@ -70,6 +70,10 @@ namespace App.Controls
 		/// </summary>
 		protected virtual void OnSettingChanged(NavigationProperty property) 
 		{
+			if (!firstShow)
+			{
+				UpdateFromSelection();
+			}
 			if (selectionChanged != null) {
 				selectionChanged(this, property);
 			}
