@@ -161,9 +161,9 @@ namespace App.Controls
 		public bool HasCustomLabels()
 		{
 			bool retval = false;
-			// True when UseDefaultLabels is false or when the more, fewer, options or
-			// add-or-remove caption differs from its default.
-			if(this._shortDescription != MORE || this._fewerDescription != FEWER || this._optionsDescription != OPTIONS || this._addRemoveDescription != ADD_REMOVE || this.showAllButtonsVisiable != true)
+			// True when UseDefaultLabels is false or when the more, fewer, options,
+			// add-or-remove or configure caption differs from its default.
+			if(this._shortDescription != MORE || this._fewerDescription != FEWER || this._optionsDescription != OPTIONS || this._addRemoveDescription != ADD_REMOVE || this._configureDescription != CONFIGURE_BUTTONS || this.showAllButtonsVisiable != true)
 			{
 				retval = true;
 
