@@ -123,7 +123,7 @@ namespace App.Controls {
                     int top = rect.Top + (rect.Height - size.Height) / 2;
                     Rectangle drawRect = new Rectangle(rect.Left + xOffset,top,rect.Width - xOffset - this.ButtonWidth - xOffset,top + size.Height - 1);
 
-                    string drawItemString = this.Items[selectedIndex].ToString();
+                    string drawItemString = base.DataSource != null ? this.GetItemText(this.Items[selectedIndex]) : this.ButtonWidth2(selectedIndex);
                     g.DrawString(drawItemString,this.Font,brush,drawRect);
                 }
             }
