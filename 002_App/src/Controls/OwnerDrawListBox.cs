@@ -562,10 +562,10 @@ namespace App.Controls
 
                     PropertyInfo prop = type.GetProperty(DisplayMember);
 
-                    // The property value is cast to string, so a non-string DisplayMember throws
-                    // InvalidCastException.
+                    // The property value is converted to string, so a non-string DisplayMember is
+                    // shown as text.
                     text = (prop == null)?
-                        o.ToString(): (string) prop.GetValue(o, null);
+                        o.ToString(): Convert.ToString(prop.GetValue(o, null));
                 }
                 else if(this.DataSource is IListSource)//IListSource implementation
                 {
@@ -615,7 +615,7 @@ namespace App.Controls
 					}
 
 					// Get the value from the specified column.
-					text = (string)propDesc.GetValue(listManager.List[index]);
+					text = Convert.ToString(propDesc.GetValue(listManager.List[index]));
                     
                 }
 
