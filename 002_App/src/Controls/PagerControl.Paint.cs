@@ -14,8 +14,7 @@ namespace App.Controls
     {
         private void DrawPager(Graphics g)
         {
-            // The mouse handlers move the page without updating the states and the text; the
-            // paint brings them in line with the current page.
+            // The states and the text are brought in line with the current page before drawing.
             this.UpdatePageButtons();
             Rectangle rc = base.ClientRectangle;
             using (Brush back = new SolidBrush(this.buttonFaceColor))

@@ -715,12 +715,13 @@ namespace App.Controls
         private void CheckButtonClick(Point pt)
         {
             // These write the currentPage field directly, bypassing SetCurrentPage, so the button
-            // states and Text are not updated here.
+            // states and Text are updated here before PageChange is raised.
             if (this.hcLeft.Contains(pt))
             {
                 if (this.currentPage != 1)
                 {
                     this.currentPage = 1;
+                    this.UpdatePageButtons();
                     this.OnPageChange();
                 }
             }
@@ -729,6 +730,7 @@ namespace App.Controls
                 if (this.currentPage - 1 >= 1)
                 {
                     this.currentPage = this.currentPage - 1;
+                    this.UpdatePageButtons();
                     this.OnPageChange();
                 }
             }
@@ -737,6 +739,7 @@ namespace App.Controls
                 if (this.currentPage + 1 <= this.pageCount)
                 {
                     this.currentPage = this.currentPage + 1;
+                    this.UpdatePageButtons();
                     this.OnPageChange();
                 }
             }
@@ -745,6 +748,7 @@ namespace App.Controls
                 if (this.currentPage != this.pageCount)
                 {
                     this.currentPage = this.pageCount;
+                    this.UpdatePageButtons();
                     this.OnPageChange();
                 }
             }
@@ -774,8 +778,11 @@ namespace App.Controls
         private void ForceUpdateHeight()
         {
             // Passing the height as the width and the width as the height is what forces the
-            // bounds to change; UpdateControlHeight is called straight afterwards.
-            base.Bounds = new Rectangle(base.Bounds.Left, base.Bounds.Top, base.Bounds.Height, base.Bounds.Width);
+            // bounds to change; the original bounds are then restored, and UpdateControlHeight is
+            // called straight afterwards.
+            Rectangle bounds = base.Bounds;
+            base.Bounds = new Rectangle(bounds.Left, bounds.Top, bounds.Height, bounds.Width);
+            base.Bounds = bounds;
         }
         #endregion
 
