@@ -100,8 +100,8 @@ namespace App.Controls
 		{
 			if (ListPropertyChanged != null)
 				ListPropertyChanged(this, property);
-			// CurrentIndex changes skip the full repaint because HitTest already invalidated the
-			// old and new rows.
+			// CurrentIndex changes skip the repaint here because the CurrentIndex setter already
+			// invalidated the control.
 			if (property != ListPropertyKind.CurrentIndex)
 				Invalidate();
 		}
@@ -153,6 +153,7 @@ namespace App.Controls
 				if (currentIndex != value && value >= -1 && value < Items.Count)
 				{
 					currentIndex = value;
+					Invalidate();
 					OnListPropertyChanged(ListPropertyKind.CurrentIndex);
 				}
 			}
@@ -379,6 +380,7 @@ namespace App.Controls
 
 				buffer.DrawTo(graphics, 0, 0);
 				buffer.Release();
+				graphics.Dispose();
 			}
 			GdiNative.EndPaint(Handle, ref ps);
 		}
