@@ -146,6 +146,13 @@ namespace App.Controls
             if (NativeThemeHandle != IntPtr.Zero)
                 SettingsHelper.A(NativeThemeHandle);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                _all.Remove(this);
+            base.Dispose(disposing);
+        }
         #endregion
 
         #region Win32 Events/Messages
