@@ -365,7 +365,7 @@ namespace App.Controls
                 int height;
 
                 // Set Height accordingly
-				if (_shadowEffect == SeparatorStyle.RaisedInner || _shadowEffect == SeparatorStyle.RaisedOuter || _shadowEffect == SeparatorStyle.SunkenInner || _shadowEffect == SeparatorStyle.SunkenOuter)
+				if (_shadowEffect == SeparatorStyle.RaisedOuter || _shadowEffect == SeparatorStyle.SunkenOuter)
 				{
 					height = 1;
 				}
