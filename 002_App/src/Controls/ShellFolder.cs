@@ -106,15 +106,14 @@ namespace App.Controls
 
             shellIFolderSystem.GetDisplayNameOf(idList, flags, ref strBuf);
 
-            // With a wide string, the first 4 bytes of the buffer hold a pointer in little-endian
-            // order; the string is copied and then freed with CoTaskMemFree.
+            // With a wide string, the buffer holds a pointer in little-endian order: at its start in a
+            // 32-bit process, 4 bytes in (where the union is 8-byte aligned) in a 64-bit one; the
+            // string is copied and then freed with CoTaskMemFree.
             if (strBuf.uType == StringReturnType.WideString)
             {
-                int strPtr = (strBuf.padding[3] & 0xFF) << 24;
-                strPtr |= (strBuf.padding[2] & 0xFF) << 16;
-                strPtr |= (strBuf.padding[1] & 0xFF) << 8;
-                strPtr |= (strBuf.padding[0] & 0xFF);
-                IntPtr intPtr = new IntPtr(strPtr);
+                IntPtr intPtr = (IntPtr.Size == 8)
+                    ? new IntPtr(BitConverter.ToInt64(strBuf.padding, 4))
+                    : new IntPtr(BitConverter.ToInt32(strBuf.padding, 0));
                 string s = Marshal.PtrToStringAuto(intPtr);
                 GdiNative.CoTaskMemFree(intPtr); //Free the intPtr.
                 return s;
