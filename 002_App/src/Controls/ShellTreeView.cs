@@ -233,7 +233,7 @@ namespace App.Controls
             // media. HandleNotifyEnd then rebuilds them on the next expand.
             if ((treeNode != null && treeNode.Parent != null &&
                 m_optimizeMemoryUsage) ||
-                this.IsRemovableMedia(tnd.IdList)) {
+                (tnd != null && this.IsRemovableMedia(tnd.IdList))) {
                 if (notify.Action == TVE_COLLAPSE) {
                     ClearChildNodes(treeNode);
                 }
@@ -247,6 +247,9 @@ namespace App.Controls
                         m.GetLParam(typeof(TreeNotifyMessage));
             IntPtr nodeHandle = notify.ItemNew.Item;
             TreeNode treeNode = (TreeNode) m_nodeMap[ nodeHandle ];
+            if (treeNode == null) {
+                return;
+            }
             DeviceSession tnd = (DeviceSession) 
                 treeNode.Tag;
             OnNodeDataRequested(tnd);
@@ -297,8 +300,15 @@ namespace App.Controls
                     // Child nodes and the root id list are released while the tree window still
                     // exists. A destroy that arrives for an earlier window of a recreated tree
                     // (late, where windows are destroyed asynchronously) leaves the new tree alone.
-                    if (message.HWnd == this.Handle)
+                    if (message.HWnd == this.Handle) {
                         ReleaseRootNode();
+                        foreach (System.IO.FileSystemWatcher watcher in m_watchers) {
+                            watcher.EnableRaisingEvents = false;
+                            watcher.Dispose();
+                        }
+                        m_watchers.Clear();
+                        m_watchedFolders.Clear();
+                    }
                     break;
 
                 case WM_DRAWITEM:
@@ -977,7 +987,7 @@ namespace App.Controls
                         (tnd.Flags & FileDisplayOptions.Files) != 0) {
                         string wholeName = tnd.IdList.GetFileSystemPath();
                         if (wholeName != string.Empty) {
-                            int extIndex = wholeName.IndexOf('.');
+                            int extIndex = wholeName.IndexOf('.', wholeName.LastIndexOf('\\') + 1);
                             if (extIndex != -1) {
                                 path = path + wholeName.Substring(extIndex);
                             }
@@ -1426,6 +1436,8 @@ namespace App.Controls
             // An empty filter watches every file on the drive, including subfolders.
             fw.Filter = "";
             fw.Path = path;
+            fw.IncludeSubdirectories = true;
+            fw.SynchronizingObject = this;
             fw.Changed += new System.IO.FileSystemEventHandler(this.OnWatcherChanged);
             fw.Created += new System.IO.FileSystemEventHandler(this.OnWatcherChanged);
             fw.Deleted += new System.IO.FileSystemEventHandler(this.OnWatcherChanged);
@@ -1492,14 +1504,14 @@ namespace App.Controls
             values.CopyTo(allNodes, 0);
             string createdPath = e.FullPath.ToUpper();
             int lastSlash = createdPath.LastIndexOf('\\');
-            // The parent path keeps its trailing backslash, for example "C:\" for "C:\NEW.TXT", so
-            // it is compared with node paths in that form.
+            // The parent path keeps its trailing backslash, for example "C:\" for "C:\NEW.TXT"; a
+            // folder's node path has none, so it is compared in both forms.
             string parentPath = createdPath.Substring(0, lastSlash + 1);
             for (int x = 0; x < allNodes.Length; x++) {
                 TreeNode aNode = allNodes[x];
                 DeviceSession tnd = (DeviceSession) aNode.Tag;
                 string nodePath = tnd.DescribeDevice().ToUpper();
-                if (parentPath == nodePath) {
+                if (parentPath == nodePath || parentPath == nodePath + "\\") {
                     ShellFolder childFolder = ShellFolder.BindChild(m_desktopFolder, tnd.IdList);
                     IntPtr childPointer = IntPtr.Zero;
                     bool parsed = m_desktopFolder.TryParseDisplayName(createdPath, ref childPointer);
@@ -1507,8 +1519,8 @@ namespace App.Controls
                         break;
                     }
                     ShellIdList childList = new ShellIdList(childPointer);
-                    // The watcher raises events on a worker thread, so the node is added on the
-                    // control's thread through Invoke. The parsed list is already absolute, hence
+                    // The watcher raises events on the control's thread, and the node is added
+                    // there through Invoke. The parsed list is already absolute, hence
                     // combineLists is false.
                     base.Invoke(m_addNodeCallback, new object[] {
                         aNode, tnd.IdList, childFolder, childList, m_objectTypes, false });
