@@ -32,9 +32,12 @@ namespace App.Controls{
 		}
 		protected override void Dispose(bool disposing){
 			if (disposing){
-				// The region handle is released only on disposing; the handle given to
-				// Region.FromHrgn is the same one.
+				// The last region handle is released on disposing (UpdateRegion releases the one
+				// before); Region.FromHrgn copied it.
 				GdiNative.dhx(regionHandle);
+				if (this.skin != null){
+					this.skin.RemoveImageChangedHandler (new ImageChangedHandler (this.OnSkinChanged));
+				}
 			}
             base.Dispose (disposing);
 		}
@@ -185,6 +188,9 @@ namespace App.Controls{
 				}
 			}
 			var h = b.GetHbitmap();
+			if (this.regionHandle != IntPtr.Zero){
+				GdiNative.dhx(this.regionHandle);
+			}
 			this.regionHandle = BitmapUtility.A(h, maskColor, Color.FromArgb(0, 16, 16, 16));
 			base.Region = Region.FromHrgn(this.regionHandle);
 			// The temporary GDI bitmap is deleted after the region is built from it.
