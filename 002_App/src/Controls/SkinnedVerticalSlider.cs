@@ -349,7 +349,7 @@ namespace App.Controls
       float val = deltaX * range;
       // Top maps to maximum and bottom to minimum. Example: height 160, thumb 13, range 0–100,
       // y=80 → (73.5/147)·100 = 50 → 50.
-      return (int)Math.Round(this.maximum - (val + this.minimum));
+      return (int)Math.Round(this.maximum - val);
     }
 
     /// <summary>
