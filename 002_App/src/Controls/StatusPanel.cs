@@ -204,10 +204,12 @@ namespace App.Controls
     {
       if(hostControl != value)
       {
+        if(statusBar != null && hostControl != null)
+        {statusBar.Controls.Remove(hostControl);}
         hostControl = value;
         // The new host control is added to the bar's controls only once the bar is known. A
-        // control set before attachment is not added here, and the previous control is not
-        // removed.
+        // control set before attachment is not added here, and the previous control is
+        // removed from an attached bar.
         if(statusBar != null && hostControl != null)
         {statusBar.Controls.Add(hostControl);}
         this.OnStatusPanelPropertyChanged(StatusPanelProperty.HostControl);
