@@ -964,6 +964,7 @@ namespace App.Controls
 				// through in vertical mode.
 				drawingBitmap = new Bitmap(workRect.Width, workRect.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 				graphics = System.Drawing.Graphics.FromImage(drawingBitmap);
+				graphics.Clear(BackColor);
 				graphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
 
 				drawingGraphics = g;
