@@ -62,6 +62,8 @@ namespace App.Controls
             // Theme flags live on the native window, so they are applied again whenever a handle
             // is created, including after RecreateHandle.
             SetNativeDrawing();
+            if(this.m_passwordMode)
+                GdiNative.SendMessage(base.Handle, 204, 9679, 0);
         }
 
         protected override void OnEnabledChanged(EventArgs e)
