@@ -627,11 +627,12 @@ namespace App.Controls
 					_resetThemeBackground = true;
 					// The user's own BackgroundImage is saved before the themed image replaces it,
 					// so it can be restored when theming stops.
-					_backgroundImage = BackgroundImage;
+					if(rem)
+						_backgroundImage = BackgroundImage;
 					BackgroundImage = _backImage;
 				}
 			}
-			if(!cim)
+			if(!cim && _resetThemeBackground)
 			{
 				BackgroundImage = _backgroundImage;
 				_resetThemeBackground = false;
