@@ -40,6 +40,18 @@ namespace App.Controls
         /// <summary>RemoveItemRemoved.</summary>
         public void E(ButtonEventHandler h) { RemoveItemRemoved(h); }
 
+        /// <summary>The buttons the last Clear took out: ItemsReset is raised once the list is
+        /// empty.</summary>
+        public SizeGrip[] Cleared { get { return cleared; } }
+        private SizeGrip[] cleared = new SizeGrip[0];
+
+        protected override void OnClear()
+        {
+            base.OnClear();
+            cleared = new SizeGrip[Count];
+            InnerList.CopyTo(cleared);
+        }
+
         public SizeGrip this[int index] { get { return (SizeGrip)List[index]; } }
         public SizeGrip A(int index) { return this[index]; }
 

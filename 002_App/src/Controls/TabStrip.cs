@@ -302,11 +302,12 @@ namespace App.Controls
 
         private void ButtonsCollectionCleared()
         {
-            for(int i = 0; i < this.buttons.Count; i++)
+            for(int i = 0; i < this.buttons.Cleared.Length; i++)
             {
-                ImageButton button = this.buttons[i];
+                ImageButton button = this.buttons.Cleared[i];
                 button.RemovePropertyChanged(new ButtonChangedHandler(this.ExtendedButtonPropertyChanged));
-                // Buttons are detached natively, as in the removed handler, but not hidden first.
+                // Buttons are hidden and then detached natively, as in the removed handler.
+                button.Visible = false;
                 GdiNative.SetParent(button.Handle, IntPtr.Zero);
             }
             this.SetRects();
