@@ -201,21 +201,21 @@ namespace App.Controls
 
 		/// <summary>
 		/// Ctrl+X, Ctrl+C and Ctrl+V are consumed so the clipboard cannot change the text. Every
-		/// other key returns false and is left to default processing.
+		/// other key is left to default processing.
 		/// </summary>
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
 			bool control = (Control.ModifierKeys & Keys.Control) != 0;
-			keyData &= ~Keys.Control;
+			Keys key = keyData & ~Keys.Control;
 
 			if (control)
 			{
-				if (keyData == Keys.X || keyData == Keys.C ||
-					keyData == Keys.V)
+				if (key == Keys.X || key == Keys.C ||
+					key == Keys.V)
 				{return true;}
 			}
 
-			return false;
+			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
 		/// <summary>
@@ -225,7 +225,7 @@ namespace App.Controls
 		{
 			base.OnTextEntered();
 
-			if (currentTime == GetNullTime())
+			if (currentTime == GetNullTime() || readOnly)
 			{return;}
 
 			TimePart part = GetCurrentPart();
@@ -236,7 +236,7 @@ namespace App.Controls
 		{
 			base.OnValueChanged();
 
-			if (currentTime == GetNullTime())
+			if (currentTime == GetNullTime() || readOnly)
 			{return;}
 
 			TimePart part = GetCurrentPart();
@@ -427,8 +427,8 @@ namespace App.Controls
 	      return ;
 	    }
 
-	    // In read-only mode Left and Right jump a whole part at a time, and Up and Down go on to
-	    // the checks below. ProcessTabKey refuses Tab in this mode.
+	    // In read-only mode Left and Right jump a whole part at a time, and Up and Down are
+	    // swallowed. ProcessTabKey refuses Tab in this mode.
 	    if (readOnly)
 	    {
 	      if (e.KeyCode == Keys.Left || e.KeyCode == Keys.Right)
@@ -437,6 +437,9 @@ namespace App.Controls
 	        e.Handled = true;
 	        return ;
 	      }
+
+	      e.Handled = true;
+	      return ;
 	    }
 
 	    PopupVisibilityWindow hWndEdit = this.GetEditWindow();
@@ -565,11 +568,11 @@ namespace App.Controls
 
 	    int firstIndex = text.IndexOf(timeSeparator);
 	    int secondIndex = text.IndexOf(timeSeparator, firstIndex + 1);
-	    int amIndex = text.IndexOf(amDesignator, secondIndex + 1);
+	    int amIndex = amDesignator.Length > 0 ? text.IndexOf(amDesignator, secondIndex + 1) : -1;
 
 	    // No AM designator after the seconds means the text shows PM, so PM is searched for
 	    // instead.
-	    if (amIndex == -1)
+	    if (amIndex == -1 && pmDesignator.Length > 0)
 	    {amIndex = text.IndexOf(pmDesignator, secondIndex);}
 
 	    if (start >= 0 && start <= firstIndex)
