@@ -149,6 +149,9 @@ namespace App.Controls
 
 		private BitmapCache memBitmap			= null;
 		private Graphics memGraphics			= null;
+
+		private IntPtr hotFontHandle			= IntPtr.Zero;
+		private IntPtr previousFontHandle		= IntPtr.Zero;
 		#endregion
 
 
@@ -218,9 +221,8 @@ namespace App.Controls
 
 		protected override void WndProc( ref Message message )
 		{
-			// When BitmapUtility.CanPaint returns false, every message is dropped, including ones
-			// that are not paint messages.
-			if( !BitmapUtility.CanPaint( this ) )
+			// When BitmapUtility.CanPaint returns false, only the paint messages are dropped.
+			if( ( message.Msg == WM_PAINT || message.Msg == WM_ERASEBKGND ) && !BitmapUtility.CanPaint( this ) )
 			{
 				return;
 			}
@@ -1062,7 +1064,8 @@ namespace App.Controls
 					{
 						using( Font font = new Font( this.Font.Name, this.Font.SizeInPoints, nodeFontStyle ) )
 						{
-							GdiNative.SelectObject( drawStruct.nmcd.hdc, font.ToHfont() );
+							hotFontHandle = font.ToHfont();
+							previousFontHandle = GdiNative.SelectObject( drawStruct.nmcd.hdc, hotFontHandle );
 						}
 					}
 
@@ -1111,6 +1114,13 @@ namespace App.Controls
 			NativeCustomDraw drawStruct = (NativeCustomDraw)m.GetLParam( typeof(NativeCustomDraw) );
 			IntPtr itemSpec = (IntPtr)drawStruct.nmcd.dwItemSpec;
 			Rectangle tvItemBounds = GetNodeTextBounds( itemSpec );
+
+			if( hotFontHandle != IntPtr.Zero )
+			{
+				GdiNative.SelectObject( drawStruct.nmcd.hdc, previousFontHandle );
+				GdiNative.DeleteObject( hotFontHandle );
+				hotFontHandle = IntPtr.Zero;
+			}
 
 			// get a .NET graphics to use
 			Graphics tvGraphics = Graphics.FromHdc( drawStruct.nmcd.hdc );
