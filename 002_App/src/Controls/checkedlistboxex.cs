@@ -151,6 +151,10 @@ namespace App.Controls
 						break;
 				}
 			}
+			else
+			{
+				base.WndProc(ref message);
+			}
 		}
 
 		/// <summary>
@@ -522,7 +526,7 @@ namespace App.Controls
 			}
 			else
 			{
-				if(checkedListBoxMarker.Count >= checkIndex)
+				if(checkedListBoxMarker.Count > checkIndex)
 				{
 					//Icon.
 					int y = bounds.Top + (bounds.Height - checkedListBoxMarker.Size.Height) / 2;
@@ -582,10 +586,10 @@ namespace App.Controls
 					object data = listData[index];
 					Type t = data.GetType();
 					// DisplayMember is looked up as a single property. If it is absent, ToString()
-					// is used. The value must be a string or null, or the cast throws.
+					// is used. The value is converted to its text, and null stays null.
 					PropertyInfo pi = t.GetProperty(this.DisplayMember);
 					if(pi != null)
-						itemText = (string)pi.GetValue(data, null);
+						itemText = ValueToText(pi.GetValue(data, null));
 					else
 						itemText = data.ToString();
 				}
@@ -627,11 +631,16 @@ namespace App.Controls
 					if(prop == null)
 						throw new ArgumentException("DataMember could be found in the DataSource.");
 
-					itemText = (string)prop.GetValue(cm.List[index]);
+					itemText = ValueToText(prop.GetValue(cm.List[index]));
 				}
 			}
 
 			return itemText;
+		}
+
+		private static string ValueToText(object value)
+		{
+			return value == null ? null : value.ToString();
 		}
 
 		/// <summary>
