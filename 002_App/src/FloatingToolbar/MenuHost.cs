@@ -43,10 +43,10 @@ namespace FloatingToolbar{
 					imageToPass = guiItem.ImageList.GetFrame(guiItem.ImageIndex);
 				}
 				OwnerDrawMenuItem menuItem = new OwnerDrawMenuItem(guiItem.Text, imageToPass, guiItem.Shortcut, guiItem.ToolTipText);
-				menuItem.Visible = guiItem.Enabled;
-				menuItem.OwnerDraw = guiItem.Checked;
-				menuItem.BarBreak = guiItem.RadioCheck;
-				menuItem.Enabled = guiItem.BreakAfter;
+				menuItem.Visible = guiItem.Visible;
+				menuItem.OwnerDraw = guiItem.OwnerDraw;
+				menuItem.BarBreak = guiItem.BarBreak;
+				menuItem.Enabled = guiItem.Enabled;
 				menuItem.Tag = guiItem;
 				parentMenuItem.Items.Add(menuItem);
 				if(guiItem.ChildItems != null && guiItem.ChildItems.Count > 0) {
@@ -70,10 +70,10 @@ namespace FloatingToolbar{
 					imageToPass = guiItem.ImageList.GetFrame(guiItem.ImageIndex);
 				}
 				OwnerDrawMenuItem menuItem = new OwnerDrawMenuItem(guiItem.Text, imageToPass, guiItem.Shortcut, guiItem.ToolTipText);
-				menuItem.Visible = guiItem.Enabled;
-				menuItem.OwnerDraw = guiItem.Checked;
-				menuItem.BarBreak = guiItem.RadioCheck;
-				menuItem.Enabled = guiItem.BreakAfter;
+				menuItem.Visible = guiItem.Visible;
+				menuItem.OwnerDraw = guiItem.OwnerDraw;
+				menuItem.BarBreak = guiItem.BarBreak;
+				menuItem.Enabled = guiItem.Enabled;
 				menuItem.Tag = guiItem;
 				parentMenuItem.Items.Add(menuItem);
 				if(guiItem.ChildItems != null && guiItem.ChildItems.Count > 0) {
