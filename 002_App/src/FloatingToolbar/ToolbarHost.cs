@@ -175,7 +175,7 @@ namespace FloatingToolbar
 			}
 			base.ClientSize = new Size(width + padding * 2, toolbar.Height + captionHeight + borderWidth * 2 + num + adjust);
 			// The window is placed topmost, just under the cursor, without taking focus.
-			GdiNative.A(base.Handle, (IntPtr)(-1), point.X - cursorOffset, point.Y - cursorOffset, 0, 0, SetWindowPosFlags.NoActivate);
+			GdiNative.A(base.Handle, (IntPtr)(-1), point.X - cursorOffset, point.Y - cursorOffset, base.Width, base.Height, SetWindowPosFlags.NoActivate);
 			// The window was created without WS_VISIBLE while Visible already reads true; Mono
 			// shows it only on a change of Visible.
 			base.Visible = false;
