@@ -90,7 +90,7 @@ namespace Imaging
             // GetHbitmap creates a new GDI handle on every call, so it is deleted right after
             // drawing to avoid a leak.
             IntPtr m_HBitmap = _buffer.GetHbitmap();
-            BitmapUtility.DrawHbitmap(g, destRect, 0, 0, m_HBitmap);
+            BitmapUtility.DrawHbitmap(g, destRect, xSource, ySource, m_HBitmap);
             GdiNative.DeleteObject(m_HBitmap);
         }
 
