@@ -668,8 +668,8 @@ namespace Imaging
 			abc.abcB -= ttmp.abcC;
 			abc.abcC = ttmp.abcC;
 			
-			GdiNative.DeleteObject(hFont);
 			GdiNative.SelectObject(hDC, hOldFont);
+			GdiNative.DeleteObject(hFont);
 
 			if(g != null)
 				g.ReleaseHdc(hDC);
