@@ -228,6 +228,9 @@ namespace App.Theming {
       /// </summary>
       /// <param name="hWnd"></param>
       private void HandleMenuWindow(IntPtr hWnd) {
+         if (FindWindowByHandle(hWnd) != null) {
+            return;
+         }
          bool menuFrameExists = false;
 
          // Only the first window, or one whose parent window is a popup, is marked as the menu
