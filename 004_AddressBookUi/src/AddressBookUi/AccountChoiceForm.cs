@@ -222,9 +222,10 @@ namespace AddressBookUi
 		{
 			// Closing this dialog also closes any registration form still open on the other
 			// thread.
-			if (registrationForm != null)
+			RegistrationForm form = registrationForm;
+			if (form != null && form.IsHandleCreated)
 			{
-				registrationForm.Close();	
+				form.BeginInvoke(new MethodInvoker(form.Close));
 			}
 		}
 
@@ -265,8 +266,7 @@ namespace AddressBookUi
 						this.AccountName = registrationForm.GetUserName();
 						this.AccountSecret = registrationForm.GetPassword();
 
-						this.DialogResult = DialogResult.OK;
-						this.Close();
+						this.Invoke(new MethodInvoker(this.CompleteRegistration));
 					}
 				}
 				finally
@@ -280,6 +280,12 @@ namespace AddressBookUi
 			catch (Exception)
 			{
 			}
+		}
+
+		private void CompleteRegistration()
+		{
+			this.DialogResult = DialogResult.OK;
+			this.Close();
 		}
 
 		private void SetFlatStyle(Control control)
