@@ -941,7 +941,7 @@ namespace AddressBookUi
 						return "Uncompressing update...";
 						
 					case 134:
-						return "Uncompressing update...";
+						return "Uncompressing update failed";
 						
 
 					case 135:
