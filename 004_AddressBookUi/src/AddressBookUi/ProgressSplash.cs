@@ -18,18 +18,19 @@ namespace AddressBookUi
 		public void Start()
 		{
 			// The splash form is created, shown and closed on its own thread, so it lives in that
-			// thread's handle context and paints without a message loop.
+			// thread's handle context and that thread pumps its messages.
 			splashThread = new Thread(new ThreadStart(this.ShowSplash));
 			splashThread.Start();
 		}
 
 		public void Stop()
 		{
-			// A call made before the splash thread sets isShown does nothing, so the splash then
-			// stays until a later call.
-			if (isShown)
+			// A call made before the splash thread sets isShown stays signalled on the event, so the
+			// splash closes as soon as it has been shown.
+			if (splashThread != null)
 			{
 				closeEvent.Set();
+				splashThread = null;
 			}
 		}
 
@@ -44,12 +45,15 @@ namespace AddressBookUi
 			downloadingForm.Show();
 			downloadingForm.Refresh();
 			// Mono paints a window from its queued messages (Windows paints in Refresh): they are
-			// handled once here, as this thread has no message loop.
+			// handled here once before the loop below takes over.
 			Application.DoEvents();
 			isShown =true;
-			// Blocks this thread until Stop signals; only this thread touches the form, so it is
+			// Pumps this thread's messages until Stop signals; only this thread touches the form, so it is
 			// also the one that closes it.
-			closeEvent.WaitOne();
+			while (!closeEvent.WaitOne(50))
+			{
+				Application.DoEvents();
+			}
 			downloadingForm.Close();
 			downloadingForm.Dispose();
 			downloadingForm = null;
