@@ -63,9 +63,7 @@ namespace AxSHDocVw
 		public AxHost.State OcxState { get; set; }
 
 		/// <summary>
-		/// The value is kept, but the page stays usable: the sign-up form turns it off in its
-		/// designer code and never on again, and the sign-up page took input on Windows, so the
-		/// host's Enabled evidently did not reach the page there (a guess).
+		/// The value is kept; the stand-in does not pass it on to the page.
 		/// </summary>
 		public new bool Enabled
 		{

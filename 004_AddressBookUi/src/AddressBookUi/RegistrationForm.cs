@@ -74,7 +74,7 @@ public class RegistrationForm : Form
         infoPanel = new InfoPanel();
         ((ISupportInitialize)webBrowser).BeginInit();
         SuspendLayout();
-        webBrowser.Enabled = false;
+        webBrowser.Enabled = true;
         webBrowser.Location = new Point(-2, -2);
         // RegistrationForm.resources did not ship: the control starts without a saved state (mWebBrowser.OcxState)
         webBrowser.OcxState = null;
