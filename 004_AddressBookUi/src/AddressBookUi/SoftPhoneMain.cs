@@ -30,6 +30,19 @@ internal class AuthorAttribute : Attribute
 public class Launcher
 {
 	private Mutex m_singleInstance;
+
+	private bool WaitSingleInstance()
+	{
+		try
+		{
+			return m_singleInstance.WaitOne(2000,false);
+		}
+		catch (AbandonedMutexException)
+		{
+			// the previous owner exited without releasing; ownership passes to this thread
+			return true;
+		}
+	}
 	
 	public Launcher()
 	{
@@ -66,7 +79,7 @@ public class Launcher
 		// before this one gives up.
 		m_singleInstance = new Mutex(true,"SoftphoneMutexSingleInstance");
 
-		if (m_singleInstance.WaitOne(2000,false))
+		if (WaitSingleInstance())
 		{			
 			//there isnt any instance of the application running, continue
 			try
@@ -390,6 +403,7 @@ public class Launcher
 		
 		//start main form
 		m_ThreadFormMain = new Thread(new ThreadStart(FormMainEntryPoint));
+		m_ThreadFormMain.SetApartmentState(ApartmentState.STA);
 		// The main form runs its own message loop on this thread while the constructor thread
 		// waits on the event.
 		m_ThreadFormMain.Start();			
