@@ -479,6 +479,8 @@ namespace AutoUpdate
                   //Get file Lenght
                   fileLenght = fileRes.ContentLength; 
 
+                  fileRes.Close();
+
                   //check for invalid size
                   if(fileLenght == 0)
                   {
@@ -520,10 +522,13 @@ namespace AutoUpdate
                      {
                         // here it a size restriction otherwise if download 
                         // something bigger like 24Mb wont work
+                        int readBefore = DataReaded;
                         if((int)fileLenght-DataReaded>10000)
                            DataReaded += resStream.Read(fileData,DataReaded,10000);  
                         else
                            DataReaded+=resStream.Read(fileData,DataReaded,(int)fileLenght-DataReaded);
+                        if(DataReaded == readBefore)
+                           break;
                         int progress = (int)Math.Round(0.3f * ((100.0f/fileLenght) * DataReaded));
                         if(progress != downloadProcess.UpdateProgressBar.Value)
                         {
@@ -535,12 +540,21 @@ namespace AutoUpdate
                         Thread.Sleep(10);
                         Application.DoEvents();                        
                      }
-                     catch(Exception){};
+                     catch(Exception){ break; };
                   }
+                  resStream.Close();
+                  fileRes.Close();
+
                   //Check if user had cancel the update
                   if(downloadProcess.DialogResult == DialogResult.Cancel)
                   {
                      downloadCanceled = true;
+                     return;
+                  }
+
+                  if(DataReaded != fileLenght)
+                  {
+                     MessageBox.Show(Localizer.Translate("AU_Update_File_Invalid"),Localizer.Translate("Error"),MessageBoxButtons.OK,MessageBoxIcon.Error);
                      return;
                   }
 			
@@ -849,7 +863,15 @@ namespace AutoUpdate
         
          // --- Wait for the service to respond so other services dont fail
          Thread.Sleep(2000);
-         service.WaitForStatus(ServiceControllerStatus.Running);
+         try
+         {
+            service.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 20));
+         }
+         catch(Exception)
+         {
+            ErrorLogger.NewLog(classType + ":StartService","Start service " + service.DisplayName + " failed by time-out",false);
+            return false;
+         }
          Application.DoEvents();
          return true;
       }
@@ -1373,6 +1395,7 @@ namespace AutoUpdate
          catch (Exception ex)
          {
             ErrorLogger.NewLog(classType + ":UncompressUpdate", ex.Message + "\r\n" + ex.Source + "\r\n" + ex.StackTrace, true);
+            return false;
          }
          
          return true;    
