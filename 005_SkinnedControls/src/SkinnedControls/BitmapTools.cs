@@ -115,8 +115,8 @@ namespace SkinnedControls
 			// Lock alpha bitmap in memory
 			BitmapData bitmapData2 = alphaBitmap.LockBits(new Rectangle(new Point(0,0), alphaBitmap.Size),ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 
-			// The image pointer moves in 4 byte pixels and the mask pointer in bytes, yet the mask
-			// is 24bpp, so a++ moves one byte and not one 3 byte pixel.
+			// The image pointer moves in 4 byte pixels and the mask pointer in bytes; the mask
+			// is 24bpp, so a moves three bytes for each pixel.
 			unsafe 
 			{
 				int* imagePixel = (int *)bitmapData1.Scan0;
@@ -145,7 +145,7 @@ namespace SkinnedControls
 									v += 3;
 									*v = 0;
 									p++;
-									a++;
+									a += 3;
 									continue;
 								};
 							}
@@ -155,7 +155,7 @@ namespace SkinnedControls
 						v += 3;
 						*v = *a;
 						p++;
-						a++;
+						a += 3;
 					}
 
 					// jump to next row
@@ -446,6 +446,8 @@ namespace SkinnedControls
 								{
 									col++;
 									pPixel++;
+									if (col >= width)
+										break;
 									pByte = (byte*)pPixel;
 
 									blue = *pByte++;
