@@ -56,6 +56,8 @@ namespace SkinnedControls
 
 		protected override void Dispose(bool disposing)
 		{
+			if(disposing && blinker != null)
+				blinker.Dispose();
 			base.Dispose( disposing );
 		}
 
@@ -209,10 +211,21 @@ namespace SkinnedControls
 
 		/// <summary>
 		/// Runs on a thread pool thread every 500 ms and swaps between the two blink colours; it
-		/// sets ForeColor from that thread.
+		/// sets ForeColor on the control's UI thread.
 		/// </summary>
 		public  void OnBlinkTick(object stateInfo) 
 		{
+			if(this.InvokeRequired)
+			{
+				try
+				{
+					this.BeginInvoke(new TimerCallback(OnBlinkTick), stateInfo);
+				}
+				catch(InvalidOperationException)
+				{
+				}
+				return;
+			}
 			if(this.Blinking)
 			{
 				if(base.ForeColor == this.BlinkColor)
