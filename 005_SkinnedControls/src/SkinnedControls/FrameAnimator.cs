@@ -111,9 +111,9 @@ namespace SkinnedControls {
 		}
 
 		/// <summary>
-		/// Called every 25 ms under the reader lock, it adds 5 to each tick count, so GIF delays in
-		/// hundredths of a second are met exactly: a delay of 10 (0.1 s) takes two passes, or 50
-		/// ms.
+		/// Called every 25 ms under the reader lock, it adds 5 to each tick count (one tick per 5 ms),
+		/// so GIF delays in hundredths of a second are doubled into ticks: a delay of 10 (0.1 s) takes
+		/// four passes, or 100 ms.
 		/// </summary>
 		private static void Advance() {
 			for (int i = 0; i < itemArray.Count; i++) 
@@ -121,7 +121,7 @@ namespace SkinnedControls {
 				FrameState info = (FrameState)itemArray[i];
 				info.FrameTick = info.FrameTick + 5;
 
-				if (info.FrameTick >= info.GetFrameDelay(info.CurrentFrame))
+				if (info.FrameTick >= info.GetFrameDelay(info.CurrentFrame) * 2)
 				{
 					info.FrameTick = 0;
 					
