@@ -727,7 +727,7 @@ namespace SkinnedControls
 			{
 				if (this.NormalBitmap != null && this.Enabled)
 				{
-					this.CurrentImage = this.MouseOverBitmap;
+					this.CurrentImage = this.MouseOverBitmap ?? this.NormalBitmap;
 				}
 				this.Invalidate();
 			}
