@@ -736,7 +736,11 @@ namespace SkinnedControls
 		/// </summary>
 		protected override void OnEnabledChanged(EventArgs e)
 		{
-			if (CurrentImage == null) return;
+			if (CurrentImage == null)
+			{
+				base.OnEnabledChanged(e);
+				return;
+			}
 			if (!Enabled)
 			{
 				if (Checked)
@@ -823,6 +827,16 @@ namespace SkinnedControls
 
 		public void OnBlinkTick(object stateInfo)
 		{
+			if (InvokeRequired)
+			{
+				try
+				{
+					if (IsHandleCreated && !IsDisposed)
+						BeginInvoke(new System.Threading.TimerCallback(OnBlinkTick), stateInfo);
+				}
+				catch (InvalidOperationException) { }
+				return;
+			}
 			if (!IsBlinking)
 			{
 				BlinkPhase = false;
