@@ -130,11 +130,11 @@ namespace SkinnedControls
 			{
 				this.val = value;
 
-				if (this.Value<minVal)
-					this.Value = minVal;
+				if (this.val<minVal)
+					this.val = minVal;
 
-				if (this.Value>maxVal)
-					this.Value = maxVal;
+				if (this.val>maxVal)
+					this.val = maxVal;
 					
 				RaiseValueChanged(new EventArgs());
 			}
