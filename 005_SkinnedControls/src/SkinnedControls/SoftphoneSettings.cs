@@ -724,13 +724,13 @@ namespace SkinnedControls
 
         public static double SpeakerAgcLevel
         {
-            get { return Convert.ToDouble(LoadParam("settings:SpeakerAGCLevel", "0.8")); }
+            get { return Convert.ToDouble(LoadParam("settings:SpeakerAGCLevel", (0.8).ToString())); }
             set { SaveParam("settings:SpeakerAGCLevel", value.ToString()); }
         }
 
         public static double MicrophoneAgcLevel
         {
-            get { return Convert.ToDouble(LoadParam("settings:MicrophoneAGCLevel", "0.8")); }
+            get { return Convert.ToDouble(LoadParam("settings:MicrophoneAGCLevel", (0.8).ToString())); }
             set { SaveParam("settings:MicrophoneAGCLevel", value.ToString()); }
         }
 
