@@ -776,8 +776,8 @@ namespace E
         }
 
         /// <summary>
-        /// Copies the name. Mixer hands it over as a UTF-16 buffer (StringToCoTaskMemUni) typed
-        /// sbyte* and frees it right after, so it is read as UTF-16 here.
+        /// Copies the name. Mixer hands it over as an ANSI buffer (StringToCoTaskMemAnsi) and frees
+        /// it right after.
         /// </summary>
         public static void SetDeviceInfoName(NativeControlHandle* info, sbyte* name)
         {
@@ -787,7 +787,7 @@ namespace E
                 if (d != null)
                 {
                     FreeString(ref d.NameAnsi);
-                    d.Name = name == null ? null : Marshal.PtrToStringUni((IntPtr)name);
+                    d.Name = name == null ? null : Ansi(name);
                 }
             }
         }

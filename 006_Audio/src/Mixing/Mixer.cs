@@ -301,9 +301,9 @@ namespace Audio.Mixing
             // These setters run even when intPtr is null after a failed allocation.
             NativeAudioApi.SetDeviceInfoId(intPtr, waveInfo.deviceID);
             NativeAudioApi.SetDeviceInfoMode(intPtr, (int)waveInfo.selectionMode);
-            // The device name is marshalled as UTF-16 into COM task memory and cast to an sbyte
+            // The device name is marshalled as ANSI into COM task memory and cast to an sbyte
             // pointer for the native setter.
-            IntPtr intPtr2 = Marshal.StringToCoTaskMemUni(waveInfo.deviceName);
+            IntPtr intPtr2 = Marshal.StringToCoTaskMemAnsi(waveInfo.deviceName);
             IntPtr intPtr3 = intPtr2;
             NativeAudioApi.SetDeviceInfoName(intPtr, (sbyte*)intPtr3.ToPointer());
             // Freed right after the setter, so the native side must have copied the name by then.
@@ -552,7 +552,7 @@ namespace Audio.Mixing
             }
             NativeAudioApi.SetDeviceInfoId(intPtr, waveInfo.deviceID);
             NativeAudioApi.SetDeviceInfoMode(intPtr, (int)waveInfo.selectionMode);
-            IntPtr intPtr2 = Marshal.StringToCoTaskMemUni(waveInfo.deviceName);
+            IntPtr intPtr2 = Marshal.StringToCoTaskMemAnsi(waveInfo.deviceName);
             IntPtr intPtr3 = intPtr2;
             NativeAudioApi.SetDeviceInfoName(intPtr, (sbyte*)intPtr3.ToPointer());
             Marshal.FreeCoTaskMem(intPtr3);
