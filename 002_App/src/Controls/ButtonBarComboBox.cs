@@ -383,11 +383,12 @@ namespace App.Controls
 		/// </summary>
 		private void SendAllButtonEx()
 		{
-			for( int i=0; i<buttonExCollection.Count; i++ )
+			for( int i=0; i<buttonExCollection.Cleared.Length; i++ )
 			{
-				SizeGrip buttonEx = buttonExCollection[ i ];
+				SizeGrip buttonEx = buttonExCollection.Cleared[ i ];
 
 				buttonEx.ButtonChanged -= new ButtonChangedHandler( this.OnButtonChangedHandler );
+				buttonEx.Visible = false;
 				GdiNative.SetParent( buttonEx.Handle, IntPtr.Zero );
 			}
 			PlaceButtonEx();

@@ -301,9 +301,10 @@ namespace App.Controls {
         /// On reset, every button is unsubscribed and detached, and then the layout is rebuilt.
         /// </summary>
         private void OnComButtonCollectionChangeClearRemoveInsert() {
-            for(int i=0; i < this.buttonCollection.Count; i++) {
-                SizeGrip button = this.buttonCollection.A(i);
+            for(int i=0; i < this.buttonCollection.Cleared.Length; i++) {
+                SizeGrip button = this.buttonCollection.Cleared[i];
                 button.B(new ButtonChangedHandler(this.OnButtonPropertyChange));
+                button.Visible = false;
                 GdiNative.djq(button.Handle, IntPtr.Zero);    // resets parent back to zero so we can re-attach
             }
             this.InternalResetBarLayout();

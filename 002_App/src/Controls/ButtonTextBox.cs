@@ -304,9 +304,9 @@ namespace App.Controls
 
         private void RightButtonsCollectionCleared()
         {
-            for(int i = 0; i < this.mem_RightButtons.Count; i++)
+            for(int i = 0; i < this.mem_RightButtons.Cleared.Length; i++)
             {
-                ImageButton button = this.mem_RightButtons[i];
+                ImageButton button = this.mem_RightButtons.Cleared[i];
                 button.RemovePropertyChanged(new ButtonChangedHandler(this.ExtendedButtonPropertyChanged));
                 base.Controls.Remove(button);
             }

@@ -1165,12 +1165,13 @@ namespace App.Controls {
 		}
 
 		void OnButtonsCleared() {
-			for (int i = 0; i < buttons.Count; i++) {
-				SizeGrip BEx = (SizeGrip)buttons.A(i);
+			for (int i = 0; i < buttons.Cleared.Length; i++) {
+				SizeGrip BEx = buttons.Cleared[i];
 				BEx.B(new ButtonChangedHandler(OnButtonPropertyChanged));
 				BEx.MouseEnter -= new EventHandler(OnButtonMouseEnter);
 				BEx.MouseLeave -= new EventHandler(OnButtonMouseLeave);
 
+				BEx.Visible = false;
 				GdiNative.djq(BEx.Handle, IntPtr.Zero);
 			}
 
