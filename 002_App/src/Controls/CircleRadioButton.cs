@@ -100,10 +100,13 @@ namespace App.Controls
 
 		protected override void WndProc(ref Message m)
 		{
-			// Messages are dropped entirely, base processing included, when BitmapUtility.IsValid
-			// rejects this control.
+			// When BitmapUtility.IsValid rejects this control (in a designer), only the base
+			// processing runs.
 			if (!BitmapUtility.IsValid(this))
+			{
+				base.WndProc(ref m);
 				return;
+			}
 
 			bool callBase = true;
 			switch (m.Msg)

@@ -515,9 +515,10 @@ namespace App.Controls
         protected override void WndProc(ref Message message)
         {
             // Messages that arrive while BitmapUtility reports the component state as not usable
-            // are dropped entirely, including the base handling.
+            // (in a designer) get the base handling only.
             if (!BitmapUtility.CheckComponentState(this))
             {
+                base.WndProc(ref message);
                 return;
             }
 

@@ -65,14 +65,15 @@ namespace App.Controls
             this.PaintBackgroundImage(pe.Graphics);
         }
         /// <summary>
-        /// Every message is dropped before it reaches the base procedure while
-        /// BitmapUtility.IsValid reports false for this panel. The base handler runs first, so the
+        /// While BitmapUtility.IsValid reports false for this panel (in a designer), only the base
+        /// procedure sees a message. The base handler runs first, so the
         /// theme refresh below sees the message already processed.
         /// </summary>
         protected override void WndProc(ref Message message)
         {
             if (!BitmapUtility.IsValid(this))
             {
+                base.WndProc(ref message);
                 return;
             }
             base.WndProc(ref message);

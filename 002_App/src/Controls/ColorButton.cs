@@ -97,9 +97,10 @@ namespace App.Controls
 
 		protected override void WndProc(ref Message m)
 		{
-			// Every message is dropped, base handling included, while this check fails.
+			// While this check fails (in a designer), only the base handling runs.
 			if (!BitmapUtility.A(this))
 			{
+				base.WndProc(ref m);
 				return;
 			}
 			switch (m.Msg)

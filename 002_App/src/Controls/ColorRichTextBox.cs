@@ -69,9 +69,10 @@ namespace App.Controls{
 		}
 
 		protected override void WndProc(ref Message m){
-			// Every message is swallowed, including those reaching the base class, whenever this
-			// check returns false.
+			// Whenever this check returns false (in a designer), only the base class handles the
+			// message.
 			if (!BitmapUtility.A(this)){
+				base.WndProc (ref m);
 				return;
 			}
 			if (!customBorder){

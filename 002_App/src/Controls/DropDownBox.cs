@@ -306,10 +306,10 @@ namespace App.Controls {
 		}
 
 		protected override void WndProc(ref Message message) {
-			// When BitmapUtility.A(this) is false the message is dropped, not even passed to the
-			// base procedure.
-			if (!BitmapUtility.A(this)) return;
+			// When BitmapUtility.A(this) is false (in a designer) the message goes to the base
+			// procedure only.
 			base.WndProc(ref message);
+			if (!BitmapUtility.A(this)) return;
 			switch (message.Msg) {
 				case WM_THEMECHANGED:
 					// The cached theme handle belongs to the old theme; it is closed and zeroed so

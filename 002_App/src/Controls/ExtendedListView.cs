@@ -395,7 +395,10 @@ namespace App.Controls
 		{
 			bool callBase = true;
 			if (!BitmapUtility.CanProcessMessages(this))
+			{
+				base.WndProc(ref message);
 				return;
+			}
 			if (ownerData)
 			{
 				if (message.Msg == 4108) // LVM_GETNEXTITEM

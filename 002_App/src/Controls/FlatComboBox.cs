@@ -234,8 +234,10 @@ namespace App.Controls {
 		/// ComboBox.
 		/// </summary>
 		protected override void WndProc(ref Message m) {
-			if (!BitmapUtility.A(this))
+			if (!BitmapUtility.A(this)) {
+				base.WndProc(ref m);
 				return;
+			}
 
 			bool insideEditor = false;
 			bool callBase = true;

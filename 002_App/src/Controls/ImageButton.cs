@@ -226,10 +226,10 @@ namespace App.Controls
 
         protected override void WndProc(ref Message message)
         {
+            base.WndProc(ref message);
+
             if (!BitmapUtility.IsRunTime(this))
                 return;
-
-            base.WndProc(ref message);
 
             switch (message.Msg)
             {

@@ -190,10 +190,13 @@ namespace App.Controls
 		// Handle messages before they end up in the wrong window procedures
 		protected override void WndProc(ref Message message)
 		{
-			// Every message, including WM_DESTROY, is swallowed while BitmapUtility reports that
-			// the form cannot process messages.
+			// While BitmapUtility reports that the form cannot process messages (in a designer),
+			// only the base handling runs.
 			if (!BitmapUtility.CanProcessMessages(this))
+			{
+				base.WndProc(ref message);
 				return;
+			}
 			
 			// Ignore WM_DESTROY
 			if (message.Msg == WM_DESTROY)

@@ -202,10 +202,13 @@ namespace App.Controls
 
         protected override void WndProc(ref Message message)
         {
-            // When BitmapUtility.A(this) is false the message is dropped, and even the base
-            // control never sees it.
+            // When BitmapUtility.A(this) is false (in a designer) only the base control sees the
+            // message.
             if (!BitmapUtility.A(this))
+            {
+                base.WndProc(ref message);
                 return;
+            }
 
             // The base handling runs first, so the checks below react after Windows Forms has
             // processed the message.

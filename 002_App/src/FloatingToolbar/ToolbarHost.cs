@@ -83,6 +83,7 @@ namespace FloatingToolbar
 		{
 			if (!BitmapUtility.A(this))
 			{
+				base.WndProc(ref m);
 				return;
 			}
 			// WM_NCHITTEST. Top and bottom sizing edges and corners are reported as nowhere, so
