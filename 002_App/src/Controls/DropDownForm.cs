@@ -181,6 +181,7 @@ namespace App.Controls
         {
             if (!BitmapUtility.IsHandleValid(this))
             {
+                base.WndProc(ref message);
                 return;
             }
 

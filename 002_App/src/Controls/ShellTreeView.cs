@@ -276,9 +276,9 @@ namespace App.Controls
         }
 
 		protected override void WndProc(ref Message message) {
-            // No message is handled at all until the bitmap helper reports the control ready. Even
-            // WM_DESTROY is skipped in that state.
+            // Until the bitmap helper reports the control ready, messages get stock handling only.
             if (!BitmapUtility.IsReady(this)) {
+                base.WndProc(ref message);
                 return;
             }
             bool callBaseWndProc = true;

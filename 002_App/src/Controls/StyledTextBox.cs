@@ -122,8 +122,8 @@ namespace App.Controls
 
         protected override void WndProc(ref Message m)
         {
-            // Every message is dropped here, not just paint messages, while CanPaint says no.
-            if(!BitmapUtility.CanPaint(this))
+            // While CanPaint says no, only the paint messages (WM_PAINT, WM_ERASEBKGND) are dropped.
+            if((m.Msg == 15 || m.Msg == 20) && !BitmapUtility.CanPaint(this))
                 return;
             // With the custom border off, the control passes every message through like a plain
             // TextBox.
