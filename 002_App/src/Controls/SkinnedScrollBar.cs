@@ -69,6 +69,7 @@ namespace App.Controls
     /// GetThumbTrackPosition clamps it for drawing.
     /// </summary>
     private double pixelMouseOffsetToTop = 0d;
+    private double dragStartValue = 0d;
 
     /// <summary>
     /// Set by the first repeat-timer tick and cleared when StartButtonDown returns, so
@@ -147,6 +148,7 @@ namespace App.Controls
         
         // Store pixel position of the thumb top
         this.pixelMouseOffsetToTop = this.ScaleLogicalValue(this.Value);
+        this.dragStartValue = this.Value;
 
         // Draw as per
         this.Invalidate();
@@ -249,6 +251,10 @@ namespace App.Controls
         this.DrawState = ArrowState.Normal;
         this.ComputeValue(e.Y);
         this.isMouseOver = false;
+        if (this.DisplayMode != ScrollBarDisplayMode.Realtime)
+        {
+          this.PreviousValue = this.dragStartValue;
+        }
         if (this.Value > this.PreviousValue)
         {
           // Positive delta goes to ThumbDragged when the value rose; otherwise Scrolled gets the
