@@ -848,8 +848,8 @@ namespace App.Controls {
 					PropertyInfo pi = itemType.GetProperty(DisplayMember);
             
 					// If DisplayMember names no property on the item, the text falls back to
-					// ToString(). The property value must be a string, or the cast throws.
-					itemText = (pi != null) ? (string)pi.GetValue(item, null) : item.ToString();
+					// ToString(). The property value is converted to its text.
+					itemText = (pi != null) ? Convert.ToString(pi.GetValue(item, null)) : item.ToString();
 				}
 				else if(DataSource is IListSource) {
 					string bindingPath = string.Empty;
@@ -888,8 +888,8 @@ namespace App.Controls {
                         throw new ArgumentException("DataMember could be found in the DataSource.");
                     }
 
-					// The value must be a string, or the cast throws InvalidCastException.
-					itemText = (string)propDesc.GetValue(cm.List[index]);
+					// The value is converted to its text.
+					itemText = Convert.ToString(propDesc.GetValue(cm.List[index]));
 				}
 			}
 			return itemText;
