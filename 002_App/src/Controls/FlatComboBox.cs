@@ -226,6 +226,7 @@ namespace App.Controls {
 				Size size	=	GdiTextHelper.MeasureText(g, sampleText, this.Font);
 
 				e.ItemHeight = size.Height + 4;
+				g.Dispose();
 			}
 		}
 
