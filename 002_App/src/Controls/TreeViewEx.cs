@@ -968,6 +968,7 @@ namespace App.Controls
 
 				// copy over our memory DC
 				memBitmap.DrawTo( realGraphics, 0, 0 );
+				realGraphics.Dispose();
 			}
 			GdiNative.EndPaint( this.Handle, ref paintStruct );
 		}
