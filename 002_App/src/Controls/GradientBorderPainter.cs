@@ -336,9 +336,9 @@ namespace App.Controls
             Color borderColor = outlineColor;
 
             bool topAndBottom = HasSide(borderSide, BorderSide.Top) && HasSide(borderSide, BorderSide.Bottom);
-            bool roundLeft = HasSide(borderSide, BorderSide.Left) && topAndBottom;
-            bool roundRight = HasSide(borderSide, BorderSide.Right) && topAndBottom;
-            bool linesOnly = topAndBottom && !roundLeft && !roundRight;
+            bool roundLeft = HasSide(borderSide, BorderSide.Left) && !HasSide(borderSide, BorderSide.Right) && topAndBottom;
+            bool roundRight = HasSide(borderSide, BorderSide.Right) && !HasSide(borderSide, BorderSide.Left) && topAndBottom;
+            bool linesOnly = topAndBottom && !HasSide(borderSide, BorderSide.Left) && !HasSide(borderSide, BorderSide.Right);
             bool drawRounded = useRoundedCorners && !linesOnly;
 
             GraphicsPath path = null;
