@@ -1723,7 +1723,7 @@ namespace App.Controls
 			if(mcTheme == ThemePart.Horizontal)
 			{
 				int chunkWidth = workRect.Height * 3 / 4;
-				chunkWidth -= 2;
+				chunkWidth = Math.Max(chunkWidth - 2, 1);
 				int edgeInset = 1;
 				int chunkGap = 2;
 				if(mbReversed)
@@ -1768,7 +1768,7 @@ namespace App.Controls
 			else
 			{
 				int chunkHeight = workRect.Width * 3 / 4;
-				chunkHeight -= 2;
+				chunkHeight = Math.Max(chunkHeight - 2, 1);
 				int chunkGap = 2;
 				int edgeInset = 1;
 				if(mbReversed)
