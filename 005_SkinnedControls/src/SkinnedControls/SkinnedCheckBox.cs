@@ -73,6 +73,7 @@ namespace SkinnedControls
 			HoverTimer.Tick -= new System.EventHandler(MouseLeaveFix);
 			FadeTimer.Tick -= new System.EventHandler(OnFadeTick);
 			if (toolTip != null) toolTip.RemoveAll();
+			if (disposing && blinkTimer != null) blinkTimer.Dispose();
 			if (this.components != null) this.components.Dispose();
 			base.Dispose(disposing);
 		}
