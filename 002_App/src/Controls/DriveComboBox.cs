@@ -169,8 +169,11 @@ namespace App.Controls
                 int index = SelectedIndex;
                 int offset = (index == 0) ? FirstItemIndent : DriveItemIndent;
 
-                // Needs a selected index; if the list is empty, SelectedIndex is -1 and this cast
-                // fails.
+                // With nothing selected (including an empty list) no drive is drawn.
+                if (index == -1)
+                {
+                    return;
+                }
                 DriveVolumeInfo drive = (DriveVolumeInfo)driveList[index];
                 int iconIndex = drive.DriveType;
                 if (iconIndex != -1)
