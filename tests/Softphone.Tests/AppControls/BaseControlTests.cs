@@ -1,6 +1,7 @@
 // Issue 12: the bases the families share: ImageStrip, ImageButton, the bands.
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using App.Bands;
 using App.Controls;
@@ -86,6 +87,23 @@ namespace AppControls.Tests
                 bar.ProcessMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 50, 190, 0));
                 Assert.Equal(1, bar.ActiveBand);
                 using (Bitmap img = Pixels.Paint(bar)) Assert.NotNull(img);
+            }
+        }
+
+        [Fact]
+        public void AnInsertedItemIsHostedAndPaintsWhenSelected()
+        {
+            using (var bar = new BandControl { Size = new Size(200, 200) })
+            {
+                var band = bar.AddBand(new ParentBand("One"));
+                band.Items.Add(new ImageItem("added", -1));
+                var inserted = new ImageItem("inserted", -1) { Image = new Bitmap(16, 16) };
+                band.Items.Insert(0, inserted);
+                bar.ProcessMouseDown(new MouseEventArgs(MouseButtons.Left, 1, 50, 22 + 5, 0));
+                Assert.Same(inserted, bar.SelectedItem);
+                PictureBox picture = bar.Controls.OfType<PictureBox>().Single();   // the selected item's
+                using (Bitmap img = Pixels.Paint(picture)) Assert.NotNull(img);
+                bar.Controls.Remove(picture);   // the items share it: it outlives this bar
             }
         }
     }

@@ -149,5 +149,47 @@ namespace AppControls.Tests
                 Assert.Equal(1, clicks);
             }
         }
+
+        [Fact]
+        public void ReadOnlyTimePickerIgnoresTheArrowsAndTheSpinButton()
+        {
+            var picker = new TimePicker { Width = 150 };
+            picker.SetReadOnly(true);
+            using (Form form = Show(picker))
+            {
+                TextBox edit = picker.Controls.OfType<TextBox>().Single();
+                Control spinner = picker.Controls.Cast<Control>().First(c => !(c is TextBoxBase));
+                edit.Focus();
+                edit.Select(4, 0);                                  // in the minutes
+                DateTime before = picker.GetCurrentTime();
+                Key(edit, Keys.Up);
+                Assert.Equal(before, picker.GetCurrentTime());
+                Key(edit, Keys.Down);
+                Assert.Equal(before, picker.GetCurrentTime());
+                int up = (spinner.Height / 4) << 16 | spinner.Width / 2;
+                Post(spinner, WM_LBUTTONDOWN, 1, up);               // the up button
+                Post(spinner, WM_LBUTTONUP, 0, up);
+                Assert.Equal(before, picker.GetCurrentTime());
+            }
+        }
+
+        [Theory]
+        [InlineData(typeof(ButtonStrip))]
+        [InlineData(typeof(TabStrip))]
+        public void ClearedButtonsAreHidden(Type type)
+        {
+            var strip = (Control)Activator.CreateInstance(type);
+            strip.Width = 200;
+            ButtonCollection buttons = strip is ButtonStrip ? ((ButtonStrip)strip).Buttons : ((TabStrip)strip).Buttons;
+            var button = new SizeGrip { Size = new Size(16, 16) };
+            buttons.Add(button);
+            using (Form form = Show(strip))
+            {
+                Assert.True(button.Visible);
+                buttons.Clear();
+                Application.DoEvents();
+                Assert.False(button.Visible);
+            }
+        }
     }
 }

@@ -223,5 +223,49 @@ namespace AppControls.Tests
                 Assert.False(popup.Visible);
             }
         }
+
+        [Fact]
+        public void DisabledColorComboBoxWithNothingSelectedDraws()
+        {
+            var combo = new ColorComboBox();
+            using (Host(combo))
+            {
+                combo.SelectedIndex = -1;
+                combo.Enabled = false;              // its window paints the disabled look
+                combo.Refresh();
+                // (Mono's window procedure swallows a paint exception and destroys the control.)
+                Assert.False(combo.IsDisposed, "painting the disabled box failed");
+                Assert.True(combo.IsHandleCreated);
+            }
+        }
+
+        [Fact]
+        public void ListViewComboBoxShowsAllColumnsOfARowWithFewerSubItems()
+        {
+            var combo = new ListViewComboBox { DisplayMode = DisplayMode2.AllColumns };
+            combo.AdvListViewRef.Columns.Add("Name", 80);
+            combo.AdvListViewRef.Columns.Add("Mail", 80);
+            combo.AdvListViewRef.Items.Add("Alice");       // no sub item for the second column
+            using (Host(combo))
+            {
+                combo.AdvListViewRef.Items[0].Selected = true;
+                Application.DoEvents();
+                Assert.Equal("Alice, ", combo.Text);
+            }
+        }
+
+        [Fact]
+        public void DriveComboBoxKeepsTheChosenDriveWhenShownAgain()
+        {
+            var combo = new DriveComboBox();
+            using (Host(combo))
+            {
+                combo.SelectedIndex = 1;
+                combo.Visible = false;
+                combo.Visible = true;
+                Application.DoEvents();
+                Assert.Equal(1, combo.SelectedIndex);
+            }
+        }
     }
 }

@@ -74,5 +74,37 @@ namespace AppControls.Tests
                     Assert.True(Pixels.Count(img, c => c.R < 100 && c.G < 100 && c.B < 100) > 20);
             }
         }
+
+        [Fact]
+        public void DraggingTheHourHandKeepsTheAfternoon()
+        {
+            using (var clock = new AnalogClock { Size = new Size(120, 120), ShowSecondTicks = true })
+            {
+                clock.CurrentTime = new DateTime(2024, 1, 1, 15, 0, 0);
+                Pixels.Paint(clock).Dispose();
+                Pixels.Raise(clock, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60 + 15, 60, 0));   // on the hour hand at three
+                Pixels.Raise(clock, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 60, 60 + 40, 0));   // dragged to six
+                Pixels.Raise(clock, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 60, 60 + 40, 0));
+                Assert.Equal(18, clock.CurrentTime.Hour);
+            }
+        }
+
+        [Fact]
+        public void ThinBitmapBarPaintsAndStriperFillsItsShareOfTheRange()
+        {
+            using (var thin = new GradientProgressBar { Size = new Size(100, 5), BarStyle = BarStyle.Bitmap, Use3DBorderEnabled = true })
+            {
+                var paint = new System.Threading.Thread(() => Pixels.Paint(thin).Dispose()) { IsBackground = true };
+                paint.Start();
+                Assert.True(paint.Join(5000), "painting a 5-pixel bitmap bar does not end");
+            }
+            using (var bar = new GradientProgressBar { Size = new Size(200, 20), BarStyle = BarStyle.WaitingStriper, BackColor = Color.White, Maximum = 150, Minimum = 50, Value = 100 })
+            using (Bitmap img = Pixels.Paint(bar))
+            {
+                int filled = 0;
+                for (int x = 0; x < img.Width; x++) if (img.GetPixel(x, 4).ToArgb() != Color.White.ToArgb()) filled++;
+                Assert.InRange(filled, 90, 110);
+            }
+        }
     }
 }

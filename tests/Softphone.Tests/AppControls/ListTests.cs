@@ -160,6 +160,59 @@ namespace AppControls.Tests
                 Assert.Equal("Green", colors.Text);
             }
         }
+
+        [Fact]
+        public void ColumnListBoxTopIndexReadsBackAsSet()
+        {
+            var rows = new ColumnListBox { Size = new Size(200, 150) };
+            for (int i = 0; i < 30; i++) rows.Items.Add(new ListItem("Row " + i));
+            using (Host(rows))
+            {
+                rows.TopIndex = 3;
+                Assert.Equal(3, rows.TopIndex);
+            }
+        }
+
+        public class Row { public int Number { get { return 42; } } }
+        class TextList : OwnerDrawListBox { public string Text0() { return GetItemText(0); } }
+        class DrawList : CheckedListBoxEx
+        {
+            public void Draw(Graphics g) { OnDrawItem(new DrawItemEventArgs(g, Font, new Rectangle(0, 0, 120, 20), 0, DrawItemState.None)); }
+        }
+
+        [Fact]
+        public void ListsShowANumericDisplayMemberAsText()
+        {
+            var rows = new[] { new Row() };
+            var text = new TextList { DataSource = rows, DisplayMember = "Number" };
+            var check = new DrawList { DataSource = rows, DisplayMember = "Number", Size = new Size(120, 60) };
+            using (Host(text))
+            using (Host(check))
+            using (var b = new Bitmap(120, 20))
+            using (Graphics g = Graphics.FromImage(b))
+            {
+                Assert.Equal("42", text.Text0());
+                g.Clear(Color.White);
+                check.Draw(g);
+                Assert.True(Pixels.Count(b, c => c.GetBrightness() < 0.4f) > 5, "the item is drawn");
+            }
+        }
+
+        class RecreatedList : ExtendedListView { public void Recreate() { RecreateHandle(); } }
+
+        [Fact]
+        public void OwnerDataListKeepsItsCountWhenItsHandleIsRecreated()
+        {
+            var list = new RecreatedList { Size = new Size(300, 150), OwnerDraw = true };
+            list.Columns.Add("Name", 100);
+            list.VirtualItemCount = 5;
+            using (Host(list))
+            {
+                list.Recreate();
+                Application.DoEvents();
+                Assert.Equal(5, list.VirtualItemCount);
+            }
+        }
     }
 }
 

@@ -97,5 +97,18 @@ namespace AppControls.Tests
                 Assert.True(second.Top > collapsedTop, "the section below moves down again");
             }
         }
+
+        [Fact]
+        public void PanelWithoutABarTakesAHeightWhileCollapsed()
+        {
+            using (var panel = new CollapsiblePanel { Caption = "Alone", Height = 80 })
+            {
+                panel.DockState = DockState.Collapsed;
+                panel.Height = 120;                 // kept for the next expand
+                Assert.Equal(0, panel.Height);
+                panel.DockState = DockState.Expanded;
+                Assert.Equal(120, panel.Height);
+            }
+        }
     }
 }

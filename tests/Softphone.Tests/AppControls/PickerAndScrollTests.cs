@@ -72,6 +72,40 @@ namespace AppControls.Tests
             }
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ThumbDragOutsideRealtimeIsReportedWholeOnRelease(bool skinned)
+        {
+            int reported = 0;
+            ScrollBarBase bar = skinned ? (ScrollBarBase)new SkinnedScrollBar { Size = new Size(17, 200) } : new ArrowScrollBar { Size = new Size(200, 17) };
+            if (skinned) ((SkinnedScrollBar)bar).ThumbDragged += (s, d) => reported += d;
+            else ((ArrowScrollBar)bar).TrackMoved += (s, d) => reported += d;
+            using (bar)
+            {
+                bar.CreateControl();
+                Rectangle thumb = (Rectangle)bar.GetType().GetMethod("GetTrackRectangle", Any).Invoke(bar, null);
+                Point from = new Point(thumb.X + 2, thumb.Y + 2), to = skinned ? new Point(from.X, from.Y + 60) : new Point(from.X + 60, from.Y);
+                Mouse(bar, "OnMouseDown", MouseButtons.Left, from.X, from.Y);
+                Mouse(bar, "OnMouseMove", MouseButtons.Left, to.X, to.Y);
+                Mouse(bar, "OnMouseUp", MouseButtons.Left, to.X, to.Y);
+                Assert.True(bar.GetValue() > 10, "value after the drag: " + bar.GetValue());
+                Assert.Equal(bar.GetValue(), reported);
+            }
+        }
+
+        [Fact]
+        public void VerticalSliderClickedAtTheTopTakesItsMaximum()
+        {
+            using (var slider = new SkinnedVerticalSlider { Size = new Size(16, 160), Minimum = 10, Maximum = 110 })
+            {
+                Pixels.Paint(slider);
+                Mouse(slider, "OnMouseDown", MouseButtons.Left, 8, 1);
+                Mouse(slider, "OnMouseUp", MouseButtons.Left, 8, 1);
+                Assert.Equal(110, slider.Value);
+            }
+        }
+
         // A press and its release: the press runs the bar's repeat loop, which reads messages
         // until the button is up; the release is already queued for it (posted the way WinForms
         // under Mono posts its own messages).

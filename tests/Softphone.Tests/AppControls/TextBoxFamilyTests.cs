@@ -178,5 +178,16 @@ namespace AppControls.Tests
                 Assert.Equal("Two", domain.Text);
             }
         }
+
+        [Fact]
+        public void IpAddressOctetIsReplacedInATypedAddress()
+        {
+            using (var box = new IpAddressBox())
+            {
+                box.SetAddressText("0.1.2.3");
+                box.SetSecondOctet(5);
+                Assert.Equal("0.5.2.3", box.GetAddressText().Replace(" ", ""));
+            }
+        }
     }
 }

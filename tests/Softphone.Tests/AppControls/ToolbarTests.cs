@@ -3,8 +3,10 @@
 // there again; its buttons run their entries.
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using App.Theming;
 using FloatingToolbar;
 using Xunit;
 
@@ -19,6 +21,12 @@ namespace AppControls.Tests
                 OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
                 OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
             }
+        }
+
+        static void Mouse(Form popup, string method, Point p)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(popup, new object[] { new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y, 0) });
         }
 
         [Fact]
@@ -68,6 +76,43 @@ namespace AppControls.Tests
                 Assert.False(window.Visible);
                 Assert.Equal(2, dockChanges);
                 Assert.Equal(format.Right + 2, standard.Left);
+            }
+        }
+
+        [Fact]
+        public void ChevronMenuSubItemsKeepTheirEnabledAndVisible()
+        {
+            using (var form = new Form { ClientSize = new Size(300, 100), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) })
+            {
+                var strip = new FloatingToolbar.d();
+                var bar = new Bar { Text = "Edit" };
+                var more = new MenuEntry("More");
+                more.Items.Add(new MenuState("Hidden") { Visible = false });
+                var inner = new MenuState("Inner");
+                string ran = null;
+                inner.Click += (s, e) => ran = "Inner";
+                more.Items.Add(inner);
+                bar.Items.Add(more);
+                form.Controls.Add(strip);
+                strip.AddToolbar(bar);
+                form.Show();
+                Application.DoEvents();
+                var before = Application.OpenForms.Cast<Form>().ToList();
+                int h = Math.Max(SystemInformation.MenuFont.Height + 8, 22);
+                var timer = new Timer { Interval = 50 };
+                timer.Tick += (s, e) =>
+                {
+                    timer.Stop();
+                    Form root = Application.OpenForms.Cast<Form>().First(f => !before.Contains(f));
+                    Mouse(root, "OnMouseMove", new Point(40, 2 + h / 2));          // opens "More"
+                    Form sub = Application.OpenForms.Cast<Form>().Last();
+                    Mouse(sub, "OnMouseMove", new Point(40, 2 + h / 2));           // its first shown item
+                    Mouse(sub, "OnMouseUp", new Point(40, 2 + h / 2));
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => !before.Contains(f)).ToArray()) f.Hide();
+                };
+                timer.Start();
+                bar.ClickAt(new Point(bar.ChevronBounds.Left + 4, 4));
+                Assert.Equal("Inner", ran);
             }
         }
     }

@@ -157,6 +157,35 @@ namespace Softphone.Tests.Preferences
 			}
 		}
 
+		/// <summary>
+		/// The gain levels' default (0.8) is read back under a culture whose decimal mark is a comma.
+		/// </summary>
+		[Fact]
+		public void AgcLevelsReadTheirDefaultUnderACommaCulture()
+		{
+			string[] names = { "settings:SpeakerAGCLevel", "settings:MicrophoneAGCLevel" };
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			object[] saved;
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SoftphoneSettings.RegistryKeyPath))
+				saved = Array.ConvertAll(names, name => key.GetValue(name));
+			try
+			{
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SoftphoneSettings.RegistryKeyPath))
+					foreach (string name in names)
+						key.DeleteValue(name, false);
+				System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+				Assert.Equal(0.8, SoftphoneSettings.SpeakerAgcLevel);
+				Assert.Equal(0.8, SoftphoneSettings.MicrophoneAgcLevel);
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SoftphoneSettings.RegistryKeyPath))
+					for (int i = 0; i < names.Length; i++)
+						if (saved[i] == null) key.DeleteValue(names[i], false); else key.SetValue(names[i], saved[i]);
+			}
+		}
+
 		[Fact]
 		public void DeviceListsHoldTheDefaultAndTheDevicesOfTheirDirection()
 		{

@@ -104,5 +104,59 @@ namespace Softphone.Tests.SkinnedControls005
 				Assert.InRange((top + bottom) / 2, 30 - 6, 30 + 6);
 			}
 		}
+
+		[Fact]
+		public void AlphaMaskGivesEachPixelTheAlphaOfItsMaskPixel()
+		{
+			using (Bitmap picture = new Bitmap(2, 1))
+			using (Bitmap mask = new Bitmap(2, 1))
+			{
+				picture.SetPixel(0, 0, Color.Red);
+				picture.SetPixel(1, 0, Color.Red);
+				mask.SetPixel(0, 0, Color.White);
+				mask.SetPixel(1, 0, Color.Black);
+				using (Bitmap masked = BitmapTools.ApplyAlphaMask(picture, mask))
+				{
+					Assert.Equal(255, masked.GetPixel(0, 0).A);
+					Assert.Equal(0, masked.GetPixel(1, 0).A);
+				}
+			}
+		}
+
+		private class KeyButton : SkinnedButton
+		{
+			public Bitmap Picture { get { return this.CurrentImage; } }
+
+			public void Press(System.Windows.Forms.Keys key)
+			{
+				this.OnKeyDown(new System.Windows.Forms.KeyEventArgs(key));
+				this.OnKeyUp(new System.Windows.Forms.KeyEventArgs(key));
+			}
+		}
+
+		[Fact]
+		public void ButtonWithoutAHoverPictureKeepsItsPictureAfterSpace()
+		{
+			using (KeyButton button = new KeyButton())
+			{
+				button.NormalBitmap = new Bitmap(20, 10);
+				button.Press(System.Windows.Forms.Keys.Space);
+				Assert.NotNull(button.Picture);
+			}
+		}
+
+		[Fact]
+		public void SliderClampsAValueAboveItsMaximumAndReportsItOnce()
+		{
+			using (SliderControl slider = new SliderControl())
+			{
+				slider.Maximum = 100;
+				int changes = 0;
+				slider.ValueChanged += delegate { changes++; };
+				slider.Value = 200;
+				Assert.Equal(100, slider.Value);
+				Assert.Equal(1, changes);
+			}
+		}
 	}
 }
