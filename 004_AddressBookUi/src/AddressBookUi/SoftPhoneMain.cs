@@ -410,6 +410,7 @@ public class Launcher
 		
 		//start execution of the live update thread
 		m_threadLiveUpdate = new Thread(new ThreadStart(this.LiveUpdateEntryPoint));
+		m_threadLiveUpdate.SetApartmentState(ApartmentState.STA);
 		// The update check runs at lowest priority on its own thread, alongside the form.
 		m_threadLiveUpdate.Start();
 						
