@@ -94,5 +94,23 @@ namespace Softphone.Tests.LiveUpdate
 				}
 			}
 		}
+
+		[Fact]
+		public void AStopRightAfterTheStartStillTakesThePictureAway()
+		{
+			ProgressSplash splash = new ProgressSplash();
+			splash.Start();
+			splash.Stop();
+			try
+			{
+				// The splash thread shows the picture after the Stop: it must still go.
+				Thread.Sleep(2000);
+				Assert.True(Gone<DownloadingForm>());
+			}
+			finally
+			{
+				splash.Stop();
+			}
+		}
 	}
 }

@@ -239,5 +239,34 @@ namespace Softphone.Tests.LiveUpdate
 				}
 			}
 		}
+
+		[Fact]
+		public void ADamagedPackageStopsTheUpdateAndSaysTheUncompressFailed()
+		{
+			using (UpdateSite site = new UpdateSite())
+			{
+				site.Publish(@"{\rtf1\ansi Fixes the ring tone.\par}", Note, "installed by update");
+				File.WriteAllText(Path.Combine(Path.GetTempPath(), site.UpdateName, site.Next + ".zip"), "not a zip archive");
+				AutoUpdater updater = new AutoUpdater();
+				Thread check = Check(updater);
+				try
+				{
+					Click(WaitFor<UpdatePromptForm>(f => true), "BOk");
+					UpdateProgressForm progress = WaitFor<UpdateProgressForm>(f => f.ProgressListBox.Items.Count == 4);
+					Thread.Sleep(500);
+					string last = (string)progress.Invoke(new Func<string>(() => progress.ProgressListBox.Items[3].ToString()));
+					Assert.Equal(Localizer.Translate("AU_Uncompress_Failed"), last);
+					Assert.NotEqual(Localizer.Translate("AU_Uncompressing"), last);
+					Click(progress, "BCancel");
+					Assert.True(check.Join(20000));
+					Assert.Equal(site.Next - 1, SoftphoneSettings.UpgradeLevel);
+					Assert.False(File.Exists(Path.Combine(ProgramFolder(), Note)));
+				}
+				finally
+				{
+					Finish(check);
+				}
+			}
+		}
 	}
 }
