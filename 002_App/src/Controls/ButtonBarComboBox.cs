@@ -76,8 +76,7 @@ namespace App.Controls
 
 		/// <summary>
 		/// In the edit area the text starts after the left buttons. The width is computed lazily
-		/// the first time it is needed and kept afterwards, so adding buttons later does not
-		/// refresh it.
+		/// the first time it is needed and recomputed whenever the buttons are placed again.
 		/// </summary>
 		protected override int GetCheckBoxWidth( bool edit )
 		{
@@ -258,6 +257,8 @@ namespace App.Controls
 
 		private void PlaceButtonEx()
 		{
+			ComputeRequiredWidth();
+
 			// make button collections
 			ButtonCollection controlsOnLeft = MakeCollectionAtLeft();
 			ButtonCollection controlsOnRight = MakeCollectionAtRight();
@@ -382,11 +383,12 @@ namespace App.Controls
 		/// </summary>
 		private void SendAllButtonEx()
 		{
-			for( int i=0; i<buttonExCollection.Count; i++ )
+			for( int i=0; i<buttonExCollection.Cleared.Length; i++ )
 			{
-				SizeGrip buttonEx = buttonExCollection[ i ];
+				SizeGrip buttonEx = buttonExCollection.Cleared[ i ];
 
 				buttonEx.ButtonChanged -= new ButtonChangedHandler( this.OnButtonChangedHandler );
+				buttonEx.Visible = false;
 				GdiNative.SetParent( buttonEx.Handle, IntPtr.Zero );
 			}
 			PlaceButtonEx();

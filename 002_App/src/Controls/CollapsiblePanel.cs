@@ -65,21 +65,22 @@ namespace App.Controls
             this.PaintBackgroundImage(pe.Graphics);
         }
         /// <summary>
-        /// Every message is dropped before it reaches the base procedure while
-        /// BitmapUtility.IsValid reports false for this panel. The base handler runs first, so the
+        /// While BitmapUtility.IsValid reports false for this panel (in a designer), only the base
+        /// procedure sees a message. The base handler runs first, so the
         /// theme refresh below sees the message already processed.
         /// </summary>
         protected override void WndProc(ref Message message)
         {
             if (!BitmapUtility.IsValid(this))
             {
+                base.WndProc(ref message);
                 return;
             }
             base.WndProc(ref message);
             int msg = message.Msg;
             // Only message 794 leads on; it re-applies the sidebar theme exactly as a ThemeChanged
             // notice from the bar would.
-            if (msg != 794)
+            if (msg != 794 || this.bar == null)
             {
                 return;
             }
@@ -119,7 +120,7 @@ namespace App.Controls
             // on expanding, and the real bounds are left unchanged. A collapsed panel therefore
             // stays at zero height, and the next expand uses the requested value. Requests that do
             // not include the height, or a height of zero, pass straight through.
-            if ((specified & BoundsSpecified.Height) != 0 && this.dockState == DockState.Collapsed && height != 0 && !this.bar.DesignTimeValue())
+            if ((specified & BoundsSpecified.Height) != 0 && this.dockState == DockState.Collapsed && height != 0 && (this.bar == null || !this.bar.DesignTimeValue()))
             {
                 if (this.expandedHeight != height)
                 {

@@ -97,9 +97,10 @@ namespace App.Controls
 
 		protected override void WndProc(ref Message m)
 		{
-			// Every message is dropped, base handling included, while this check fails.
+			// While this check fails (in a designer), only the base handling runs.
 			if (!BitmapUtility.A(this))
 			{
+				base.WndProc(ref m);
 				return;
 			}
 			switch (m.Msg)
@@ -400,11 +401,17 @@ namespace App.Controls
 		{
 			if (state == ArrowState.b)
 			{
-				// A new Bitmap copy of Image is made on every paint and is never disposed.
-				BitmapUtility.A(g, Color.Black, this.colorPicker.E(), x, y, new Bitmap(base.Image), FlipMode.A);
+				// A new Bitmap copy of Image is made on every paint and is disposed after drawing.
+				using (Bitmap bitmap = new Bitmap(base.Image))
+				{
+					BitmapUtility.A(g, Color.Black, this.colorPicker.E(), x, y, bitmap, FlipMode.A);
+				}
 				return;
 			}
-			BitmapUtility.A(g, Color.Black, this.colorPicker.d(), x, y, new Bitmap(base.Image), FlipMode.A);
+			using (Bitmap bitmap2 = new Bitmap(base.Image))
+			{
+				BitmapUtility.A(g, Color.Black, this.colorPicker.d(), x, y, bitmap2, FlipMode.A);
+			}
 		}
 
 		private ColorPicker colorPicker = null;

@@ -69,9 +69,10 @@ namespace App.Controls{
 		}
 
 		protected override void WndProc(ref Message m){
-			// Every message is swallowed, including those reaching the base class, whenever this
-			// check returns false.
+			// Whenever this check returns false (in a designer), only the base class handles the
+			// message.
 			if (!BitmapUtility.A(this)){
+				base.WndProc (ref m);
 				return;
 			}
 			if (!customBorder){
@@ -226,9 +227,9 @@ namespace App.Controls{
 			if (!Enabled){
 				rectColor = SystemColors.ControlDark;
 			} else if (mouseState == C2.a) {
-				// Inverted-looking rule as written: with hover colours enabled the frame takes the
-				// back colour, otherwise the hover colour.
-				if (hoverColorEnabled) {
+				// With hover colours enabled the frame takes the hover colour, otherwise the
+				// back colour.
+				if (!hoverColorEnabled) {
 					rectColor = BackColor;
 					if (showFocusBackground) {
 						rectColor = focusBackColor;

@@ -306,10 +306,10 @@ namespace App.Controls {
 		}
 
 		protected override void WndProc(ref Message message) {
-			// When BitmapUtility.A(this) is false the message is dropped, not even passed to the
-			// base procedure.
-			if (!BitmapUtility.A(this)) return;
+			// When BitmapUtility.A(this) is false (in a designer) the message goes to the base
+			// procedure only.
 			base.WndProc(ref message);
+			if (!BitmapUtility.A(this)) return;
 			switch (message.Msg) {
 				case WM_THEMECHANGED:
 					// The cached theme handle belongs to the old theme; it is closed and zeroed so
@@ -1165,12 +1165,13 @@ namespace App.Controls {
 		}
 
 		void OnButtonsCleared() {
-			for (int i = 0; i < buttons.Count; i++) {
-				SizeGrip BEx = (SizeGrip)buttons.A(i);
+			for (int i = 0; i < buttons.Cleared.Length; i++) {
+				SizeGrip BEx = buttons.Cleared[i];
 				BEx.B(new ButtonChangedHandler(OnButtonPropertyChanged));
 				BEx.MouseEnter -= new EventHandler(OnButtonMouseEnter);
 				BEx.MouseLeave -= new EventHandler(OnButtonMouseLeave);
 
+				BEx.Visible = false;
 				GdiNative.djq(BEx.Handle, IntPtr.Zero);
 			}
 
@@ -1580,13 +1581,16 @@ namespace App.Controls {
 
 		internal void OpenDropDown() {
 			// The flag is set before ShowDropDown, so handlers see the control as open; if a
-			// handler cancels, it stays set though no popup is shown.
+			// handler cancels, it is cleared again.
 			isDroppedDown = true;
 			ResetDropDownDock();
 
 			cancelDropDown = false;
 			OnShowDropDown();
-			if (cancelDropDown) return;
+			if (cancelDropDown) {
+				isDroppedDown = false;
+				return;
+			}
 
 			Point pt = Point.Empty;
 			if (itemWidthOverride == -1)

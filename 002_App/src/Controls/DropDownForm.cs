@@ -181,6 +181,7 @@ namespace App.Controls
         {
             if (!BitmapUtility.IsHandleValid(this))
             {
+                base.WndProc(ref message);
                 return;
             }
 
@@ -244,6 +245,10 @@ namespace App.Controls
                 // nothing.
                 if (value != null)
                 {
+                    if (this.contentControl != null)
+                    {
+                        this.Content = null;
+                    }
                     this.contentControl = value;
                     base.Controls.Add(this.contentControl);
                     this.contentControl.Click += new EventHandler(this.OnContentClick);

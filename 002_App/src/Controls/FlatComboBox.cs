@@ -27,7 +27,7 @@ namespace App.Controls {
 		private const int WM_RBUTTONUP		= 0x0205;
 		private const int WM_THEMECHANGED	= 0x031A;
 		private const int OCM_COMMAND		= 0x2111;
-		private const int CBN_KILLFOCUS		= 8;
+		private const int CBN_KILLFOCUS		= 4;
 
 		public event PropertyChangedHandler4 PropertyChanged;
 		public event EventHandler ValueChanged;
@@ -226,6 +226,7 @@ namespace App.Controls {
 				Size size	=	GdiTextHelper.MeasureText(g, sampleText, this.Font);
 
 				e.ItemHeight = size.Height + 4;
+				g.Dispose();
 			}
 		}
 
@@ -234,8 +235,10 @@ namespace App.Controls {
 		/// ComboBox.
 		/// </summary>
 		protected override void WndProc(ref Message m) {
-			if (!BitmapUtility.A(this))
+			if (!BitmapUtility.A(this)) {
+				base.WndProc(ref m);
 				return;
+			}
 
 			bool insideEditor = false;
 			bool callBase = true;
@@ -254,7 +257,7 @@ namespace App.Controls {
 					insideEditor = true;
 					break;
 				case OCM_COMMAND:
-					// The extracted notification code is compared with CBN_KILLFOCUS (8).
+					// The extracted notification code is compared with CBN_KILLFOCUS (4).
 					// ValueChanged is raised when the edit part loses focus.
 					int action = global::j.GdiNative.c( m.WParam.ToInt32() );
 					if ( action == CBN_KILLFOCUS ) {
@@ -711,7 +714,7 @@ namespace App.Controls {
 		}
 
         private void AdjustRect(ref Message m) {
-            Graphics g				=	Graphics.FromHwnd( Handle );
+            using (Graphics g		=	Graphics.FromHwnd( Handle )) {
 
             if ( !Enabled ) {
                 DrawDisabled();
@@ -733,6 +736,7 @@ namespace App.Controls {
 
             PaintBorder( g, focusColor );
             PaintDropDownButton( g, false );
+            }
         }
 
 		private void HookKeyboard() {
@@ -845,8 +849,8 @@ namespace App.Controls {
 					PropertyInfo pi = itemType.GetProperty(DisplayMember);
             
 					// If DisplayMember names no property on the item, the text falls back to
-					// ToString(). The property value must be a string, or the cast throws.
-					itemText = (pi != null) ? (string)pi.GetValue(item, null) : item.ToString();
+					// ToString(). The property value is converted to its text.
+					itemText = (pi != null) ? Convert.ToString(pi.GetValue(item, null)) : item.ToString();
 				}
 				else if(DataSource is IListSource) {
 					string bindingPath = string.Empty;
@@ -885,8 +889,8 @@ namespace App.Controls {
                         throw new ArgumentException("DataMember could be found in the DataSource.");
                     }
 
-					// The value must be a string, or the cast throws InvalidCastException.
-					itemText = (string)propDesc.GetValue(cm.List[index]);
+					// The value is converted to its text.
+					itemText = Convert.ToString(propDesc.GetValue(cm.List[index]));
 				}
 			}
 			return itemText;

@@ -73,6 +73,7 @@ namespace SkinnedControls
 			HoverTimer.Tick -= new System.EventHandler(MouseLeaveFix);
 			FadeTimer.Tick -= new System.EventHandler(OnFadeTick);
 			if (toolTip != null) toolTip.RemoveAll();
+			if (disposing && blinkTimer != null) blinkTimer.Dispose();
 			if (this.components != null) this.components.Dispose();
 			base.Dispose(disposing);
 		}
@@ -736,7 +737,11 @@ namespace SkinnedControls
 		/// </summary>
 		protected override void OnEnabledChanged(EventArgs e)
 		{
-			if (CurrentImage == null) return;
+			if (CurrentImage == null)
+			{
+				base.OnEnabledChanged(e);
+				return;
+			}
 			if (!Enabled)
 			{
 				if (Checked)
@@ -823,6 +828,16 @@ namespace SkinnedControls
 
 		public void OnBlinkTick(object stateInfo)
 		{
+			if (InvokeRequired)
+			{
+				try
+				{
+					if (IsHandleCreated && !IsDisposed)
+						BeginInvoke(new System.Threading.TimerCallback(OnBlinkTick), stateInfo);
+				}
+				catch (InvalidOperationException) { }
+				return;
+			}
 			if (!IsBlinking)
 			{
 				BlinkPhase = false;
