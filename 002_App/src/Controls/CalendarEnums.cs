@@ -1,4 +1,4 @@
-// Enums and delegates of MonthCalendarView and its cell classes (gaps/002_App-group-B.md §2a-§2b).
+// Enums and delegates of MonthCalendarView and its cell classes.
 using System;
 
 namespace App.Controls

@@ -1,4 +1,4 @@
-// Enums and delegates of CollapsibleBar and CollapsiblePanel (gaps/002_App-group-A.md §2a-§2b).
+// Enums and delegates of CollapsibleBar and CollapsiblePanel.
 using System.Windows.Forms;
 
 namespace App.Controls

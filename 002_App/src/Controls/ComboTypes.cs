@@ -1,4 +1,4 @@
-// Types the combo boxes (issue 15) share and no file defines: property keys, event delegates,
+// Types the combo boxes share and no file defines: property keys, event delegates,
 // item-drawing modes and CheckComboBox's checked-index list.
 using System;
 using System.Collections;

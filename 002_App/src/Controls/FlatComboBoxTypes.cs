@@ -1,4 +1,4 @@
-// The types FlatComboBox and its subclasses raise and share (gaps/002_App-group-B.md §2a/§2b).
+// The types FlatComboBox and its subclasses raise and share.
 using System;
 using System.Windows.Forms;
 

@@ -1,5 +1,5 @@
 // ImageButton's PropertyChanged event in the Add/Remove form ButtonTextBox and TabStrip subscribe
-// with (gaps/002_App-group-B.md: ImageButton exposes it only as a C# event).
+// with (ImageButton exposes it as a C# event).
 namespace App.Controls
 {
     public static class ImageButtonEvents

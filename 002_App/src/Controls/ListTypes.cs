@@ -1,4 +1,4 @@
-// Types the owner-drawn list boxes (issue 16) raise and no file defines: property keys and events.
+// Types the owner-drawn list boxes raise and no file defines: property keys and events.
 namespace App.Controls
 {
     /// <summary>OwnerDrawListBox property that changed.</summary>

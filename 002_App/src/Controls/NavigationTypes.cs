@@ -1,5 +1,5 @@
 // Enums and delegates of the navigation host, its stacks and their panes (NavigationHost,
-// NavigationStack, NavigationPane; gaps/002_App-group-B.md §2a/§2b).
+// NavigationStack, NavigationPane).
 namespace App.Controls
 {
     /// <summary>How a NavigationStack fits its panes: None shares its height among them, Auto

@@ -1,5 +1,5 @@
 // PropertyChangedHandler: raised by MonthCalendarView with a CalendarProperty and by ScrollBarBase
-// with a ChangeKind (gaps/002_App-group-B.md §2b), so the property is passed as an Enum.
+// with a ChangeKind, so the property is passed as an Enum.
 using System;
 
 namespace App.Controls

@@ -1,5 +1,5 @@
-// PropertyChangedHandler2: raised by PagerControl (PagerProperty) and TreeViewEx (TreeViewProperty)
-// (gaps/002_App-group-C.md §2b), so the property is passed as an Enum.
+// PropertyChangedHandler2: raised by PagerControl (PagerProperty) and TreeViewEx (TreeViewProperty),
+// so the property is passed as an Enum.
 using System;
 
 namespace App.Controls

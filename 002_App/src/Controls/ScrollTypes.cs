@@ -1,5 +1,5 @@
-// Enums, delegates and the message struct of the scroll bars, sliders and the scrolling image box
-// (issue 18; gaps/002_App-group-C.md §2a, §2b). Synonyms the files use share one value.
+// Enums, delegates and the message struct of the scroll bars, sliders and the scrolling image box.
+// Synonyms the files use share one value.
 using System;
 
 namespace App.Controls

@@ -1,4 +1,4 @@
-// Enums that several App.Controls files share and no file defines (gaps/002_App-group-A.md §2a).
+// Enums that several App.Controls files share and no file defines.
 // Members are every name any 002 file uses; synonyms share one value, as the code implies.
 using System;
 

@@ -1,4 +1,4 @@
-// Enums and delegates of StatusBarEx and StatusPanel (gaps/002_App-group-C.md §2a-§2b).
+// Enums and delegates of StatusBarEx and StatusPanel.
 namespace App.Controls
 {
     /// <summary>StatusPanel property that changed.</summary>

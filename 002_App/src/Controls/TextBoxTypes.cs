@@ -1,4 +1,4 @@
-// Enums and delegates of the text, spin and time boxes (issue 14; gaps/002_App-group-A/B/C.md §2).
+// Enums and delegates of the text, spin and time boxes.
 // Synonyms the files use share one value.
 using System;
 

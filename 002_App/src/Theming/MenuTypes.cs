@@ -1,5 +1,4 @@
-// Enums and delegates of the themed menus (ContextMenuComponent, OwnerDrawMenuItem, MenuHost;
-// gaps/002_App-group-C.md §2a-§2b).
+// Enums and delegates of the themed menus (ContextMenuComponent, OwnerDrawMenuItem, MenuHost).
 using System;
 
 namespace App.Theming

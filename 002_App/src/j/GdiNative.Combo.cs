@@ -1,4 +1,4 @@
-// GdiNative members the combo boxes, drop-downs and lists call (issue 15/16 files): child windows,
+// GdiNative members the combo boxes, drop-downs and lists call: child windows,
 // parents, focus and the thread mouse hook of FlatComboBox's toolbar mode. Managed controls are
 // served through WinForms; other windows keep the Windows call.
 using System;

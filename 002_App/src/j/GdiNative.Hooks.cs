@@ -1,4 +1,4 @@
-// GdiNative members of the calendar, the themed menus and CollapsibleBar (issues 17, 19, 20): the hook procedure type
+// GdiNative members of the calendar, the themed menus and CollapsibleBar: the hook procedure type
 // under its readable name, MessageBeep and the wheel direction.
 using System;
 using System.Runtime.InteropServices;

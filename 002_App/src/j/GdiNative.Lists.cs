@@ -1,4 +1,4 @@
-// GdiNative members for the list, combo and tree windows (issue 15/16 files): visibility,
+// GdiNative members for the list, combo and tree windows: visibility,
 // invalidation, and the item messages of combo boxes and list boxes, which a managed control
 // answers through WinForms where there is no native one.
 using System;

@@ -1,4 +1,4 @@
-// Issue 9: the address book editor (AddressBookForm): contacts added, saved, removed and kept in
+// The address book editor (AddressBookForm): contacts added, saved, removed and kept in
 // AddressBook.xml in the current directory, the pager-service list, CSV import with its field map.
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// Issue 9: Import CSV turns the records of C:\CSV\Outlook2000x.csv into contacts through the
+// Import CSV turns the records of C:\CSV\Outlook2000x.csv into contacts through the
 // field map the user sets (the first press shows the map, the second imports through it).
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 9: the address book panel (frmAddresses) beside the main window: the contacts of
+// The address book panel (frmAddresses) beside the main window: the contacts of
 // AddressBook.xml in the current directory, New, Delete, edits kept, and Call.
 using System;
 using System.IO;

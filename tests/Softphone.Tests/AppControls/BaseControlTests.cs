@@ -1,4 +1,4 @@
-// Issue 12: the bases the families share: ImageStrip, ImageButton, the bands.
+// The bases the families share: ImageStrip, ImageButton, the bands.
 using System;
 using System.Drawing;
 using System.Linq;

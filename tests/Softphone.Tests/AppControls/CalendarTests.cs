@@ -1,5 +1,5 @@
-// Issue 17: the month calendar (MonthCalendarView): months shown and moved by the arrows and the
-// year editor, a day and a range picked with the mouse and the keyboard, today marked; issue 25:
+// The month calendar (MonthCalendarView): months shown and moved by the arrows and the
+// year editor, a day and a range picked with the mouse and the keyboard, today marked;
 // the range held to MaxSelectionCount, each keyboard change reported.
 using System;
 using System.Drawing;

@@ -1,5 +1,5 @@
-// Issues 14 and 15: the date picker (its calendar drop-down and its segment text box) and the
-// button strip, fed the mouse and keys the way a user gives them; issue 25: the time picker's seconds.
+// The date picker (its calendar drop-down and its segment text box) and the
+// button strip, fed the mouse and keys the way a user gives them; the time picker's seconds.
 using System;
 using System.Drawing;
 using System.Linq;

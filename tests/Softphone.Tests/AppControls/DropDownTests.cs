@@ -1,4 +1,4 @@
-// Issue 15: the combo boxes and drop-downs pick and report as their code says (under Mono the item
+// The combo boxes and drop-downs pick and report as their code says (under Mono the item
 // data, font list, drives and popups are served as design.md says).
 using System;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Issue 13: labels, buttons, painters and the clock: each builds, paints and reports changes.
+// Labels, buttons, painters and the clock: each builds, paints and reports changes.
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-// Issue 16: the lists and trees sort, check, select and move as their code says (under Mono the
+// The lists and trees sort, check, select and move as their code says (under Mono the
 // native list, tree and header messages are answered by the managed controls, as design.md says).
 using System;
 using System.Drawing;

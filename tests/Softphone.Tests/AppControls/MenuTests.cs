@@ -1,4 +1,4 @@
-// Issue 20: the themed context menu (ContextMenuComponent with its popup window): it opens, draws
+// The themed context menu (ContextMenuComponent with its popup window): it opens, draws
 // its owner-drawn items, and runs the chosen one, also from a sub menu.
 using System;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Issue 19: the navigation pane (NavigationHost with NavigationStacks of NavigationSubPanels): a
+// The navigation pane (NavigationHost with NavigationStacks of NavigationSubPanels): a
 // click on a stack's button shows that stack and lays out its panes, and dragging the splitter
 // trades large buttons for room of the stack. The NavigationBar drop-down shows the entry chosen in
 // its list, whole or one column of it.

@@ -1,4 +1,4 @@
-// Issue 19: the status bar (StatusBarEx with StatusPanels): it lays out and draws its panels
+// The status bar (StatusBarEx with StatusPanels): it lays out and draws its panels
 // (spring, contents, icon), finds the panel under a click, and its size grip resizes the form.
 using System;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Issues 13 (ColorPicker, ScrollingImageBox) and 18 (scroll bars, sliders, the pager): each
+// ColorPicker, ScrollingImageBox and scroll bars, sliders, the pager: each
 // control's job through its own mouse, keyboard and message handlers.
 using System;
 using System.Drawing;

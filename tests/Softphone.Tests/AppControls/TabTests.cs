@@ -1,4 +1,4 @@
-// Issue 20: tab pages (TabStripControl with TabPageControls): a click or the keyboard switches the
+// Tab pages (TabStripControl with TabPageControls): a click or the keyboard switches the
 // page, the close box closes a page as the TabClosing options say, hidden headers scroll in.
 using System.Drawing;
 using System.Reflection;

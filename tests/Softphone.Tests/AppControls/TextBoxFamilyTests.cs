@@ -1,4 +1,4 @@
-// Issue 14: text, spin and time boxes. The boxes are shown on a form and fed window messages the
+// Text, spin and time boxes. The boxes are shown on a form and fed window messages the
 // way typing and clicking feed them, so their own key, caret and mouse handling runs.
 using System;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Issue 20: floating toolbars (FloatingToolbar.G in a strip d, floating in a ToolbarHost window):
+// Floating toolbars (FloatingToolbar.G in a strip d, floating in a ToolbarHost window):
 // a toolbar torn off its strip floats in a window of its own, and moved over a strip it docks
 // there again; its buttons run their entries.
 using System;

@@ -1,4 +1,4 @@
-// Issue 8: the left panel beside the main window, the calls panel (list, All/Received/Dialed,
+// The left panel beside the main window, the calls panel (list, All/Received/Dialed,
 // Delete) and the call details panel.
 using System;
 using System.Drawing;
