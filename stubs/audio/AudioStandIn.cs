@@ -1,4 +1,4 @@
-// Stand-in for the sound devices and the multimedia mixer behind 006_Audio's NativeAudioApi
+// Stand-in for the sound devices and the multimedia mixer behind Audio's NativeAudioApi
 // (see NativeAudioApi.cs beside this file). The original native layer (the C++ half of the
 // mixed-mode audio assembly, over winmm's waveIn*/waveOut*/mixer* API and a sound card) is not in
 // the repository, and this machine has no sound card. This file is the managed device model that

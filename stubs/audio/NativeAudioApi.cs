@@ -1,4 +1,4 @@
-// Stand-in for 006_Audio's NativeAudioApi: the native multimedia layer under Audio.Mixing.Mixer
+// Stand-in for Audio's NativeAudioApi: the native multimedia layer under Audio.Mixing.Mixer
 // and Audio.Recording.Recorder. In the original mixed-mode assembly these were native C++ objects
 // (a mixer, a recorder, device infos and their lists) driven over winmm's waveIn*/waveOut*/mixer*
 // API; Mixer and Recorder allocate them, construct them in place, call their members through raw

@@ -1,4 +1,4 @@
-// Stand-in for the third-party sound engine that Modes.ToneLibrary (005) creates with its licence
+// Stand-in for the third-party sound engine that Modes.ToneLibrary (SkinnedControls) creates with its licence
 // key and hands the tone volume to. The engine is not part of this repository; this one keeps the
 // key it was given and the volume it was last set to, and plays nothing.
 namespace Cursors

@@ -1,4 +1,4 @@
-// Stand-in for the native SIP and media engine behind 003_Interop's Telephony.PhoneNative.
+// Stand-in for the native SIP and media engine behind Interop's Telephony.PhoneNative.
 // The original engine was native (mixed-mode C++ around a SIP "remote control" engine): it took the
 // account from Interop.LoginRequest, registered with the provider, placed and answered calls, and
 // reported everything back through PhoneNative's callbacks (Report*, SetConnected, ...), which hand

@@ -1,4 +1,4 @@
-// Stand-in for the native entry points of 003_Interop's Telephony.PhoneNative: the 18
+// Stand-in for the native entry points of Interop's Telephony.PhoneNative: the 18
 // MethodImpl(Unmanaged) externs that the mixed-mode image bound to its own native code (they are
 // emitted with no body and no import, so under Mono each call throws "Method has zero rva"). With
 // NATIVE_ENGINE undefined, PhoneNative.cs leaves those declarations out (#if NATIVE_ENGINE) and this

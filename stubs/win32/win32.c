@@ -6,7 +6,7 @@
 typedef void *HANDLE;
 typedef int BOOL;
 
-/* ---- 002_App (App.Controls) ------------------------------------------------------------- */
+/* ---- App (App.Controls) ------------------------------------------------------------- */
 /* user32: messages to a window that is not Windows' answer 0; geometry queries fail (FALSE). */
 intptr_t SendMessageW(HANDLE hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam) { return 0; }
 intptr_t SendMessageA(HANDLE hwnd, unsigned int msg, intptr_t wparam, intptr_t lparam) { return 0; }
@@ -21,7 +21,7 @@ HANDLE OpenThemeData(HANDLE hwnd, const uint16_t *classes) { return 0; }
 intptr_t CloseThemeData(HANDLE theme) { return 0; }
 intptr_t DrawThemeBackground(HANDLE theme, HANDLE hdc, int part, int state, const void *rect, const void *clip) { return 0; }
 
-/* ---- 005_SkinnedControls ------------------------------------------------------------------ */
+/* ---- SkinnedControls ------------------------------------------------------------------ */
 /* Codes.NativeMethods: window queries find no window; the working set is left to the system;
    the caret blinks at Windows' default 530 ms; no sound device plays. */
 BOOL SetProcessWorkingSetSize(HANDLE process, intptr_t minimum, intptr_t maximum) { return 1; }

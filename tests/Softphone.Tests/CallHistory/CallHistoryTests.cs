@@ -45,7 +45,7 @@ namespace Softphone.Tests.CallHistory
 				WaitUntil(() => CallHistoryFactory.GetInstance().Items.Count == 1);
 				using (TcpClient caller = new TcpClient())
 				{
-					caller.Connect("127.0.0.1", SkinnedControls.SoftphoneSettings.IncomingCallPort);
+					caller.Connect("127.0.0.1", global::SkinnedControls.SoftphoneSettings.IncomingCallPort);
 					StreamWriter writer = new StreamWriter(caller.GetStream());
 					writer.WriteLine("Bob <sip:bob@example.org>");
 					writer.Flush();

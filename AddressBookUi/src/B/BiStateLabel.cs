@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace B
 {
 	/// <summary>
-	/// A two-state label of the main window (do not disturb, auto answer, codecs): 005's
+	/// A two-state label of the main window (do not disturb, auto answer, codecs): SkinnedControls'
 	/// BlinkingSkinLabel, sized to its text (the skin turns that off for the codec labels). A click
 	/// toggles Clicked; while it is off the label shows UnclickedBackColor, when one is set.
 	/// </summary>

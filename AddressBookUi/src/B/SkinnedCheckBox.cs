@@ -4,7 +4,7 @@ using AllaVik.Skins;
 namespace B
 {
 	/// <summary>
-	/// The skinned check box of the program's forms: 005's SkinnedCheckBox under the names the
+	/// The skinned check box of the program's forms: SkinnedControls' SkinnedCheckBox under the names the
 	/// skin and the form designers use.
 	/// </summary>
 	public class SkinnedCheckBox : SkinnedControls.SkinnedCheckBox

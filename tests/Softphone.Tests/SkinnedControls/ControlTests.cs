@@ -6,10 +6,10 @@ using System.Threading;
 using SkinnedControls;
 using Xunit;
 
-namespace Softphone.Tests.SkinnedControls005
+namespace Softphone.Tests.SkinnedControls
 {
 	/// <summary>
-	/// The 005 controls and helpers that are not skinned: the blinking label, the GIF frame
+	/// The SkinnedControls controls and helpers that are not skinned: the blinking label, the GIF frame
 	/// animator and the centred-text panel.
 	/// </summary>
 	public class ControlTests

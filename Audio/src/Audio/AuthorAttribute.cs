@@ -3,9 +3,9 @@ using System;
 namespace Audio
 {
     /// <summary>
-    /// The author mark that 006's classes carry ([Author("...")]). It sits in namespace Audio so
+    /// The author mark that Audio's classes carry ([Author("...")]). It sits in namespace Audio so
     /// that every Audio.* file finds it through its enclosing namespace; a public B.AuthorAttribute
-    /// would make [Author] ambiguous in the 004 files that import both B and AddressBookUi (which
+    /// would make [Author] ambiguous in the AddressBookUi files that import both B and AddressBookUi (which
     /// has its own AuthorAttribute).
     /// </summary>
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]

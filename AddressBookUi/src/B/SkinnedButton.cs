@@ -4,7 +4,7 @@ using AllaVik.Skins;
 namespace B
 {
 	/// <summary>
-	/// The skinned button of the program's forms: 005's SkinnedButton under the names the skin
+	/// The skinned button of the program's forms: SkinnedControls' SkinnedButton under the names the skin
 	/// and the form designers use.
 	/// </summary>
 	public class SkinnedButton : SkinnedControls.SkinnedButton

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 namespace B
 {
 	/// <summary>
-	/// An etched line that separates groups of a dialog (002's App.Controls.Separator, which the
+	/// An etched line that separates groups of a dialog (App's App.Controls.Separator, which the
 	/// program does not use, does the same with its LineSize).
 	/// </summary>
 	public class SeparatorLine : Control

@@ -3,7 +3,7 @@ using System.Drawing;
 namespace B
 {
 	/// <summary>
-	/// A skinned slider of the main window (speaker, microphone, silence level): 005's
+	/// A skinned slider of the main window (speaker, microphone, silence level): SkinnedControls'
 	/// SliderControl with its pictures set by the skin.
 	/// </summary>
 	public class SkinnedTrackBar : SkinnedControls.SliderControl

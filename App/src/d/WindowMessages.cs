@@ -1,4 +1,4 @@
-// Window message numbers the 002 files send or handle by name (WM_*).
+// Window message numbers the App.Controls files send or handle by name (WM_*).
 namespace d
 {
     public enum WindowMessages

@@ -1,5 +1,5 @@
 // Enums that several App.Controls files share and no file defines.
-// Members are every name any 002 file uses; synonyms share one value, as the code implies.
+// Members are every name any App.Controls file uses; synonyms share one value, as the code implies.
 using System;
 
 namespace App.Controls

@@ -6,10 +6,10 @@ using Appearance;
 using Modes;
 using Xunit;
 
-namespace Softphone.Tests.SkinnedControls005
+namespace Softphone.Tests.SkinnedControls
 {
 	/// <summary>
-	/// The file attribute store, and the embedded tones and cursor of 005.
+	/// The file attribute store, and the embedded tones and cursor of SkinnedControls.
 	/// </summary>
 	public class StoreAndSoundTests
 	{
