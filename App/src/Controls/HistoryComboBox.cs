@@ -189,7 +189,7 @@ namespace App.Controls {
                 this.registryCategory,"Count",count);
             for(int i=0; i < base.Items.Count; i++){
                 // The saved value comes from the display or value member, not just from ToString.
-                string val = ((OwnerDrawComboBox)this).ButtonWidth2(i);
+                string val = this.GetMemberText(i);
                 RegistryStore.A(
                     this.registryCategoryHive,
                     this.registryCategory,"Item " + i, val);

@@ -56,7 +56,7 @@ namespace App.Controls {
                 return;
             Size size = GdiTextHelper.MeasureText(g,base.Items[index].ToString(),this.Font);
             int top = bounds.Top + (bounds.Height - size.Height) / 2;
-            // With a data source the text comes from GetItemText. Without one, ButtonWidth2 reads
+            // With a data source the text comes from GetItemText. Without one, GetMemberText reads
             // the display or value member through reflection.
             if(base.DataSource != null) {
                 using( Brush brush = new SolidBrush(this.ForeColor) ) {
@@ -66,7 +66,7 @@ namespace App.Controls {
                 }
             }
             else {
-                string drawItemString = this.ButtonWidth2(index);
+                string drawItemString = this.GetMemberText(index);
                 using( Brush brush = new SolidBrush(this.ForeColor) ) {
                     g.DrawString(drawItemString,Font,brush,new Point(bounds.Left + 1,top));
                 }
@@ -97,7 +97,7 @@ namespace App.Controls {
                 }
             }
             else {
-                string drawItemString = this.ButtonWidth2(index);
+                string drawItemString = this.GetMemberText(index);
                 using( Brush brush = new SolidBrush(this.ForeColor) ) {
                     g.DrawString(drawItemString,Font,brush,layoutRect);
                 }
@@ -123,7 +123,7 @@ namespace App.Controls {
                     int top = rect.Top + (rect.Height - size.Height) / 2;
                     Rectangle drawRect = new Rectangle(rect.Left + xOffset,top,rect.Width - xOffset - this.ButtonWidth - xOffset,top + size.Height - 1);
 
-                    string drawItemString = base.DataSource != null ? this.GetItemText(this.Items[selectedIndex]) : this.ButtonWidth2(selectedIndex);
+                    string drawItemString = base.DataSource != null ? this.GetItemText(this.Items[selectedIndex]) : this.GetMemberText(selectedIndex);
                     g.DrawString(drawItemString,this.Font,brush,drawRect);
                 }
             }
@@ -203,7 +203,7 @@ namespace App.Controls {
         /// Returns the DisplayMember value, or the ValueMember value if there is no DisplayMember,
         /// or else ToString. Any reflection failure falls back to the ToString text.
         /// </summary>
-        internal string ButtonWidth2(int index) {
+        internal string GetMemberText(int index) {
             string drawItemString = base.Items[index].ToString();
             string stringProperty;
             try {
