@@ -304,10 +304,9 @@ namespace Audio.Mixing
             // The device name is marshalled as ANSI into COM task memory and cast to an sbyte
             // pointer for the native setter.
             IntPtr intPtr2 = Marshal.StringToCoTaskMemAnsi(waveInfo.deviceName);
-            IntPtr intPtr3 = intPtr2;
-            NativeAudioApi.SetDeviceInfoName(intPtr, (sbyte*)intPtr3.ToPointer());
+            NativeAudioApi.SetDeviceInfoName(intPtr, (sbyte*)intPtr2.ToPointer());
             // Freed right after the setter, so the native side must have copied the name by then.
-            Marshal.FreeCoTaskMem(intPtr3);
+            Marshal.FreeCoTaskMem(intPtr2);
             int num = NativeAudioApi.Open(this.handle, intPtr);
             // The device info is only needed for the Open call, so it is destroyed and freed
             // before returning.
@@ -553,9 +552,8 @@ namespace Audio.Mixing
             NativeAudioApi.SetDeviceInfoId(intPtr, waveInfo.deviceID);
             NativeAudioApi.SetDeviceInfoMode(intPtr, (int)waveInfo.selectionMode);
             IntPtr intPtr2 = Marshal.StringToCoTaskMemAnsi(waveInfo.deviceName);
-            IntPtr intPtr3 = intPtr2;
-            NativeAudioApi.SetDeviceInfoName(intPtr, (sbyte*)intPtr3.ToPointer());
-            Marshal.FreeCoTaskMem(intPtr3);
+            NativeAudioApi.SetDeviceInfoName(intPtr, (sbyte*)intPtr2.ToPointer());
+            Marshal.FreeCoTaskMem(intPtr2);
             int num = NativeAudioApi.SetWaveFormat(this.handle, intPtr);
             if (intPtr != null)
             {
