@@ -26,7 +26,6 @@ namespace App.Controls {
     private int buttonSpacing = BUTTON_SPACING;
     private bool showButtonBorder = true;
     private ButtonCollection buttonExCollection = new ButtonCollection();
-    private System.Collections.ArrayList attachedButtons = new System.Collections.ArrayList();
 
     #endregion
 
@@ -268,7 +267,6 @@ namespace App.Controls {
     private void OnButtonInsertComplete(int index, object value) {
       SizeGrip buttonEx = (SizeGrip)value;
       buttonEx.OnButtonExPropertyChange += new ButtonChangedHandler(this.OnButtonPropertyChange);
-      attachedButtons.Add(buttonEx);
       // The button is taken out of any managed parent first, because it will be reparented
       // natively into the edit window.
       if(buttonEx.Parent != null)
@@ -283,18 +281,16 @@ namespace App.Controls {
       GdiNative.SetParent(control.Handle, IntPtr.Zero);
       SizeGrip buttonEx = (SizeGrip)value;
       buttonEx.OnButtonExPropertyChange -= new ButtonChangedHandler(this.OnButtonPropertyChange);
-      attachedButtons.Remove(buttonEx);
       UpdateButtonPostion();
     }
 
     private void OnButtonClearComplete() {
-      for(int i = 0; i < attachedButtons.Count; i++) {
-        SizeGrip buttonEx = (SizeGrip)attachedButtons[i];
+      for(int i = 0; i < buttonExCollection.Cleared.Length; i++) {
+        SizeGrip buttonEx = buttonExCollection.Cleared[i];
         buttonEx.OnButtonExPropertyChange -= new ButtonChangedHandler(this.OnButtonPropertyChange);
         buttonEx.Visible = false;
         GdiNative.SetParent(buttonEx.Handle, IntPtr.Zero);
       }
-      attachedButtons.Clear();
       UpdateButtonPostion();
     }    
 
