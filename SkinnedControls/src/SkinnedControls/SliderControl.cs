@@ -367,12 +367,12 @@ namespace SkinnedControls
 					if (this.Orientation==Orientation.Vertical) 
 					{
 						x = backgroundBitmapVisualReference.X;
-						y = (int)((float)((float)(backgroundBitmapVisualReference.Height-backgroundBitmapVisualReference.Y)-(((float)(backgroundBitmapVisualReference.Height-backgroundBitmapVisualReference.Y)/(float)this.Maximum))*this.Value));
+						y = (int)((float)((float)(backgroundBitmapVisualReference.Height-backgroundBitmapVisualReference.Y)-(((float)(backgroundBitmapVisualReference.Height-backgroundBitmapVisualReference.Y)/(float)Math.Max(this.Maximum,1)))*this.Value));
 					}
 					else 
 					{
 						y = backgroundBitmapVisualReference.Y;
-						x = (int)((float)((float)(backgroundBitmapVisualReference.Width-backgroundBitmapVisualReference.X)/(float)this.Maximum)*this.Value);
+						x = (int)((float)((float)(backgroundBitmapVisualReference.Width-backgroundBitmapVisualReference.X)/(float)Math.Max(this.Maximum,1))*this.Value);
 					}
 					
 					g.DrawImage(ThumbBitmap,x,y);				
