@@ -129,8 +129,9 @@ namespace App.Controls{
 		public void SetImage(Bitmap value){
 			if (this.image != value){
 				this.image = value;
-				// A new GDI bitmap handle is made on every assignment; the previous handle is not
-				// released here.
+				// A new GDI bitmap handle is made on every assignment; the previous handle is
+				// released first.
+				GdiNative.DeleteObject(this.imageHandle);
 				this.imageHandle = this.image != null ? this.image.GetHbitmap() : IntPtr.Zero;	
 				this.RefreshImage();
 				this.OnImageLayoutChanged(V5.A);
@@ -232,10 +233,10 @@ namespace App.Controls{
         }
         private void ScrollDown(object sender, EventArgs e)
         {
-            // The horizontal bar's height is excluded from the bottom strip only when the vertical
-            // bar is visible, mirroring the check in ScrollRight.
+            // The horizontal bar's height is excluded from the bottom strip only when that bar is
+            // visible, mirroring the check in ScrollRight.
             int barHeight = this.horizontalScrollBar.Height;
-            if (!this.verticalScrollBar.Visible)
+            if (!this.horizontalScrollBar.Visible)
             {
                 barHeight = 0;
             }
@@ -261,6 +262,8 @@ namespace App.Controls{
         /// </summary>
         private void ScrollImageVertically(int delta, Rectangle destRect, Rectangle sourceRect)
         {
+            if (this.image == null)
+                return;
 			NativeRect rect = Imaging.RectangleConverter.ToEdgeRectangle (this.ClientRectangle);
 			NativeRect updateRect = default(NativeRect);
 			GdiNative.A (base.Handle, 0, delta, ref rect, ref rect, IntPtr.Zero, ref updateRect, global::J.c.A);
@@ -280,7 +283,7 @@ namespace App.Controls{
         private void ScrollRight(object sender, EventArgs e)
         {
             int barWidth = this.verticalScrollBar.Width;
-            if (!this.horizontalScrollBar.Visible)
+            if (!this.verticalScrollBar.Visible)
             {
                 barWidth = 0;
             }
@@ -308,6 +311,8 @@ namespace App.Controls{
         }
         private void ScrollImageHorizontally(int delta, Rectangle destRect, Rectangle sourceRect)
         {
+            if (this.image == null)
+                return;
 			NativeRect rect = Imaging.RectangleConverter.ToEdgeRectangle (this.ClientRectangle);
 			NativeRect updateRect = default(NativeRect);
 			GdiNative.A (base.Handle, delta, 0, ref rect, ref rect, IntPtr.Zero, ref updateRect, global::J.c.A);
@@ -319,7 +324,7 @@ namespace App.Controls{
         private void OnWndMouseWheel(ref Message m)
         {
             // Only the wheel direction is used; any notch count moves by a single small step.
-            int delta = GdiNative.c(((IntPtr)m.WParam).ToInt32());
+            int delta = GdiNative.c((int)m.WParam.ToInt64());
 			if (delta < 0){
 				this.verticalScrollBar.SetValue (this.verticalScrollBar.d() + this.verticalScrollBar.f());
 				this.ScrollDown (this, EventArgs.Empty);

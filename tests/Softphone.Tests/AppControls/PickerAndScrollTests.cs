@@ -188,9 +188,10 @@ namespace AppControls.Tests
             using (var picture = new Bitmap(600, 500))
             {
                 box.CreateControl();
+                var m = Message.Create(box.Handle, 0x020A, (IntPtr)(-120 << 16), IntPtr.Zero);
+                box.GetType().GetMethod("WndProc", Any).Invoke(box, new object[] { m });   // no image yet: nothing to draw
                 box.SetImage(picture);
                 Assert.True(box.GetVerticalScrollBar().Visible && box.GetHorizontalScrollBar().Visible);
-                var m = Message.Create(box.Handle, 0x020A, (IntPtr)(-120 << 16), IntPtr.Zero);
                 box.GetType().GetMethod("WndProc", Any).Invoke(box, new object[] { m });
                 Assert.Equal(8, box.GetVerticalScrollBar().GetValue());
             }
