@@ -50,7 +50,7 @@ namespace App.Controls
         #region Properties
         [Category("Behavior"),
 		Description("Enables Autocomplete support, (the default) is true")]
-		public new bool ButtonsEnabled 
+		public bool AutoComplete 
         {
 			get { 
                 return this.enableKeyPress; 

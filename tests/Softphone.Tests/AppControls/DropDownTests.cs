@@ -137,6 +137,7 @@ namespace AppControls.Tests
             box.Items.AddRange(new object[] { "First item", "Second item", "Third item" });
             using (Host(box))
             {
+                box.ButtonsEnabled = false;   // detaches the tool bar, completion stays on
                 box.Text = "";
                 box.Type('T');
                 Assert.Equal(2, box.SelectedIndex);
