@@ -101,6 +101,8 @@ namespace Codes
 		#endregion 
 		#region Play a Sound Stream
 
+		private static GCHandle playingStream;
+
 		public static bool PlayStream(System.IO.Stream soundStream, bool loop)
 		{
 			try
@@ -115,7 +117,13 @@ namespace Codes
 				NodeFlags flags = NodeFlags.Flag1 | NodeFlags.Flag4 | NodeFlags.Flag8192;
 				if (loop)
 					flags |= NodeFlags.Flag8;
+				// The sound plays on after the call returns, so its bytes stay pinned until the
+				// next stream replaces it.
+				GCHandle pin = GCHandle.Alloc(streamToPlay, GCHandleType.Pinned);
 				PlaySound(streamToPlay, IntPtr.Zero, flags);
+				if (playingStream.IsAllocated)
+					playingStream.Free();
+				playingStream = pin;
 				// Restores the caller's position so the same stream, e.g. one from
 				// ToneLibrary.GetTone, can be played again.
 				soundStream.Position = len;
