@@ -793,16 +793,28 @@ namespace App.Controls
 
         public void SetPanels(PanelCollection value)
         {
-            // The current collection is cleared before it is replaced, which raises the removal
-            // handling for each panel.
-            if (panels != null)
-            {
-                panels.Clear();
-            }
-
             if (panels != value)
             {
+                // The current collection is emptied one panel at a time before it is replaced,
+                // which raises the removal handling for each panel, and then lets go of the bar.
+                if (panels != null)
+                {
+                    while (panels.Count > 0)
+                        panels.RemoveAt(panels.Count - 1);
+                    panels.BeforeInsert -= new EventHandler(panels_Changed);
+                    panels.Insert -= new ButtonEventHandler(panels_Insert);
+                    panels.RemoveComplete -= new ButtonEventHandler(panels_Remove);
+                }
+
+                // The new collection is wired like the first one, and the panels it already holds
+                // are inserted into the bar.
                 panels = value;
+                panels.BeforeInsert += new EventHandler(panels_Changed);
+                panels.Insert += new ButtonEventHandler(panels_Insert);
+                panels.RemoveComplete += new ButtonEventHandler(panels_Remove);
+                for (int i = 0; i < panels.Count; i++)
+                    panels_Insert(i, panels.GetByIndex(i));
+                RefreshLayout();
                 RaisePropertyChanged(BarEvent.Panels);
             }
         }

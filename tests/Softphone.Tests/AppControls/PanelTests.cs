@@ -99,6 +99,28 @@ namespace AppControls.Tests
         }
 
         [Fact]
+        public void SetPanelsTakesTheNewCollectionsPanelsAndKeepsTheSameOne()
+        {
+            using (var bar = new Sections { Size = new Size(240, 380) })
+            {
+                var old = new CollapsiblePanel { Caption = "Old" };
+                bar.PanelsValue().Add(old);
+                var panels = new PanelCollection();
+                var first = new CollapsiblePanel { Caption = "First" };
+                panels.Add(first);
+                bar.SetPanels(panels);
+                var second = new CollapsiblePanel { Caption = "Second" };
+                panels.Add(second);
+                Assert.Null(old.Parent);
+                Assert.Same(bar, first.Parent);
+                Assert.Same(bar, second.Parent);
+                bar.SetPanels(panels);
+                Assert.Equal(2, panels.Count);
+                Assert.Same(bar, second.Parent);
+            }
+        }
+
+        [Fact]
         public void PanelWithoutABarTakesAHeightWhileCollapsed()
         {
             using (var panel = new CollapsiblePanel { Caption = "Alone", Height = 80 })
