@@ -354,9 +354,9 @@ namespace App.Controls
         {
             base.OnMouseDown(e);
             
-            // A drag can start only if a mouse move already put the bar in the OverSplitter state,
-            // and only with the left button.
-            if (e.Button == MouseButtons.Left && dragState == DragState.OverSplitter && dragState != DragState.Dragging)
+            // A drag can start only if dragging is allowed, a mouse move already put the bar in the
+            // OverSplitter state, and only with the left button.
+            if (allowDrag && e.Button == MouseButtons.Left && dragState == DragState.OverSplitter && dragState != DragState.Dragging)
             {
                 this.Cursor = Cursors.HSplit;
                 dragState = DragState.Dragging;

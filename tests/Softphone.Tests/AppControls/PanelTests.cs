@@ -70,6 +70,14 @@ namespace AppControls.Tests
                 OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
                 Application.DoEvents();
             }
+
+            public void Drag(Point from, Point to)
+            {
+                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, from.X, from.Y, 0));
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
+                OnMouseMove(new MouseEventArgs(MouseButtons.Left, 0, to.X, to.Y, 0));
+                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, to.X, to.Y, 0));
+            }
         }
 
         [Fact]
@@ -95,6 +103,25 @@ namespace AppControls.Tests
                 bar.Click(new Point(first.Left + 20, first.Top - 8));
                 Assert.Equal(DockState.Expanded, first.DockState);
                 Assert.True(second.Top > collapsedTop, "the section below moves down again");
+            }
+        }
+
+        [Fact]
+        public void SplitterDoesNotDragWhenDragIsNotAllowed()
+        {
+            using (var form = new Form { ClientSize = new Size(300, 400) })
+            {
+                var bar = new Sections { Size = new Size(240, 380) };
+                var first = new CollapsiblePanel { Caption = "First", Height = 80 };
+                var second = new CollapsiblePanel { Caption = "Second", Height = 80 };
+                bar.PanelsValue().Add(first);
+                bar.PanelsValue().Add(second);
+                form.Controls.Add(bar);
+                form.Show();
+                Application.DoEvents();
+                bar.SetAllowDrag(false);
+                bar.Drag(new Point(first.Left + 20, first.Bottom), new Point(first.Left + 20, first.Bottom + 20));
+                Assert.Equal(80, first.Height);
             }
         }
 
