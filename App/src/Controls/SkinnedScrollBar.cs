@@ -719,7 +719,7 @@ namespace App.Controls
         Point pt = new Point(0, 0);
         if (message.Msg == 0x200 || message.Msg == 0x202 || message.Msg == 0x203)
         {
-          pt = global::j.GdiNative.GetXYLParam((int)message.LParam);
+          pt = global::j.GdiNative.GetXYLParam(message.LParam);
         }
 
         switch (message.Msg)
