@@ -1063,14 +1063,14 @@ namespace App.Controls
       if (wheelDirection < 0)
       {
         this.SetValue(this.GetValue() + this.GetWheelStep());
-        // Wheel down raises UpButtonClicked and wheel up raises DownButtonClicked; subscribers
-        // depend on this pairing.
-        this.RaiseUpButtonClicked();
+        // Wheel down raises DownButtonClicked and wheel up UpButtonClicked, as the arrow buttons
+        // do for the same direction.
+        this.RaiseDownButtonClicked();
         return;
       }
 
       this.SetValue(this.GetValue() - this.GetWheelStep());
-      this.RaiseDownButtonClicked();
+      this.RaiseUpButtonClicked();
     }
   }
 }

@@ -133,6 +133,22 @@ namespace AppControls.Tests
         }
 
         [Fact]
+        public void SkinnedScrollBarWheelDownReportsADownStep()
+        {
+            using (var bar = new SkinnedScrollBar { Size = new Size(17, 200) })
+            {
+                string reported = "";
+                bar.UpButtonClicked += (s, e) => reported += "up ";
+                bar.DownButtonClicked += (s, e) => reported += "down ";
+                bar.CreateControl();
+                bar.SetValue(50);
+                var m = Message.Create(bar.Handle, 0x020A, (IntPtr)(-120 << 16), IntPtr.Zero);
+                bar.GetType().GetMethod("ProcessMessage", Any).Invoke(bar, new object[] { m });
+                Assert.Equal("down ", reported);
+            }
+        }
+
+        [Fact]
         public void SliderJumpsToAClickAndReportsTheValue()
         {
             using (var slider = new SkinnedSlider { Size = new Size(200, 16) })
