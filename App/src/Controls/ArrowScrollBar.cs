@@ -602,7 +602,7 @@ namespace App.Controls
                 // carry a client point in lParam.
                 if (((message.sz == 0x200) || (message.sz == 0x202)) || (message.sz == 0x203))
                 {
-                    pt = global::j.GdiNative.djb(message.B.ToInt32());
+                    pt = global::j.GdiNative.djb(message.B);
                 }
                 switch (message.sz)
                 {
@@ -859,7 +859,7 @@ namespace App.Controls
         {
             // A negative wheel delta (rotating toward the user) increases the value. Each notch
             // moves by f().
-            int wheelDelta = global::j.GdiNative.c(m.WParam.ToInt32());
+            int wheelDelta = global::j.GdiNative.c((int)m.WParam.ToInt64());
             if (wheelDelta < 0)
             {
                 base.SetValue(base.d() + base.f());

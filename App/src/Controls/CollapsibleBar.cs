@@ -2572,7 +2572,7 @@ namespace App.Controls
         {
             // A negative direction scrolls the content down by one wheel step. Any other value
             // scrolls up.
-            int direction = GdiNative.GetWheelDirection(m.WParam.ToInt32());
+            int direction = GdiNative.GetWheelDirection((int)m.WParam.ToInt64());
 
             if (direction < 0)
             {
