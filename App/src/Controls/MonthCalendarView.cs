@@ -4057,14 +4057,8 @@ namespace App.Controls
         {
             if (this.selectionImage != null)
             {
-                if (base.ClientRectangle.Width > 0)
-                {
-                    int width = this.selectionImage.Width;
-                    if (width != base.ClientRectangle.Width)
-                    {
-                        this.selectionImage.Dispose();
-                    }
-                }
+                this.selectionImage.Dispose();
+                this.selectionImage = null;
             }
             if (this.selectionImageSource != null)
             {

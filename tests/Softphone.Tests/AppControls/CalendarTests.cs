@@ -175,6 +175,23 @@ namespace AppControls.Tests
         }
 
         [Fact]
+        public void ClearedSelectionImageIsNotDrawnAfterAResize()
+        {
+            using (var form = new Form())
+            using (var image = new Bitmap(10, 10))
+            {
+                var c = Shown(form);
+                DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+                c.Down(CellOf(c, DateTime.Today == first ? first.AddDays(1) : first));
+                c.SetSelectionImage(image);
+                c.SetSelectionImage(null);
+                c.Width += 20;
+                using (var b = new Bitmap(c.Width, c.Height)) c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+                Assert.Null(c.GetSelectionImage());
+            }
+        }
+
+        [Fact]
         public void YearEditorAndMonthMenuMoveTheView()
         {
             using (var form = new Form())
