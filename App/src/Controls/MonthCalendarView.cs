@@ -535,13 +535,13 @@ namespace App.Controls
         }
 
         /// <summary>
-        /// Shift plus a key that shares a bit with 40 reaches here; the arrow keys 37 to 40 all do.
+        /// Shift plus an arrow key (37 to 40) is taken here; every other key goes to the base.
         /// Shift is stripped so HandleArrowKey sees the bare key code; it reads Shift itself from
         /// Control.ModifierKeys.
         /// </summary>
         protected override bool ProcessDialogKey(Keys key)
         {
-            if (((((int)key) & 40) != 0) && (((int)key & 0x10000) != 0))
+            if (((key & Keys.Shift) != Keys.None) && ((key & ~Keys.Shift) >= Keys.Left) && ((key & ~Keys.Shift) <= Keys.Down))
             {
                 key &= ~Keys.Shift;
                 this.HandleArrowKey(key);

@@ -21,6 +21,7 @@ namespace AppControls.Tests
                 if (modifiers != Keys.None) OnKeyUp(new KeyEventArgs(modifiers));
             }
             public void Key(Keys key) { OnKeyDown(new KeyEventArgs(key)); }
+            public bool DialogKey(Keys key) { return ProcessDialogKey(key); }
             public void DragTo(Point from, Point to)
             {
                 OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, from.X, from.Y, 0));
@@ -143,6 +144,21 @@ namespace AppControls.Tests
                 finally { HoldShift(false); }
                 Assert.Equal(new[] { first.AddDays(6), first }, ends);
                 Assert.Equal(first, c.GetSelectionEnd());
+            }
+        }
+
+        [Fact]
+        public void ShiftTabLeavesTheCalendarBackward()
+        {
+            using (var form = new Form())
+            {
+                var before = new TextBox();
+                form.Controls.Add(before);
+                var c = Shown(form);
+                c.Select();
+                Assert.Same(c, form.ActiveControl);
+                c.DialogKey(Keys.Shift | Keys.Tab);
+                Assert.Same(before, form.ActiveControl);
             }
         }
 
