@@ -4168,7 +4168,7 @@ namespace App.Controls
                     {
                         step *= -1;
                     }
-                    System.DateTime date = this.ClampDisplayStart(this.selectionEnd.AddDays((double)step));
+                    System.DateTime date = this.ClampDate(this.selectionEnd.AddDays((double)step));
                     // Moving right past the last shown month advances the view one month and
                     // rebuilds the grid.
                     if (date.Month == (this.months[this.calendarDimensions.Height - 1, this.calendarDimensions.Width - 1].GetMonth() + 1))
@@ -4191,7 +4191,7 @@ namespace App.Controls
                     {
                         step *= -1;
                     }
-                    System.DateTime date2 = this.ClampDisplayStart(this.selectionStart.AddDays((double)step));
+                    System.DateTime date2 = this.ClampDate(this.selectionStart.AddDays((double)step));
                     if (date2.Month == (this.months[0, 0].GetMonth() - 1))
                     {
                         this.displayStart = date2;
@@ -4212,7 +4212,7 @@ namespace App.Controls
                     {
                         step *= -1;
                     }
-                    System.DateTime date3 = this.ClampDisplayStart(this.selectionStart.AddDays((double)step));
+                    System.DateTime date3 = this.ClampDate(this.selectionStart.AddDays((double)step));
                     this.UpdateSelection(date3, date3, false);
                     base.Invalidate();
                     return;
@@ -4224,14 +4224,14 @@ namespace App.Controls
                     {
                         step *= -1;
                     }
-                    System.DateTime date4 = this.ClampDisplayStart(this.selectionEnd.AddDays((double)step));
+                    System.DateTime date4 = this.ClampDate(this.selectionEnd.AddDays((double)step));
                     this.UpdateSelection(date4, date4, false);
                     base.Invalidate();
                     return;
                 }
             }
             SelectionRange selectionRange = new SelectionRange(this.selectionStart, this.selectionEnd);
-            System.DateTime newDate = this.ClampDisplayStart(this.selectionStart.AddDays((double)days));
+            System.DateTime newDate = this.ClampDate(this.selectionStart.AddDays((double)days));
             // A null result means the selection end lies outside every shown month. The view then
             // scrolls one month toward it when it is adjacent.
             WeekRow month = this.GetMonthByNumber(selectionRange.End.Month);
@@ -4934,7 +4934,7 @@ namespace App.Controls
                         index = index + 1;
                         DayCell nextCell = this.dragMonth.GetDays()[index];
                         cellRight = ((nextCell.GetBounds().Left + this.dragStartCell.GetBounds().Width) + this.horizontalSpacing) + 1;
-                        boundDate = this.ClampDisplayStart(boundDate.AddDays(1.0));
+                        boundDate = this.ClampDate(boundDate.AddDays(1.0));
                         index = (nextCell.GetRow() * 7) + nextCell.GetColumn();
                     }
                     this.SetSelectionRange(this.dragStartCell.GetDate(), boundDate);
@@ -4954,7 +4954,7 @@ namespace App.Controls
                         index = index - 1;
                         DayCell previousCell = this.dragMonth.GetDays()[index];
                         cellRight = previousCell.GetBounds().Left;
-                        leftDate = this.ClampDisplayStart(leftDate.AddDays(-1.0));
+                        leftDate = this.ClampDate(leftDate.AddDays(-1.0));
                         index = (previousCell.GetRow() * 7) + previousCell.GetColumn();
                     }
                     this.SetSelectionRange(leftDate, this.dragStartCell.GetDate());
@@ -5011,7 +5011,7 @@ namespace App.Controls
                     {
                         DayCell aboveCell = this.dragMonth.GetDays()[index - 7];
                         cellBottom = aboveCell.GetBounds().Top;
-                        upDate = this.ClampDisplayStart(upDate.AddDays(-7.0));
+                        upDate = this.ClampDate(upDate.AddDays(-7.0));
                         index = (aboveCell.GetRow() * 7) + aboveCell.GetColumn();
                     }
                     int dayCount2 = (int)((this.dragStartCell.GetDate().Ticks - upDate.Ticks) / TicksPerDay);

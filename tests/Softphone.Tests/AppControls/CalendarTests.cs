@@ -115,6 +115,21 @@ namespace AppControls.Tests
             }
         }
 
+        [Fact]
+        public void ArrowNearMaxDateInTwoMonthsMovesOneDay()
+        {
+            using (var form = new Form())
+            {
+                var c = Shown(form);
+                c.SetCalendarDimensions(new Size(2, 1));
+                c.SetMaxDate(new DateTime(2030, 12, 31));
+                c.SetSelectionRange(new SelectionRange(new DateTime(2030, 12, 10), new DateTime(2030, 12, 10)));
+                using (var b = new Bitmap(c.Width, c.Height)) c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+                c.Key(Keys.Right);
+                Assert.Equal(new DateTime(2030, 12, 11), c.GetSelectionStart());
+            }
+        }
+
         // Shift held down as Mono keeps it for Control.ModifierKeys: its key state table.
         static void HoldShift(bool down)
         {
