@@ -2009,6 +2009,7 @@ namespace App.Controls
             if (this.firstDayOfWeek != value)
             {
                 this.firstDayOfWeek = value;
+                this.BuildMonths();
                 this.OnPropertyChanged(CalendarProperty.FirstDayOfWeek);
             }
         }

@@ -222,6 +222,30 @@ namespace AppControls.Tests
             }
         }
 
+        static CalendarHit FirstDateCell(Calendar c)      // the top left day, of this month or the one before
+        {
+            for (int y = 0; y < c.Height; y += 2)
+                for (int x = 0; x < c.Width; x += 2)
+                {
+                    CalendarHit hit = c.HitTest(x, y);
+                    if (hit.HitArea == HitArea2.Date || hit.HitArea == HitArea2.PrevMonthDate) return hit;
+                }
+            throw new Exception("no date cell");
+        }
+
+        [Fact]
+        public void FirstDayOfWeekRebuildsTheGrid()
+        {
+            using (var form = new Form())
+            {
+                var c = Shown(form);
+                DayOfWeek day = (DayOfWeek)(((int)c.GetFirstDayOfWeek() + 3) % 7);
+                c.SetFirstDayOfWeek(day);
+                using (var b = new Bitmap(c.Width, c.Height)) c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+                Assert.Equal(day, FirstDateCell(c).Date.DayOfWeek);
+            }
+        }
+
         [Fact]
         public void YearEditorAndMonthMenuMoveTheView()
         {
