@@ -3406,8 +3406,8 @@ namespace App.Controls
         }
 
         /// <summary>
-        /// Rotates the culture's names so that index 0 is the culture's first weekday. Example:
-        /// with Monday first, names run Mon through Sun.
+        /// Rotates the culture's names so that index 0 is FirstDayOfWeek, the first column of the
+        /// day grid. Example: with Monday first, names run Mon through Sun.
         /// </summary>
         private string[] GetDayNames()
         {
@@ -3418,7 +3418,7 @@ namespace App.Controls
                 dayNames = currentInfo.AbbreviatedDayNames;
             }
             string[] orderedNames = new string[7];
-            DayOfWeek firstDay = currentInfo.FirstDayOfWeek;
+            DayOfWeek firstDay = this.firstDayOfWeek;
             int index = 0;
             int dayIndex = (int)firstDay;
             while (index < 7)

@@ -246,6 +246,44 @@ namespace AppControls.Tests
             }
         }
 
+        static Bitmap DayNameCell(Calendar c, int column)
+        {
+            using (var b = new Bitmap(c.Width, c.Height))
+            {
+                c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+                var cells = new System.Collections.Generic.List<Rectangle>();
+                for (int y = 0; y < c.Height && cells.Count == 0; y++)
+                    for (int x = 0; x < c.Width; x++)
+                        if (c.HitTest(x, y).HitArea == HitArea2.DayName && (cells.Count == 0 || x > cells[cells.Count - 1].Right))
+                        {
+                            int right = x, bottom = y;
+                            while (c.HitTest(right + 1, y).HitArea == HitArea2.DayName) right++;
+                            while (c.HitTest(x, bottom + 1).HitArea == HitArea2.DayName) bottom++;
+                            cells.Add(new Rectangle(x, y, right - x + 1, bottom - y + 1));
+                        }
+                return b.Clone(cells[column], b.PixelFormat);
+            }
+        }
+
+        [Fact]
+        public void DayNamesFollowFirstDayOfWeek()
+        {
+            using (var form = new Form())
+            {
+                var plain = Shown(form);
+                var moved = Shown(form);
+                moved.Left = plain.Right + 4;
+                moved.SetFirstDayOfWeek((DayOfWeek)(((int)plain.GetFirstDayOfWeek() + 1) % 7));
+                using (Bitmap second = DayNameCell(plain, 1), first = DayNameCell(moved, 0))
+                {
+                    Assert.Equal(second.Size, first.Size);
+                    for (int x = 0; x < first.Width; x++)
+                        for (int y = 0; y < first.Height; y++)
+                            Assert.Equal(second.GetPixel(x, y), first.GetPixel(x, y));
+                }
+            }
+        }
+
         [Fact]
         public void YearEditorAndMonthMenuMoveTheView()
         {
