@@ -840,9 +840,10 @@ namespace App.Controls
          if (owner.DisplayFormat == DateDisplayStyle.LongTime)
          {
             i2 = text.IndexOf (separator, i1 + 1);
-            // If the AM designator is not found, the search tries the PM designator instead.
-            i3 = text.IndexOf (designator0, i2 + 1);
-            if (i3 == -1)
+            // If the AM designator is not found, the search tries the PM designator instead. An
+            // empty designator would match at once, so it is not looked for.
+            i3 = designator0.Length == 0 ? -1 : text.IndexOf (designator0, i2 + 1);
+            if (i3 == -1 && designator1.Length != 0)
             {
                i3 = text.IndexOf (designator1, i2);
             }
@@ -868,8 +869,8 @@ namespace App.Controls
          }
          else
          {
-            i3 = text.IndexOf (designator0, i1 + 1);
-            if (i3 == -1)
+            i3 = designator0.Length == 0 ? -1 : text.IndexOf (designator0, i1 + 1);
+            if (i3 == -1 && designator1.Length != 0)
             {
                i3 = text.IndexOf (designator1, i1 + 1);
             }
@@ -1313,23 +1314,23 @@ namespace App.Controls
          string designator1 = DateTimeFormatInfo.CurrentInfo.PMDesignator;
          string text = this.Text;
          // Finds the character index where the AM or PM designator starts. The result is -1 if the
-         // text contains neither designator.
+         // text contains neither designator; an empty designator is not looked for.
          int i1 = text.IndexOf (separator);
          int i2 = -1;
          int i3 = -1;
          if (owner.DisplayFormat == DateDisplayStyle.LongTime)
          {
             i2 = text.IndexOf (separator, i1 + 1);
-            i3 = text.IndexOf (designator0, i2 + 1);
-            if (i3 == -1)
+            i3 = designator0.Length == 0 ? -1 : text.IndexOf (designator0, i2 + 1);
+            if (i3 == -1 && designator1.Length != 0)
             {
                i3 = text.IndexOf (designator1, i2);
             }
          }
          else
          {
-            i3 = text.IndexOf (designator0, i1 + 1);
-            if (i3 == -1)
+            i3 = designator0.Length == 0 ? -1 : text.IndexOf (designator0, i1 + 1);
+            if (i3 == -1 && designator1.Length != 0)
             {
                i3 = text.IndexOf (designator1, i1);
             }

@@ -104,6 +104,32 @@ namespace AppControls.Tests
         }
 
         [Fact]
+        public void SegmentBoxStepsTheSecondsOfA24HourTimeWithEmptyDesignators()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var clock = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            clock.DateTimeFormat.AMDesignator = clock.DateTimeFormat.PMDesignator = "";   // as 24-hour cultures have them
+            System.Threading.Thread.CurrentThread.CurrentCulture = clock;
+            try
+            {
+                var picker = new DatePicker { Width = 220, TextVisible = true, SelectedDate = new DateTime(2024, 1, 31, 9, 15, 58) };
+                using (Form form = Show(picker))
+                {
+                    TextBox box = picker.Controls.OfType<TextBox>().Single();
+                    picker.DisplayFormat = DateDisplayStyle.LongTime;
+                    box.Focus();
+                    box.Select(box.Text.LastIndexOf(':') + 1, 0);
+                    Key(box, Keys.Up);                              // the seconds, not the hour
+                    Assert.Equal(new DateTime(2024, 1, 31, 9, 15, 59), picker.SelectedDate);
+                    Key(box, Keys.Right);                           // past the last part: the hours
+                    Key(box, Keys.Down);
+                    Assert.Equal("08:15:59", box.Text);
+                }
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
         public void TimePickerStepsTheSecondsOfA24HourTime()
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
