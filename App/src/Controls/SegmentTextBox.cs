@@ -86,8 +86,16 @@ namespace App.Controls
                               ((e.KeyCode == Keys.Up || e.KeyCode == Keys.Down) && alt_pressed);
          
          // Handles the key first so that e.Handled is already set before the base class and the
-         // drop-down check run.
-         this.HandleKey (e);
+         // drop-down check run. A key that opens the drop-down does not also step the field under
+         // the caret.
+         if (alt_decrement)
+         {
+            e.Handled = true;
+         }
+         else
+         {
+            this.HandleKey (e);
+         }
 
          base.OnKeyDown (e);
 
