@@ -757,11 +757,12 @@ namespace App.Controls
 
          string separator = " ";
          string text = this.Text;
-         // The long date text is split on single spaces into four fields. Offsets up to and
-         // including a separator belong to the field on its left.
+         // The long date text is split on single spaces into four fields, or three when it has no
+         // third separator. Offsets up to and including a separator belong to the field on its left.
          int i1 = text.IndexOf (separator);
          int i2 = text.IndexOf (separator, i1 + 1);
          int i3 = text.IndexOf (separator, i2 + 1);
+         if (i3 == -1) i3 = text.Length + 1;
 
          if (off >= 0 && off <= i1)
          {

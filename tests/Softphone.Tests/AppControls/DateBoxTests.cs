@@ -156,6 +156,28 @@ namespace AppControls.Tests
         }
 
         [Fact]
+        public void SegmentBoxStepsTheYearOfALongDateWithoutWeekday()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var plain = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            plain.DateTimeFormat.LongDatePattern = "d MMMM yyyy";
+            System.Threading.Thread.CurrentThread.CurrentCulture = plain;
+            try
+            {
+                var picker = new DatePicker { Width = 220, TextVisible = true, SelectedDate = new DateTime(2024, 1, 31, 9, 15, 0) };
+                using (Form form = Show(picker))
+                {
+                    TextBox box = picker.Controls.OfType<TextBox>().Single();
+                    box.Focus();
+                    box.Select(box.Text.LastIndexOf(' ') + 2, 0);   // in the year of "31 January 2024"
+                    Key(box, Keys.Up);
+                    Assert.Equal(new DateTime(2025, 1, 31, 9, 15, 0), picker.SelectedDate);
+                }
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Fact]
         public void TimePickerStepsTheSecondsOfA24HourTime()
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
