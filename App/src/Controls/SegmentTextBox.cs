@@ -178,17 +178,17 @@ namespace App.Controls
       /// </summary>
       /// <param name="msg">The window message to process.</param>
       /// <param name="keyData">A <see cref="Keys"/> value that represents the key to process.</param>
-      /// <returns><b>true</b> if the key was a clipboard shortcut; otherwise, <b>false</b>.</returns>
+      /// <returns><b>true</b> if the key was a clipboard shortcut or was processed by the base class; otherwise, <b>false</b>.</returns>
       protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
       {
          bool ctrl_pressed = (Control.ModifierKeys & Keys.Control) != 0;
          // Strips Control from the key data so the comparison below sees the bare letter. Other
-         // keys return false and go through unhandled.
-         keyData &= ~Keys.Control;
+         // keys go on, unchanged, to the base class and so to the parent's shortcuts.
+         Keys key = keyData & ~Keys.Control;
 
          if (ctrl_pressed)
          {
-            if (keyData == Keys.X || keyData == Keys.C || keyData == Keys.V)
+            if (key == Keys.X || key == Keys.C || key == Keys.V)
             {
                // Returning true swallows Ctrl+X, Ctrl+C and Ctrl+V, so the clipboard can neither
                // change the text nor read it.
@@ -196,7 +196,7 @@ namespace App.Controls
             }
          }
 
-         return false;
+         return base.ProcessCmdKey (ref msg, keyData);
       }
 
       /// <summary>

@@ -178,6 +178,22 @@ namespace AppControls.Tests
         }
 
         [Fact]
+        public void SegmentBoxLetsTheFormsShortcutsThrough()
+        {
+            var picker = new DatePicker { Width = 220, TextVisible = true };
+            using (Form form = Show(picker))
+            {
+                int saved = 0;
+                form.Menu = new MainMenu(new[] { new MenuItem("Save", (s, e) => saved++, Shortcut.F2) });
+                TextBox box = picker.Controls.OfType<TextBox>().Single();
+                box.Focus();
+                Message m = Message.Create(box.Handle, WM_KEYDOWN, (IntPtr)Keys.F2, IntPtr.Zero);
+                Assert.True(box.PreProcessMessage(ref m));          // as Application.Run's loop hands it on
+                Assert.Equal(1, saved);
+            }
+        }
+
+        [Fact]
         public void TimePickerStepsTheSecondsOfA24HourTime()
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
