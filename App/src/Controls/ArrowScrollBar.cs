@@ -859,7 +859,7 @@ namespace App.Controls
         {
             // A negative wheel delta (rotating toward the user) increases the value. Each notch
             // moves by f().
-            int wheelDelta = global::j.GdiNative.c((int)m.WParam.ToInt64());
+            int wheelDelta = global::j.GdiNative.GetWheelDelta(m.WParam);
             if (wheelDelta < 0)
             {
                 base.SetValue(base.d() + base.f());

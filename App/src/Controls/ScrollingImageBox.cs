@@ -324,7 +324,7 @@ namespace App.Controls{
         private void OnWndMouseWheel(ref Message m)
         {
             // Only the wheel direction is used; any notch count moves by a single small step.
-            int delta = GdiNative.c((int)m.WParam.ToInt64());
+            int delta = GdiNative.GetWheelDelta(m.WParam);
 			if (delta < 0){
 				this.verticalScrollBar.SetValue (this.verticalScrollBar.d() + this.verticalScrollBar.f());
 				this.ScrollDown (this, EventArgs.Empty);

@@ -1055,9 +1055,9 @@ namespace App.Controls
     private void OnWM_MOUSEWHEEL(ref Message m)
     {
       // The wheel delta is the signed high word of WParam. A negative delta scrolls down and
-      // positive up, each by GetWheelStep. WParam is read through ToInt64: on 64-bit Windows it
-      // holds the 32 bits zero-extended, and ToInt32 would overflow on a negative delta.
-      int wheelDirection = global::j.GdiNative.c((int)m.WParam.ToInt64());
+      // positive up, each by GetWheelStep. On 64-bit Windows WParam holds the 32 bits
+      // zero-extended, which GetWheelDelta(IntPtr) reads without overflowing.
+      int wheelDirection = global::j.GdiNative.GetWheelDelta(m.WParam);
 
       // Compute up or down
       if (wheelDirection < 0)
