@@ -130,13 +130,13 @@ namespace AppControls.Tests
             }
         }
 
-        // Shift held down as Mono keeps it for Control.ModifierKeys: its key state table.
-        static void HoldShift(bool down)
+        // A key (Shift, Alt) held down as Mono keeps it for Control.ModifierKeys: its key state table.
+        internal static void HoldKey(Keys key, bool down)
         {
             var any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
             Type x11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
             object keyboard = x11.GetField("Keyboard", any).GetValue(x11.GetMethod("GetInstance", any).Invoke(null, null));
-            ((byte[])keyboard.GetType().GetField("key_state_table", any).GetValue(keyboard))[(int)Keys.ShiftKey] = (byte)(down ? 0x80 : 0);
+            ((byte[])keyboard.GetType().GetField("key_state_table", any).GetValue(keyboard))[(int)key] = (byte)(down ? 0x80 : 0);
         }
 
         [Fact]
@@ -149,14 +149,14 @@ namespace AppControls.Tests
                 c.Down(CellOf(c, first));
                 var ends = new System.Collections.Generic.List<DateTime>();
                 c.AddDateChanged((s, e) => ends.Add(e.End));
-                HoldShift(true);
+                HoldKey(Keys.ShiftKey, true);
                 try
                 {
                     c.Key(Keys.Down);       // a week more, up to 7 days
                     c.Key(Keys.Down);       // no more
                     c.Key(Keys.Up);         // back to the one day
                 }
-                finally { HoldShift(false); }
+                finally { HoldKey(Keys.ShiftKey, false); }
                 Assert.Equal(new[] { first.AddDays(6), first }, ends);
                 Assert.Equal(first, c.GetSelectionEnd());
             }

@@ -129,15 +129,6 @@ namespace AppControls.Tests
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
-        // Alt held down as Mono keeps it for Control.ModifierKeys: its key state table.
-        static void HoldAlt(bool down)
-        {
-            var any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-            Type x11 = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11");
-            object keyboard = x11.GetField("Keyboard", any).GetValue(x11.GetMethod("GetInstance", any).Invoke(null, null));
-            ((byte[])keyboard.GetType().GetField("key_state_table", any).GetValue(keyboard))[(int)Keys.Menu] = (byte)(down ? 0x80 : 0);
-        }
-
         [Fact]
         public void AltDownOpensTheCalendarWithoutSteppingTheDate()
         {
@@ -147,9 +138,9 @@ namespace AppControls.Tests
                 TextBox box = picker.Controls.OfType<TextBox>().Single();
                 box.Focus();
                 box.Select(box.Text.IndexOf("2024") + 1, 0);        // in the year
-                HoldAlt(true);
+                CalendarTests.HoldKey(Keys.Menu, true);
                 try { Key(box, Keys.Down); }
-                finally { HoldAlt(false); }
+                finally { CalendarTests.HoldKey(Keys.Menu, false); }
                 Assert.True(picker.Calendar.FindForm().Visible);
                 Assert.Equal(new DateTime(2024, 3, 5, 14, 30, 0), picker.SelectedDate);
             }
